@@ -1,0 +1,10 @@
+/// <summary>
+/// Equal is zero, so an unset condition compares for equality.
+/// </summary>
+public enum EFactValueCondition
+{
+	Equal,
+	More,
+	Less,
+	NotEqual
+}
