@@ -37,7 +37,7 @@ public class BookUse : UsableBase {
     }
     void LanguageCheck() {
         // The opening animation and forced look only happen when the book actually starts.
-        if(DelusionBooks.Instance.StartBook(bookID, bookState, flipped: true)) {
+        if(DelusionBooks.Instance.StartBook(bookID, bookState, true)) {
             ActivateObject();
         }
     }

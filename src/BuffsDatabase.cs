@@ -232,7 +232,7 @@ public class BuffsDatabase
         Buff.AbilityBuff.None, Buff.BuffQuality.Standard, SkillType.None, true, false);
     }
 
-    public void ApplyDrunk(int amount, float timer)
+    public void ApplyDrunk(int amount = 1, float timer = 45f)
     {
         // The icon name starts with an uppercase B, unlike the other icons, so the sprite must be
         // stored under that exact name.

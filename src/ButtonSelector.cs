@@ -54,7 +54,7 @@ public class ButtonSelector : MonoBehaviour
     /// </summary>
     private bool CheckIfApplicable()
     {
-        if (MonoSingleton<DelusionGUI>.Instance.menuState != DelusionGUI.MenuState.main)
+        if (MonoSingleton<DelusionGUI>.Instance.menuState != DelusionGUI.MenuState.inactive)
         {
             if (!isMenuButton)
             {

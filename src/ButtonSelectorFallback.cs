@@ -68,7 +68,7 @@ public class ButtonSelectorFallback : MonoBehaviour
     {
         // CHECK APPLICABLE
 
-        if (MonoSingleton<DelusionGUI>.Instance.menuState != DelusionGUI.MenuState.main)
+        if (MonoSingleton<DelusionGUI>.Instance.menuState != DelusionGUI.MenuState.inactive)
         {
             if (!isMenuButton)
             {

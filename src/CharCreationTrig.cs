@@ -1,5 +1,4 @@
 using UnityEngine;
-using Audio;
 
 /// <summary>
 /// Starts character creation on both entering and leaving the trigger.

@@ -231,7 +231,7 @@ public class CharTransaction : MonoBehaviour
     /// <summary>
     /// The cost is charged before the reward is given; a false return means nothing was charged.
     /// </summary>
-    public bool Transaction(int variableItemAmt, bool depleteAll)
+    public bool Transaction(int variableItemAmt, bool depleteAll = false)
     {
         if(!CheckTransactionReqsMet())
         {
@@ -269,7 +269,7 @@ public class CharTransaction : MonoBehaviour
         } else
         {
             // An alwaysRestable bed counts as already bought whatever its save data says.
-            if (restableBedScript.bedRestType == RestScriptSetting.RestType.alwaysRestable)
+            if (restableBedScript.bedRestType == RestableBed.BedRestType.freeToUse)
             {
                 
                 return true;

@@ -28,7 +28,7 @@ public class CoinCounterDisplay : MonoBehaviour
     /// Takes the larger of the remaining and requested hang time, so a shorter reveal never cuts a
     /// longer one short.
     /// </summary>
-    public void RevealCoinDisplay(float hangTime)
+    public void RevealCoinDisplay(float hangTime = 3f)
     {
         timer = Mathf.Max(timer, hangTime);
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Audio;
 
 /// <summary>
 /// Runs the timed skull challenge: use starts the timer, all skulls reaching mindOpen wins, and the

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Audio;
 
 /// <summary>
 /// One skull: while the timer runs an eyesOpen skull can be used once and turns mindOpen.

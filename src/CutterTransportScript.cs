@@ -52,7 +52,7 @@ public class CutterTransportScript : UsableBase
 	private bool CheckCutterReady(string factToCheck)
 	{
 		Debug.Log("[CUTTER][2]: checking confessor");
-		MonoSingleton<DelusionSave>.instance.Facts.GetFact(factToCheck, out var fact);
+		MonoSingleton<DelusionSave>.instance.Facts.GetFact(factToCheck, out bool fact);
 		if (!fact)
 		{
 			MonoSingleton<DelusionNote>.Instance.StartSimpleNote("EmblemCross", "NOTE_CUTTER_SEECONFESSOR");

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DelusionAsset;
 using UnityEngine;
 
 //MARK: Delusion Audio
@@ -112,7 +111,7 @@ public class DelusionAudio : MonoSingleton<DelusionAudio>
 
         // This check runs after the pause block. When a paused game moves to MENU or SCENE_SWITCH,
         // the narration is first unpaused and then stopped, so it never carries over.
-        if (currentGameState == DelusionManager.GameState.MENU ||
+        if (currentGameState == DelusionManager.GameState.PREGAME ||
             currentGameState == DelusionManager.GameState.SCENE_SWITCH)
         {
             voiceOverAudio.Stop();

@@ -754,9 +754,9 @@ public class DelusionBooks : MonoSingleton<DelusionBooks>
 	bool CheckIfStoryComplete()
 	{
 		// The backstory counts as done only when all three choices are non-Null.
-		if (MonoSingleton<DelusionStats>.Instance.characterStats.charStoryYouth == CharBackstoryStat.Null
-		|| MonoSingleton<DelusionStats>.Instance.characterStats.charStoryCareer == CharBackstoryStat.Null
-		|| MonoSingleton<DelusionStats>.Instance.characterStats.charStoryDownfall == CharBackstoryStat.Null)
+		if (MonoSingleton<DelusionStats>.Instance.characterStats.charStoryYouth == CharBackstoryStat.None
+		|| MonoSingleton<DelusionStats>.Instance.characterStats.charStoryCareer == CharBackstoryStat.None
+		|| MonoSingleton<DelusionStats>.Instance.characterStats.charStoryDownfall == CharBackstoryStat.None)
 		{
 			return false;
 		}

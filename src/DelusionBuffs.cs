@@ -1044,7 +1044,7 @@ public class DelusionBuffs : MonoSingleton<DelusionBuffs>
 	}
 	private void LoreSpecs(string itemID, bool isEquipped)
 	{
-		if (MonoSingleton<DelusionManager>.Instance.GetPlayer() == null)
+		if (MonoSingleton<DelusionManager>.Instance.GetPlayer(true) == null)
 		{
 			return;
 		}
@@ -1054,12 +1054,12 @@ public class DelusionBuffs : MonoSingleton<DelusionBuffs>
 			// Adds or removes the LoreSpecs layer on the player camera's culling mask, so those
 			// objects are drawn only while the item is worn. If there is no player, neither the
 			// mask nor the simple buff list changes.
-			MonoSingleton<DelusionManager>.Instance.GetPlayer().GetComponent<Camera>().cullingMask |= 1 << LayerMask.NameToLayer("LoreSpecs");
+			MonoSingleton<DelusionManager>.Instance.GetPlayer(true).GetComponent<Camera>().cullingMask |= 1 << LayerMask.NameToLayer("LoreSpecs");
 			MonoSingleton<DelusionStats>.Instance.characterStats.simpleBuffs.Add(itemID);
 		}
 		else
 		{
-			MonoSingleton<DelusionManager>.Instance.GetPlayer().GetComponent<Camera>().cullingMask &= ~(1 << LayerMask.NameToLayer("LoreSpecs"));
+			MonoSingleton<DelusionManager>.Instance.GetPlayer(true).GetComponent<Camera>().cullingMask &= ~(1 << LayerMask.NameToLayer("LoreSpecs"));
 			MonoSingleton<DelusionStats>.Instance.characterStats.simpleBuffs.Remove(itemID);
 		}
 	}

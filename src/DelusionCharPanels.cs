@@ -857,7 +857,7 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels>
             return false;
         }
 
-        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.panels) 
+        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.activePanel) 
         {
             return false;
         }

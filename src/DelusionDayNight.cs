@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
-using Events;
+using static Events;
 
 /// <summary>
 /// In-game clock: a full day is 1440 seconds of game time, split into 12 hours of 120 seconds each.

@@ -53,7 +53,7 @@ public class DelusionDialogueNEW : MonoSingleton<DelusionDialogueNEW>
     /// <summary>
     /// A known name with no text hides the label; an unknown name shows the NPC_NONE text.
     /// </summary>
-    public void ActivateCharacterName(bool isVisible, string nameDataTag, bool nameIsKnown)
+    public void ActivateCharacterName(bool isVisible, string nameDataTag = null, bool nameIsKnown = true)
     {
         string npcName = null;
 

@@ -379,7 +379,7 @@ public class DelusionGUI : MonoSingleton<DelusionGUI>
     /// Switches the menu canvas and always runs the full refresh and change event afterwards. A
     /// cinematic value matches no case, so only the refresh runs and menuState is left as it was.
     /// </summary>
-    public void ToggleMenuCanvas(MenuState newMenuState, bool hasSound)
+    public void ToggleMenuCanvas(MenuState newMenuState, bool hasSound = false)
     {
         Debug.Log(string.Format("ToggleMenuCanvas called : {0}", newMenuState));
 
@@ -952,7 +952,7 @@ public class DelusionGUI : MonoSingleton<DelusionGUI>
     /// Disables the player and marks them as fading before the fade starts. FadeCanvasComplete
     /// restores both.
     /// </summary>
-    public void GeneralScreenFade(float timer, bool hasArtwork)
+    public void GeneralScreenFade(float timer, bool hasArtwork = false)
     {
         MonoSingleton<DelusionManager>.Instance.UpdateState(DelusionManager.GameState.PLAYER_DISABLED);
         MonoSingleton<DelusionPlayerActions>.Instance.playerState = DelusionPlayerActions.PlayerState.ScreenFade;
@@ -963,7 +963,7 @@ public class DelusionGUI : MonoSingleton<DelusionGUI>
     /// Same as GeneralScreenFade, but the fade canvas is given a condition to hold on. How the
     /// timer and condition combine is decided by FadeCanvas.
     /// </summary>
-    public void GeneralScreenFadeWhile(float timer, Func<bool> condition, bool hasArtwork)
+    public void GeneralScreenFadeWhile(float timer, Func<bool> condition, bool hasArtwork = false)
     {
         MonoSingleton<DelusionManager>.Instance.UpdateState(DelusionManager.GameState.PLAYER_DISABLED);
         MonoSingleton<DelusionPlayerActions>.Instance.playerState = DelusionPlayerActions.PlayerState.ScreenFade;

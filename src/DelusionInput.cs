@@ -791,7 +791,7 @@ public class DelusionInput : MonoSingleton<DelusionInput>
         }
 
         //debug mode code
-        if (MonoSingleton<DelusionManager>.instance.CurrentGameState == DelusionManager.GameState.MENU)
+        if (MonoSingleton<DelusionManager>.instance.CurrentGameState == DelusionManager.GameState.PREGAME)
         {
             if (debugModeCounter == 0 && Keyboard.current.dKey.wasPressedThisFrame)
             {
@@ -830,7 +830,7 @@ public class DelusionInput : MonoSingleton<DelusionInput>
 
         //alt start code
 
-        if (MonoSingleton<DelusionManager>.instance.CurrentGameState == DelusionManager.GameState.MENU)
+        if (MonoSingleton<DelusionManager>.instance.CurrentGameState == DelusionManager.GameState.PREGAME)
         {
             if (altStartModeCounter == 0 && Keyboard.current.aKey.wasPressedThisFrame)
             {
@@ -1094,7 +1094,7 @@ public class DelusionInput : MonoSingleton<DelusionInput>
     /// </summary>
     void DirectionMovedForUI()
     {
-        if (MonoSingleton<DelusionGUI>.Instance.menuState == MenuState.NONE && MonoSingleton<DelusionGUI>.Instance.gamePanelState == GamePanelState.NONE)
+        if (MonoSingleton<DelusionGUI>.Instance.menuState == DelusionGUI.MenuState.inactive && MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive)
         {
             return;
         }

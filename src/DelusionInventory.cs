@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using VelsaNor.NotesHistory;
 using System;
 
 public class DelusionInventory : MonoSingleton<DelusionInventory>
@@ -300,7 +299,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         }
     }
 
-    public bool StoreItem(ItemInstance itemInstance, ItemPopupMode itemPopupMode, int itemAmountOverride, bool saveAfter = true)
+    public bool StoreItem(ItemInstance itemInstance, ItemPopupMode itemPopupMode = ItemPopupMode.PopupIfNew, int itemAmountOverride = 0, bool saveAfter = true)
     {
         // Returns without storing when the item's data cannot be resolved yet. Such an instance
         // would have no item to match against the inventory.
@@ -482,7 +481,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         }
     }
 
-    public ItemInstance CreateItem (string itemID, ItemRarity quality, int amount)
+    public ItemInstance CreateItem (string itemID, ItemRarity quality, int amount = 1)
     {
         Item newItem = DelusionItemDatabase.Instance.GetItem (itemID);
         Debug.Log ("newItem = " + newItem.itemID);
@@ -511,7 +510,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         Debug.Log ("[INVENTORY] Added item to inventory: " + itemInstance.ReturnItemName() + " , rarity: " + itemInstance.rarity);
     }
 
-    public bool RemoveItem (ItemInstance itemInstance, int amountToRemove, bool hasNote)
+    public bool RemoveItem (ItemInstance itemInstance, int amountToRemove = 1, bool hasNote = true)
     {
         bool itemRemoved = false;
 

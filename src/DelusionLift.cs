@@ -116,7 +116,7 @@ public class DelusionLift : MonoBehaviour, ISaveable
     }
 
     //can be used by script triggers or cinematic events
-    public void ToggleLiftActive(bool isActive, bool resetPosition)
+    public void ToggleLiftActive(bool isActive, bool instant = false)
     {
         if (isActive == true)
         {
@@ -126,25 +126,25 @@ public class DelusionLift : MonoBehaviour, ISaveable
         {
             liftDisabled = true;
         }
-        if (resetPosition)
+        if (instant)
         {
             PositionInstant(startingLiftPosition);
         }
     }
 
-    public bool TryActivateCarriage(bool startLift)
+    public bool TryActivateCarriage(bool isPrimaryInput)
     {
-        // With startLift false this only reports whether the lift is at rest on a floor.
+        // With isPrimaryInput false this only reports whether the lift is at rest on a floor.
         switch (liftPosition)
         {
             case LiftPosition.Top:
-                if (startLift)
+                if (isPrimaryInput)
                 {
                     ActivateLift(LiftPosition.Bot);
                 }
                 return true;
             case LiftPosition.Bot:
-                if (startLift)
+                if (isPrimaryInput)
                 {
                     ActivateLift(LiftPosition.Top);
                 }

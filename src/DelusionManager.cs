@@ -770,7 +770,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
 
 
     //Player finds and returns object.
-    public GameObject GetPlayer(bool getCamera) {
+    public GameObject GetPlayer(bool getCamera = false) {
         // A cached camera or player is returned straight away. Note that asking for the camera
         // while only the player is cached still returns the player object.
         if (getCamera && playerCamera != null) return playerCamera.gameObject;
@@ -902,7 +902,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
         SetPlayerFOV(MonoSingleton<DelusionSettings>.Instance.settings.defaultFieldOfView);
     }
 
-    public void PlayerCameraZoom(float multiplier, bool returnToDefault, bool overTime)
+    public void PlayerCameraZoom(float multiplier, bool returnToDefault = false, bool overTime = true)
     {
         if (playerCameraObj == null) playerCameraObj = GetPlayer(true);
         if (returnToDefault) {
@@ -1232,7 +1232,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
     #endregion
 
     #region TOGGLING OBJECT ARRAYS
-    public void ToggleObjectArray(GameObject[] array, bool isOn) {
+    public void ToggleObjectArray(GameObject[] array, bool toggle) {
         if (array == null) {
             return;
         }
@@ -1243,7 +1243,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
 
         foreach (GameObject obj in array) {
             if (obj != null)
-                obj.SetActive(isOn);
+                obj.SetActive(toggle);
         }
     }
     #endregion

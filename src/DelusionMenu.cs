@@ -480,7 +480,7 @@ public class DelusionMenu : MonoSingleton<DelusionMenu>
     }
 
     //=================================================
-    public void ActivateConfirmScreen(ConfirmPanelStates state, bool isAmtScreen)
+    public void ActivateConfirmScreen(ConfirmPanelStates state, bool isAmtScreen = false)
     {
         // The dialog shows either the plain or the amount screen, never both; confirmScreenActive
         // and confirmState stay set until DeactivateConfirmScreen.

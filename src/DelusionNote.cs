@@ -140,7 +140,7 @@ public class DelusionNote : MonoSingleton<DelusionNote>
     }
 
     //=================================================
-    public void StartNewNote(Sprite newSprite, string newText, bool isStackable)
+    public void StartNewNote(Sprite newSprite, string newText, bool isStackable = true)
     {
         // A non-stackable note is dropped while another is on screen instead of being queued.
         if (!isStackable && noteIsDisplaying)
@@ -215,7 +215,7 @@ public class DelusionNote : MonoSingleton<DelusionNote>
         StartNewNote(sprite, newText, false);
     }
 
-    public void StartSimpleNote(string spriteLookupRef, string textLookupRef, bool isStackable)
+    public void StartSimpleNote(string spriteLookupRef, string textLookupRef, bool isStackable = false)
     {
         Sprite newSprite = null;
         if (spriteLookupRef != null)

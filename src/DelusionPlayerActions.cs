@@ -1132,7 +1132,7 @@ public class DelusionPlayerActions : MonoSingleton<DelusionPlayerActions>
 
 	void CancelSpell ()
 	{
-		if (MonoSingleton<DelusionPlayerSpell>.instance.currentSpellState != DelusionPlayerSpell.SpellState.Idle)
+		if (MonoSingleton<DelusionPlayerSpell>.instance.currentSpellState != DelusionPlayerSpell.SpellState.None)
 		{
 			MonoSingleton<DelusionPlayerSpell>.Instance.CancelCharging ();
 		}
@@ -1158,7 +1158,7 @@ public class DelusionPlayerActions : MonoSingleton<DelusionPlayerActions>
 			return;
         }
 
-		if (MonoSingleton<DelusionPlayerSpell>.Instance.currentSpellState == DelusionPlayerSpell.SpellState.Idle)
+		if (MonoSingleton<DelusionPlayerSpell>.Instance.currentSpellState == DelusionPlayerSpell.SpellState.None)
 		{
 			// Charging needs enough mana for the whole cost up front, and the teleport spell also
 			// needs canTeleport to be true.

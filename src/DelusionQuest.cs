@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Audio;
 
 // Main quest manager - retrieving and looking for quests for other scripts //
 // essentially make notifications for other interactable classes

@@ -443,7 +443,7 @@ public class DelusionRegions : MonoSingleton<DelusionRegions>
     /// isSprite takes precedence over isContextInfo. A faction missing from the switch keeps the
     /// default keys, and Emberian and DeathGod keep the default sprite key.
     /// </summary>
-    public string GetFactionString(Factions faction, bool isSprite, bool isContextInfo)
+    public string GetFactionString(Factions faction, bool isSprite, bool isContextInfo = false)
     {
         // default compare case per faction
         string defaultComparison = "FactionCup";

@@ -1157,7 +1157,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
 
     //COINS *******************************************************************************************
     //*************************************************************************************************
-    public void ReduceCoin(int amount, bool hasPopup)
+    public void ReduceCoin(int amount, bool hasPopup = true)
     {
         if(amount > 0)
         {
@@ -1167,7 +1167,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         ChangeCoin(amount, hasPopup, false);
     }
 
-    public void ChangeCoin(int amount, bool hasPopup, bool hasAudio)
+    public void ChangeCoin(int amount, bool hasPopup = true, bool hasAudio = true)
     {
         characterStats.coin += amount;
         // Coin is always kept between 0 and 9999. The popup below reports the requested amount,
@@ -1303,7 +1303,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
     public void ChangeFactionAllegiance(Factions factionToChange, int changeAmount)
     {
         // Factions_None is ignored so it never gets an entry in the list.
-        if(factionToChange == Factions.Factions_None)
+        if(factionToChange == Factions.None)
         {
             return;
         }
@@ -1533,7 +1533,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
 
     //DELUSIONS & GLIMMERS ****************************************************************************
    //**************************************************************************************************
-    public void IncreaseGlimmers(int newGlimmers, bool popupStacks, bool hasAudio)
+    public void IncreaseGlimmers(int newGlimmers, bool popupStacks = true, bool hasAudio = true)
     {
         // This call also sets totalGlimmersNeeded, which the division below relies on. The tier is
         // taken from the total before these new glimmers are counted.

@@ -184,7 +184,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		return null;
 	}
 
-	public bool TaskStageTrigger(string newTaskID, int newStageID, bool hasPopup)
+	public bool TaskStageTrigger(string newTaskID, int newStageID, bool hasPopup = false)
 	{
 		MonoSingleton<DelusionNote>.Instance.DebugAndConsole("[QUEST] Task Triggered. Attempting to set " + newTaskID + " to " + newStageID);
 		// Stored on the instance rather than passed down, so CalculateItemsAndRewards reads the
@@ -277,11 +277,11 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		TaskUpdated(task, task.activeStage);
 		// The task ID fact is first set to true and then to the stage number, so both boolean and
 		// numeric fact checks see the quest as started.
-		MonoSingleton<DelusionSave>.Instance.Facts.SetFact(rootTask.taskID, b: true);
+		MonoSingleton<DelusionSave>.Instance.Facts.SetFact(rootTask.taskID, true);
 		MonoSingleton<DelusionNote>.Instance.DebugAndConsole("[NEW QUEST START] taskTitle: " + rootTask.taskID + " newStageID: " + newStageID);
 		MonoSingleton<DelusionSave>.Instance.Facts.SetFact(rootTask.taskID, newStageID);
 		string newText = MonoSingleton<DelusionTextFiles>.Instance.GetText("QUEST_STARTED") + " " + rootTask.taskTitle;
-		MonoSingleton<DelusionNote>.Instance.StartNewNote(MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(rootTask.taskSpriteID), newText, isQuest: true);
+		MonoSingleton<DelusionNote>.Instance.StartNewNote(MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(rootTask.taskSpriteID), newText, true);
 		return true;
 	}
 
@@ -298,7 +298,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		else
 		{
 			string newText = MonoSingleton<DelusionTextFiles>.Instance.GetText("QUEST_UPDATED") + " " + playerTask.taskTitle;
-			MonoSingleton<DelusionNote>.Instance.StartNewNote(MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(playerTask.taskSpriteID), newText, isQuest: true);
+			MonoSingleton<DelusionNote>.Instance.StartNewNote(MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(playerTask.taskSpriteID), newText, true);
 		}
 		TaskUpdated(playerTask, playerTask.activeStage);
 		// Saving is skipped in debug mode, so stages triggered while testing are not written to
@@ -318,15 +318,15 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		}
 		if (playerTask.activeStage.glimmersGiven > 0)
 		{
-			MonoSingleton<DelusionStats>.Instance.IncreaseGlimmers(playerTask.activeStage.glimmersGiven, showNote: true, showParticles: true);
+			MonoSingleton<DelusionStats>.Instance.IncreaseGlimmers(playerTask.activeStage.glimmersGiven, true, true);
 		}
 		if (playerTask.activeStage.coinGiven > 0)
 		{
-			MonoSingleton<DelusionStats>.Instance.ChangeCoin(playerTask.activeStage.coinGiven, showNote: true);
+			MonoSingleton<DelusionStats>.Instance.ChangeCoin(playerTask.activeStage.coinGiven, true);
 		}
 		if (usesQuestNoteScreen)
 		{
-			MonoSingleton<DelusionBooks>.Instance.StartQuestNote(playerTask.taskTitle, playerTask.activeStage.stageDescription, showDivider: false);
+			MonoSingleton<DelusionBooks>.Instance.StartQuestNote(playerTask.taskTitle, playerTask.activeStage.stageDescription, false, null);
 		}
 		if (playerTask.activeStage.itemsToRemove != null)
 		{
@@ -353,13 +353,13 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		if (!discreetly)
 		{
 			string newText = MonoSingleton<DelusionTextFiles>.Instance.GetText("QUEST_FINISHED") + " " + playerTask.taskTitle;
-			MonoSingleton<DelusionNote>.Instance.StartNewNote(MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(playerTask.taskSpriteID), newText, isQuest: true);
+			MonoSingleton<DelusionNote>.Instance.StartNewNote(MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(playerTask.taskSpriteID), newText, true);
 		}
 		playerTask.isComplete = true;
 		// The plain task fact is turned off and a separate "<taskID>Complete" fact is turned on,
 		// so checks on the plain fact no longer treat the quest as active.
-		MonoSingleton<DelusionSave>.Instance.Facts.SetFact(playerTask.taskID, b: false);
-		MonoSingleton<DelusionSave>.Instance.Facts.SetFact(playerTask.taskID + completeString, b: true);
+		MonoSingleton<DelusionSave>.Instance.Facts.SetFact(playerTask.taskID, false);
+		MonoSingleton<DelusionSave>.Instance.Facts.SetFact(playerTask.taskID + completeString, true);
 	}
 
 	public void AddTaskCompleteFacts()
@@ -370,9 +370,9 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 			string text = item + completeString;
 			// Only adds facts that are missing, so existing "Complete" facts that are already true
 			// are never reset to false.
-			if (!MonoSingleton<DelusionSave>.Instance.Facts.GetFact(text, out var isData))
+			if (!MonoSingleton<DelusionSave>.Instance.Facts.GetFact(text, out bool isData))
 			{
-				MonoSingleton<DelusionSave>.Instance.Facts.SetFact(text, b: false);
+				MonoSingleton<DelusionSave>.Instance.Facts.SetFact(text, false);
 			}
 		}
 	}
@@ -410,7 +410,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		{
 			foreach (string item in stage.factsToSetTrue)
 			{
-				MonoSingleton<DelusionSave>.Instance.Facts.SetFact(item, b: true);
+				MonoSingleton<DelusionSave>.Instance.Facts.SetFact(item, true);
 			}
 		}
 		if (stage.factsToSetFalse == null)
@@ -419,7 +419,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		}
 		foreach (string item2 in stage.factsToSetFalse)
 		{
-			MonoSingleton<DelusionSave>.Instance.Facts.SetFact(item2, b: false);
+			MonoSingleton<DelusionSave>.Instance.Facts.SetFact(item2, false);
 		}
 	}
 
@@ -438,7 +438,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 				if (!MonoSingleton<DelusionInventory>.Instance.CheckItemInInventory(item.Trim(), ItemRarity.Poor, false))
 				{
 					ItemInstance itemToStore = MonoSingleton<DelusionInventory>.Instance.CreateItem(item.Trim(), ItemRarity.Poor, 1);
-					MonoSingleton<DelusionInventory>.Instance.StoreItem(itemToStore, ItemPopupMode.ForceNote, 1, showToast: false);
+					MonoSingleton<DelusionInventory>.Instance.StoreItem(itemToStore, ItemPopupMode.ForceNote, 1, false);
 				}
 			}
 		}
@@ -494,7 +494,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 			{
 				num = requiredItem.amount;
 			}
-			MonoSingleton<DelusionInventory>.Instance.RemoveItem(requiredItem, num, removeItemRarity: true);
+			MonoSingleton<DelusionInventory>.Instance.RemoveItem(requiredItem, num, true);
 			MonoSingleton<DelusionNote>.Instance.DebugAndConsole("[QUEST] An item has been removed successfully:" + requiredItem.ReturnItemName());
 		}
 		else
@@ -531,7 +531,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 						{
 							num = item.amount;
 						}
-						MonoSingleton<DelusionInventory>.Instance.RemoveItem(item, num, removeItemRarity: true);
+						MonoSingleton<DelusionInventory>.Instance.RemoveItem(item, num, true);
 						MonoSingleton<DelusionNote>.Instance.DebugAndConsole("[QUEST] An item has been removed successfully:" + item.ReturnItemName());
 					}
 				}
@@ -560,7 +560,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		{
 			ItemInstance itemToStore = MonoSingleton<DelusionInventory>.Instance.CreateItem(item, stage.itemRarity, 1);
 			MonoSingleton<DelusionNote>.Instance.DebugAndConsole("[QUEST] Player has been given a reward: " + itemToStore.ReturnItemName());
-			MonoSingleton<DelusionInventory>.Instance.StoreItem(itemToStore, ItemPopupMode.ForceNote, 0, showToast: true);
+			MonoSingleton<DelusionInventory>.Instance.StoreItem(itemToStore, ItemPopupMode.ForceNote, 0, true);
 			// Receiving this item flags the airship to be warped by AirshipUpgradeSystem.
 			if (item == "deedAirship")
 			{

@@ -49,7 +49,7 @@ public class DialogueGraphNode : Node
         AddDialogueInputPort();
         // Only linear nodes get a default first output; branch nodes add their outputs through the
         // choice menu.
-        if (!HasPort("Output Node 0") && Type == EDialogueTransitionType.Linear)
+        if (!HasPort("Output Node 0") && Type == EDialogueTransitionType.Input)
             AddDialogueOutput();
 
         if (!HasPort("Branch If True"))

@@ -60,7 +60,7 @@ public class DialogueNodeTextData : IEquatable<DialogueNodeTextData>
 
             return FactDB.ValidateFactCondition(HideCondition.FactKey,
                HideCondition.FactValue,
-               HideCondition.Condition, HideCondition.IfFactIsNull == DialogueBranching.EIfFactIsNull.Hides);
+               HideCondition.Condition, HideCondition.IfFactIsNull == EIfFactIsNull.Hides);
         
         }
     }

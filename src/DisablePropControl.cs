@@ -80,7 +80,7 @@ public class DisablePropControl : MonoBehaviour
 			return;
 		}
 		// When a sub-region is set, the master pass does nothing unless allowNoneAndMaster is on.
-		if (thisSubRegion != DreadSubRegions.NONE && !allowNoneAndMaster)
+		if (thisSubRegion != DreadSubRegions.None && !allowNoneAndMaster)
 		{
 			return;
 		}
@@ -97,7 +97,7 @@ public class DisablePropControl : MonoBehaviour
 	private bool CheckSubRegion(DreadSubRegions sub)
 	{
 		// With no master region and no extra sub-regions, the result is never near.
-		if (MonoSingleton<DelusionRegions>.Instance.currentMasterRegion == DreadMasterRegions.NONE && extraSubRegions.Length == 0)
+		if (MonoSingleton<DelusionRegions>.Instance.currentMasterRegion == DreadMasterRegions.None && extraSubRegions.Length == 0)
 		{
 			return false;
 		}
@@ -128,7 +128,7 @@ public class DisablePropControl : MonoBehaviour
 		}
 		// In a master-only setup without allowNoneSubregion, this pass is skipped and the master
 		// pass decides.
-		if (thisSubRegion == DreadSubRegions.NONE && thisMasterRegion != DreadMasterRegions.NONE && !allowNoneSubregion)
+		if (thisSubRegion == DreadSubRegions.None && thisMasterRegion != DreadMasterRegions.None && !allowNoneSubregion)
 		{
 			return;
 		}
@@ -144,7 +144,7 @@ public class DisablePropControl : MonoBehaviour
 
 	private void DisableSubRegionFailsafe()
 	{
-		if (!MonoSingleton<DelusionRegions>.Instance.playerInSubRegion && thisSubRegion != DreadSubRegions.NONE)
+		if (!MonoSingleton<DelusionRegions>.Instance.playerInSubRegion && thisSubRegion != DreadSubRegions.None)
 		{
 			ActivateDistant();
 		}
@@ -173,11 +173,11 @@ public class DisablePropControl : MonoBehaviour
 		yield return new WaitWhile(MonoSingleton<RegionSceneManager>.Instance.IsLoadingOrUnloading);
 		// The region is re-checked after the wait, because the player may have left in the
 		// meantime.
-		if ((thisSubRegion != DreadSubRegions.NONE || allowNoneSubregion) && thisSubRegion == MonoSingleton<DelusionRegions>.Instance.currentSubRegion)
+		if ((thisSubRegion != DreadSubRegions.None || allowNoneSubregion) && thisSubRegion == MonoSingleton<DelusionRegions>.Instance.currentSubRegion)
 		{
 			DisableLODs();
 		}
-		else if (thisSubRegion == DreadSubRegions.NONE && !allowNoneSubregion && thisMasterRegion == MonoSingleton<DelusionRegions>.Instance.currentMasterRegion)
+		else if (thisSubRegion == DreadSubRegions.None && !allowNoneSubregion && thisMasterRegion == MonoSingleton<DelusionRegions>.Instance.currentMasterRegion)
 		{
 			DisableLODs();
 		}

@@ -44,7 +44,7 @@ public class DistantObjControl : MonoBehaviour
 	private void MasterRegionChange()
 	{
 		// A set sub-region overrides the master region entirely.
-		if (thisSubRegion != DreadSubRegions.NONE)
+		if (thisSubRegion != DreadSubRegions.None)
 		{
 			return;
 		}
@@ -61,7 +61,7 @@ public class DistantObjControl : MonoBehaviour
 	private void SubRegionChange()
 	{
 		// A master-only setup without allowNoneSubregion skips the sub pass.
-		if (thisSubRegion == DreadSubRegions.NONE && thisMasterRegion != DreadMasterRegions.NONE && !allowNoneSubregion)
+		if (thisSubRegion == DreadSubRegions.None && thisMasterRegion != DreadMasterRegions.None && !allowNoneSubregion)
 		{
 			return;
 		}

@@ -81,7 +81,7 @@ public class DoorsUltimate : MonoBehaviour, ISaveable
     /// Starts closed; Initialize moves it to locked or unlocked, so only a door that is later
     /// closed after opening returns to the closed state through AnimDone.
     /// </summary>
-    DoorState st8 = DoorState.closed;
+    DoorState st8 = DoorState.unlocked;
     private bool smashOnly;
     private bool loreComplete;
     private bool factIsSet;
@@ -230,7 +230,7 @@ public class DoorsUltimate : MonoBehaviour, ISaveable
             case DoorsDelusionStats.EnemyCanOpen.Auto:
                 return st8 == DoorState.unlocked;
             case DoorsDelusionStats.EnemyCanOpen.Always:
-                return st8 == DoorState.closed || st8 == DoorState.locked;
+                return st8 == DoorState.unlocked || st8 == DoorState.locked;
         }
         return false;
     }
@@ -286,7 +286,7 @@ public class DoorsUltimate : MonoBehaviour, ISaveable
     /// </summary>
     public void UseDoor()
     {
-        if (st8 == DoorState.closed)
+        if (st8 == DoorState.unlocked)
             OpenDoor();
         if (st8 == DoorState.open)
             CloseDoor();
@@ -656,7 +656,7 @@ public class DoorsUltimate : MonoBehaviour, ISaveable
     {
         if (link == null)
             return;
-        if (enemyCanOpen == DoorsDelusionStats.EnemyCanOpen.Always || (enemyCanOpen == DoorsDelusionStats.EnemyCanOpen.Auto && st8 == DoorState.closed))
+        if (enemyCanOpen == DoorsDelusionStats.EnemyCanOpen.Always || (enemyCanOpen == DoorsDelusionStats.EnemyCanOpen.Auto && st8 == DoorState.unlocked))
             link.activated = true;
         else
             link.activated = false;

@@ -351,7 +351,7 @@ public class EnemyAnimator : MonoBehaviour {
 			//When the enemy is dying, we want instant combat stance
 			//So we don't blend between the standard directional death and the aggro teches death.
 			combatLayerWeight = 1; passiveLayerWeight = 0;
-		} else if (controller.ReturnInCombat() == EnemyController.InCombat.False) {
+		} else if (controller.ReturnInCombat() == EnemyController.CombatModes.InCombat) {
 			// Weights move at 1 per second, so a full switch between stances takes one second;
 			// they are clamped below.
 			combatLayerWeight += Time.deltaTime;

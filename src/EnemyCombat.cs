@@ -100,7 +100,7 @@ public class EnemyCombat : MonoBehaviour
 		}
 
 		// only combatants without ranged attacks get the strong attack
-		if (controller.rangedAttacks != EnemyController.RangedAttacks.None) { hasStrongAttack = false; }
+		if (controller.rangedAttacks != EnemyController.RangedAttacks.Ranged_None) { hasStrongAttack = false; }
 		else { hasStrongAttack = true; }
 
 

@@ -85,8 +85,8 @@ public class EnemyDamageTrigger : MonoBehaviour
     /// <summary>
     /// Overload for hits with no piercing, which is passed on as 0.
     /// </summary>
-    public int ApplyDamage(int damage, int poisonTimer, int burnTimer, int charmPower, float slowMultiplier, bool displayUI, bool isPlayer, EnemyController agressorController, int staggerLevel = 0)
+    public int ApplyDamage(int damage, int poisonTimer, int burnTimer, int charmPower, float slowMultiplier, bool displayUI, bool isPlayer = false, EnemyController aggressorController = null, int staggerLevel = 0)
     {
-        return ApplyDamage(damage, 0, poisonTimer, burnTimer, charmPower, slowMultiplier, displayUI, isPlayer, agressorController, staggerLevel);
+        return ApplyDamage(damage, 0, poisonTimer, burnTimer, charmPower, slowMultiplier, displayUI, isPlayer, aggressorController, staggerLevel);
     }
 }

@@ -131,9 +131,9 @@ public class EnemyDetector : MonoBehaviour
 
     private void UpdateSphereRadius()
     {
-        // While combatMode is Normal the sphere is 20% larger: a default radius of 10 becomes 12.
+        // While combatMode is InCombat the sphere is 20% larger: a default radius of 10 becomes 12.
         // Every other mode uses the default radius.
-        if(myController.combatMode == EnemyController.CombatMode.Normal)
+        if(myController.combatMode == EnemyController.CombatModes.InCombat)
         {
             sphereCollider.radius = sphereDefaultRadius * 1.2f;
         }
@@ -346,7 +346,7 @@ public class EnemyDetector : MonoBehaviour
             seenPlayer = true;
         }
         // Runs on every target recalculation, so EnemyAlerted may be called many times.
-        if(myController.combatMode == EnemyController.CombatMode.Normal)
+        if(myController.combatMode == EnemyController.CombatModes.InCombat)
         {
             if(DelusionPlayerActions.Instance != null)
             {
@@ -442,7 +442,7 @@ public class EnemyDetector : MonoBehaviour
         }
 
         //Friendly Factions Check
-        for (int i = 0; i < myController.friendlyFactions.Count; i++)
+        for (int i = 0; i < myController.friendlyFactions.Length; i++)
         {
             if(myController.friendlyFactions[i] == otherController.myFaction)
             {

@@ -639,7 +639,7 @@ public class EnemyStats : MonoBehaviour
 
 
         // CALCULATE DAMAGE
-        if (controller.ReturnInCombat() != EnemyController.CombatModes.OutOfCombat)
+        if (controller.ReturnInCombat() != EnemyController.CombatModes.InCombat)
         {
             if (DelusionPlayerWeapons.Instance != null)
             {

@@ -151,7 +151,7 @@ public class EnemyWpnCollider : MonoBehaviour
         {
             // Returns early when the controller reports a target and the player is not disguised
             // as its faction.
-            if (myController.IsHostileToPlayer() != EnemyController.ScanForPlayerResult.NoTarget
+            if (myController.IsHostileToPlayer() != EnemyController.HostileType.Aggressive
                 && !MonoSingleton<DelusionRegions>.Instance.PlayerIsDisguisedAsFaction(myController.myFaction))
             {
                 return;

@@ -24,5 +24,6 @@ public enum Factions
 	Vierme,
 	Crystal,
 	RottenOnions,
-	CreatureSettler
+	CreatureSettler,
+	Denizen
 }

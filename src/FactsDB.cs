@@ -226,7 +226,7 @@ public class FactDB
             // passes the digit test and also fails here.
             if(int.TryParse(FactVal, out int factValue))
             {
-                if(MonoSingleton<DelusionSave>.Instance.Facts.GetFact(FactKey, out var currentValue))
+                if(MonoSingleton<DelusionSave>.Instance.Facts.GetFact(FactKey, out int currentValue))
                 {
                     Debug.Log("[VALIDATING FACT] --- key: " + FactKey + " value: " + currentValue + "  comparison: " + Condition.ToString() + " " + factValue);
                     switch(Condition)

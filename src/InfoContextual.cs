@@ -179,7 +179,7 @@ public class InfoContextual : MonoBehaviour
 
         // Only key items show their rarity line; other rarities append nothing but still add an
         // empty line.
-        if (itemInst.item.itemCategory == ItemCategory.Key) // key items
+        if (itemInst.item.itemCategory == ItemCategory.KEY) // key items
         {
             switch (itemInst.rarity)
             {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using static DelusionEnums;
 
 [System.Serializable]
 public class BoolFact

@@ -514,7 +514,7 @@ public class ItemInstance : IComparable<ItemInstance>
         //this is where i add armour
 
         //if the stats have armour, and if it's equip and not consume
-        if(ReturnStatValue() > 0 && item.itemCategory == ItemCategory.EQUIP && item.subItemCategory != SubItemCategory.Weapon)
+        if(ReturnStatValue() > 0 && item.itemCategory == ItemCategory.EQUIPMENT && item.subItemCategory != SubItemCategory.Weapon)
         {
             int mod2 = ReturnStatValue();
             StatModifier armourMod = new StatModifier(mod2, StatModifier.StatModType.Equipment, this, StatModifier.StatModScaling.Constant);

@@ -283,7 +283,7 @@ public class ItemPickup : MonoBehaviour, ISaveable
             {
                 TriggerQuest(true);
             }
-            else if (itemInstance.instantUse != ItemInstance.InstantUse.NoInstantUse) InstantUse();
+            else if (itemInstance.instantUse != ItemInstance.InstantUse.None) InstantUse();
             else StoreItem();
 
 

@@ -459,8 +459,8 @@ public class MusicMommy : MonoBehaviour
             pool.StartSound( clip, startSync, vol, time, mixGroup );
         }
 
-        // Relies on the enum ordering: every value from DoSolo up counts as solo-like.
-        if(srData.blendType >= MommySubBlendMode.DoSolo)
+        // Relies on the enum ordering: every value from OverrideSync up counts as solo-like.
+        if(srData.blendType >= MommySubBlendMode.OverrideSync)
             UpdateSoloingState();
     }
 
@@ -485,7 +485,7 @@ public class MusicMommy : MonoBehaviour
         if(srData.clipNight)
             pool.EndSound( srData.clipNight, time );
 
-        if(srData.blendType >= MommySubBlendMode.DoSolo)
+        if(srData.blendType >= MommySubBlendMode.OverrideSync)
             UpdateSoloingState();
     }
 
@@ -521,7 +521,7 @@ public class MusicMommy : MonoBehaviour
 
         // check combat layer
         // this is 0 when there is no combat layer
-        if(mommyData.combatLayer.blendType >= MommySubBlendMode.DoSolo) 
+        if(mommyData.combatLayer.blendType >= MommySubBlendMode.OverrideSync) 
         {
             soloModeOn = true;
         }
@@ -529,7 +529,7 @@ public class MusicMommy : MonoBehaviour
         {
             for(int i=0; i<count; i++)
             {
-                if( mommyData.subRegionLayers[currentSubs[i]].blendType >= MommySubBlendMode.DoSolo )
+                if( mommyData.subRegionLayers[currentSubs[i]].blendType >= MommySubBlendMode.OverrideSync )
                 {
                     soloModeOn = true;
                     break;
@@ -552,9 +552,9 @@ public class MusicMommy : MonoBehaviour
                 var srData = mommyData.subRegionLayers[currentSubs[i]];
                 if(srData.blendType != MommySubBlendMode.Silence)
                 {
-                    // In solo mode GlobalBlend layers are muted with the base; every other
+                    // In solo mode Add layers are muted with the base; every other
                     // non-silent layer stays audible.
-                    if( srData.blendType == MommySubBlendMode.GlobalBlend )
+                    if( srData.blendType == MommySubBlendMode.Add )
                     {
                         var time = srData.fadeOutTimeOverride < 0.0001f ? mommyData.subRDefaultFadeOutTime : srData.fadeOutTimeOverride;
                         pool.SetMute( srData.clip, time, true );

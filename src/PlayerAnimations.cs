@@ -220,7 +220,7 @@ public class PlayerAnimations : MonoBehaviour
 
         // The charge pose is held only while attack is pressed and a swing type is set. Every
         // other frame clears it, so releasing the button drops the charge.
-        if (MonoSingleton<DelusionInput>.Instance.isPressingAttack && MonoSingleton<DelusionPlayerWeapons>.Instance.currentAttack != DelusionPlayerWeapons.WeaponSwingType.None)
+        if (MonoSingleton<DelusionInput>.Instance.isPressingAttack && MonoSingleton<DelusionPlayerWeapons>.Instance.currentAttack != DelusionPlayerWeapons.AttackType.None)
         {
             currentActiveAnimator.SetBool("attackCharge", true);
             return;

@@ -189,7 +189,7 @@ public class PlayerHouseTrophy : UsableBase, ISaveable
     }
 
     /// <summary>
-    /// Any one set condition unlocks the trophy; empty strings and Factions.none are skipped, so a
+    /// Any one set condition unlocks the trophy; empty strings and Factions.None are skipped, so a
     /// trophy with none set never unlocks.
     /// </summary>
     bool CheckSingleTrophy(TrophyType trophy)
@@ -205,7 +205,7 @@ public class PlayerHouseTrophy : UsableBase, ISaveable
             }
         }
 
-        if (trophy.friendlyFaction != Factions.none)
+        if (trophy.friendlyFaction != Factions.None)
         {
             if (CheckTrophyFaction(trophy.friendlyFaction))
             {

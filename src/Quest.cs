@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Audio;
 
 /// <summary>
 /// A quest completes when its main scenario is done and, if any branching scenarios exist, at least

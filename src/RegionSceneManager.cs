@@ -198,7 +198,7 @@ public class RegionSceneManager : MonoSingleton<RegionSceneManager>
         DelusionManager dm = MonoSingleton<DelusionManager>.Instance;
         // During init, scene switch or cinematic the countdown is frozen and the initial load
         // cannot be reported done.
-        if (dm.CurrentGameState == DelusionManager.GameState.INIT ||
+        if (dm.CurrentGameState == DelusionManager.GameState.PREGAME ||
            dm.CurrentGameState == DelusionManager.GameState.SCENE_SWITCH ||
            dm.CurrentGameState == DelusionManager.GameState.CINEMATIC) return;
 

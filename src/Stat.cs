@@ -220,7 +220,7 @@ public class StatCore
     /// Curse and fatigue each take 1 off and luck adds 1, then the result is clamped to 1..100;
     /// unbuffed values are not clamped.
     /// </summary>
-    public int GetValue(bool useBuffs)
+    public int GetValue(bool useBuffs = true)
     {
         int finalValue = baseValue;
 

@@ -228,7 +228,7 @@ public class ThrowableItem : WeaponColliderBase {
     void PlayerDamage(Collider other) {
         // Returns early when IsHostileToPlayer() is true, so no damage is dealt and the object is
         // not destroyed by this method.
-        if (myController.IsHostileToPlayer() == true) return;
+        if (myController.IsHostileToPlayer() == EnemyController.HostileType.Aggressive) return;
         // If player is dodging, skip damage.
         if (!MonoSingleton<DelusionPlayerActions>.Instance.isDodging && MonoSingleton<DelusionPlayerActions>.Instance.playerState != DelusionPlayerActions.PlayerState.Dying) {
             // If looking at enemy, can parry.

@@ -96,7 +96,7 @@ public class TriggerWithScript : UsableBase, ISaveable {
     /// objectsOnly skips animators and sounds; fromSave skips sounds and the notification so
     /// loading replays state silently.
     /// </summary>
-    public void Activate(bool objectsOnly, bool fromSave) {
+    public void Activate(bool objectsOnly, bool fromSave = false) {
         ActivateObject();
         ActivateToggle();
         if(objectsToTurnOn != null) {

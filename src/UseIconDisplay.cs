@@ -80,7 +80,7 @@ public class UseIconDisplay : MonoBehaviour
 
         // Outside normal play, with a panel open or the icon hidden, the mode is forced to None
         // and stays None until something sets it again.
-        if(MonoSingleton<DelusionManager>.Instance.CurrentGameState != DelusionManager.GameState.RUNNING || MonoSingleton<DelusionGUI>.Instance.gamePanelState != GamePanelState.Default || MonoSingleton<DelusionGUI>.Instance.hideUseIcon)
+        if(MonoSingleton<DelusionManager>.Instance.CurrentGameState != DelusionManager.GameState.RUNNING || MonoSingleton<DelusionGUI>.Instance.gamePanelState != DelusionGUI.GamePanelState.inactive || MonoSingleton<DelusionGUI>.Instance.hideUseIcon)
         {
             useIconMode = UseIconDisplayMode.None;
         }

@@ -134,11 +134,11 @@ public class VelaFortressLift : UsableBase
 		CheckWorldState();
 		if (!isEnabled)
 		{
-			MonoSingleton<DelusionNote>.instance.StartSimpleNote("EmblemCross", "NOTE_FORTRESS_INACTIVE", isTutorial: false);
+			MonoSingleton<DelusionNote>.instance.StartSimpleNote("EmblemCross", "NOTE_FORTRESS_INACTIVE", false);
 		}
 		else if (!velaFortress.TryActivateCarriage(isPrimaryInput: false))
 		{
-			MonoSingleton<DelusionNote>.instance.StartSimpleNote("EmblemCross", "NOTE_FORTRESS_MOVING", isTutorial: false);
+			MonoSingleton<DelusionNote>.instance.StartSimpleNote("EmblemCross", "NOTE_FORTRESS_MOVING", false);
 		}
 		else
 		{

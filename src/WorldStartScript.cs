@@ -21,7 +21,7 @@ public class WorldStartScript : MonoBehaviour
     void OnNewGame()
     {
         // Only a brand-new world is initialised; loaded games skip this step.
-        if (DelusionManager.Instance.GetWorldState() != CharWorldState.New)
+        if (DelusionManager.Instance.GetWorldState() != CharWorldState.NewGame)
         {
             return;
         }

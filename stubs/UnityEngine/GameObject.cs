@@ -1,0 +1,250 @@
+// Stand-in for UnityEngine.GameObject: components, activation, tags, layers, Find, SendMessage.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> comps = new List<Component>();
+        internal Transform tr;
+        internal bool activeSelfFlag = true, activeInHier;
+        internal SceneData sceneData;
+        internal string tagName = "Untagged";
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, EngineLoop.CreationScene(), typeof(Transform))
+        {
+            EngineLoop.RefreshActive(this);
+        }
+
+        public GameObject(string name, params Type[] components) : this(name, EngineLoop.CreationScene(), Array.IndexOf(components, typeof(RectTransform)) >= 0 ? typeof(RectTransform) : typeof(Transform))
+        {
+            EngineLoop.RefreshActive(this);
+            foreach (Type t in components) if (t != typeof(Transform) && t != typeof(RectTransform)) AddComponent(t);
+        }
+
+        internal GameObject(string name, SceneData scene, Type transformType)
+        {
+            this.name = name;
+            EngineLoop.RegisterGameObject(this);
+            Attach((Transform)Activator.CreateInstance(transformType, true));
+            if (scene != null) EngineLoop.AddRoot(scene, this);
+        }
+
+        public GameObject gameObject => this;
+        public Transform transform => tr;
+        public int layer { get; set; }
+        public string tag { get => tagName; set => tagName = value; }
+        public bool activeSelf => activeSelfFlag;
+        public bool activeInHierarchy => activeInHier;
+        public SceneManagement.Scene scene => new SceneManagement.Scene(sceneData);
+
+        public bool CompareTag(string tag) => tagName == tag;
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfFlag == value || destroyed) return;
+            activeSelfFlag = value;
+            EngineLoop.RefreshActive(this);
+        }
+
+        internal bool ComputeActive() => activeSelfFlag && !destroyed && sceneData != null && sceneData.loaded
+            && (tr.parentTr == null || tr.parentTr.gameObject.activeInHier);
+
+        internal void Attach(Component c)
+        {
+            c.go = this;
+            if (c is Transform t) tr = t;
+            comps.Add(c);
+            EngineLoop.RegisterComponent(c);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(Transform)) return null;
+            if (componentType == typeof(RectTransform))
+            {
+                if (tr is RectTransform) return null;
+                return tr.ReplaceWithRect();
+            }
+            var c = (Component)Activator.CreateInstance(componentType, true);
+            Attach(c);
+            Serializer.ApplyDefaults(c);
+            EngineLoop.ComponentAdded(c);
+            return c;
+        }
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var l = new List<T>();
+            GetComponents(l);
+            return l.ToArray();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            results.Clear();
+            foreach (Component c in comps) if (!c.destroyed && c is T t) results.Add(t);
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            var l = new List<Component>();
+            foreach (Component c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) l.Add(c);
+            return l.ToArray();
+        }
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
+
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHier) return null;
+            Component c = GetComponent(type);
+            if (c != null) return c;
+            foreach (Transform child in tr.children)
+            {
+                c = child.gameObject.GetComponentInChildren(type, includeInactive);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var l = new List<Component>();
+            CollectInChildren(typeof(T), includeInactive, l);
+            var r = new T[l.Count];
+            for (int i = 0; i < r.Length; i++) r[i] = (T)(object)l[i];
+            return r;
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            var l = new List<Component>();
+            CollectInChildren(type, includeInactive, l);
+            return l.ToArray();
+        }
+
+        void CollectInChildren(Type type, bool includeInactive, List<Component> l)
+        {
+            if (!includeInactive && !activeInHier) return;
+            foreach (Component c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) l.Add(c);
+            foreach (Transform child in tr.children) child.gameObject.CollectInChildren(type, includeInactive, l);
+        }
+
+        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
+        public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
+        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
+
+        public Component GetComponentInParent(Type type, bool includeInactive)
+        {
+            for (Transform t = tr; t != null; t = t.parentTr)
+            {
+                if (!includeInactive && !t.gameObject.activeInHier) continue;
+                Component c = t.gameObject.GetComponent(type);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            var l = new List<T>();
+            for (Transform t = tr; t != null; t = t.parentTr)
+            {
+                if (!includeInactive && !t.gameObject.activeInHier) continue;
+                foreach (Component c in t.gameObject.comps) if (!c.destroyed && c is T x) l.Add(x);
+            }
+            return l.ToArray();
+        }
+
+        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool got = activeInHier && MessageDispatch.Deliver(this, methodName, value);
+            if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void SendMessageUpwards(string methodName) => SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessageUpwards(string methodName, object value) => SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
+
+        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+        {
+            bool got = false;
+            for (Transform t = tr; t != null; t = t.parentTr)
+                if (t.gameObject.activeInHier) got |= MessageDispatch.Deliver(t.gameObject, methodName, value);
+            if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
+        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
+
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        {
+            bool got = false;
+            foreach (Transform t in tr.GetComponentsInChildren<Transform>()) got |= MessageDispatch.Deliver(t.gameObject, methodName, parameter);
+            if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+        }
+
+        public static GameObject Find(string name)
+        {
+            bool rooted = name.StartsWith("/");
+            string[] parts = name.Trim('/').Split('/');
+            foreach (GameObject g in EngineLoop.AllGameObjects())
+            {
+                if (!g.activeInHier || g.name != parts[parts.Length - 1]) continue;
+                Transform t = g.tr;
+                int i = parts.Length - 1;
+                while (i > 0 && t.parentTr != null && t.parentTr.name == parts[i - 1]) { t = t.parentTr; i--; }
+                if (i == 0 && (!rooted || t.parentTr == null)) return g;
+            }
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject g in EngineLoop.AllGameObjects()) if (g.activeInHier && g.tagName == tag) return g;
+            return null;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            var l = new List<GameObject>();
+            foreach (GameObject g in EngineLoop.AllGameObjects()) if (g.activeInHier && g.tagName == tag) l.Add(g);
+            return l.ToArray();
+        }
+    }
+}
