@@ -46,8 +46,13 @@ namespace UnityEngine
             logMessageReceived?.Invoke(text, stackTrace, type);
         }
 
+        // World reset: handlers of the old world's objects are removed, others (a test's) kept.
         internal static void ResetState()
         {
+            if (logMessageReceived != null)
+                foreach (LogCallback d in logMessageReceived.GetInvocationList()) if (d.Target is Object) logMessageReceived -= d;
+            if (quitting != null)
+                foreach (Action d in quitting.GetInvocationList()) if (d.Target is Object) quitting -= d;
             QuitRequested = false;
             quitDone = false;
             targetFrameRate = -1;

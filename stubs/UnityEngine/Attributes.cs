@@ -1,4 +1,4 @@
-// Stand-in for the UnityEngine inspector and script attributes: markers only (RequireComponent adds nothing).
+// Stand-in for the UnityEngine inspector and script attributes: markers only (RequireComponent adds only a RectTransform).
 using System;
 
 namespace UnityEngine

@@ -93,7 +93,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            IEnumerator e = MessageDispatch.InvokeNamed(this, methodName, value) as IEnumerator;
+            IEnumerator e = MessageDispatch.Find(GetType(), methodName).Length == 0 ? null : MessageDispatch.InvokeNamed(this, methodName, value) as IEnumerator;
             if (e == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");

@@ -25,6 +25,10 @@ namespace UnityEngine
 
         internal static int NewId() => ++lastId;
 
+        // Host: a GameObject in no scene, like a prefab asset: never active itself, its Instantiate copies go
+        // into the active scene. Parent children to it before adding their components (no Awake on assets).
+        public static GameObject NewPrefab(string name) => new GameObject(name, (SceneData)null, typeof(Transform));
+
         public static void Reset()
         {
             foreach (GameObject g in gameObjects)

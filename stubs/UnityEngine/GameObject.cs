@@ -73,6 +73,8 @@ namespace UnityEngine
                 if (tr is RectTransform) return null;
                 return tr.ReplaceWithRect();
             }
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                if (r.m_Type0 == typeof(RectTransform) && !(tr is RectTransform)) tr.ReplaceWithRect();
             var c = (Component)Activator.CreateInstance(componentType, true);
             Attach(c);
             Serializer.ApplyDefaults(c);

@@ -215,9 +215,9 @@ namespace UnityEngine.SceneManagement
 
         static void Unload(SceneData s)
         {
+            s.loaded = false;
             foreach (Transform t in s.roots.ToArray()) EngineLoop.DestroyNow(t.gameObject);
             EngineLoop.scenes.Remove(s);
-            s.loaded = false;
             s.valid = false;
             if (EngineLoop.activeScene == s)
             {
@@ -227,9 +227,13 @@ namespace UnityEngine.SceneManagement
             sceneUnloaded?.Invoke(new Scene(s));
         }
 
+        // World reset: pending loads dropped, and the scene events' subscribers (the old world's) removed.
         internal static void ResetState()
         {
             pending.Clear();
+            sceneLoaded = null;
+            sceneUnloaded = null;
+            activeSceneChanged = null;
         }
     }
 }

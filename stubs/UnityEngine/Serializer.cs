@@ -109,7 +109,8 @@ namespace UnityEngine
             if (t == typeof(string)) return "";
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
-            if (typeof(Object).IsAssignableFrom(t)) return IsStandIn(t) ? Placeholder(t, fieldName, owner) : null;
+            if (typeof(Object).IsAssignableFrom(t))
+                return IsStandIn(t) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) ? Placeholder(t, fieldName, owner) : null;
             if (depth >= MaxDepth || !IsElement(t)) return null;
             object o = New(t);
             if (!IsStandIn(t)) Fill(o, owner, depth + 1);
