@@ -5,8 +5,8 @@ using XNode;
 public abstract class AIState : Node
 {
     public bool startingNode;
-    public TransitionData input;
-    public TransitionData output;
+    [Input(backingValue = ShowBackingValue.Never)] public TransitionData input;
+    [Output(backingValue = ShowBackingValue.Never)] public TransitionData output;
 
     public abstract void AIUpdate(float delta);
     public abstract void Enter();

@@ -6,8 +6,8 @@ using XNode;
 [Node.NodeTint("#2c7182")]
 public abstract class AITransition : Node
 {
-    public TransitionData input;
-    public TransitionData output;
+    [Input(backingValue = ShowBackingValue.Never)] public TransitionData input;
+    [Output(backingValue = ShowBackingValue.Never)] public TransitionData output;
 
     public abstract AIState Evaluate(TransitionData data);
 

@@ -35,6 +35,17 @@ public class DialogueGraphNode : Node
 
     public Color nodeColor = Color.grey;
 
+    public int PortsCount
+    {
+        get
+        {
+            int count = 0;
+            foreach (NodePort port in DynamicOutputs)
+                count++;
+            return count;
+        }
+    }
+
     protected override void Init()
     {
         base.Init();

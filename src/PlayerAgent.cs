@@ -139,4 +139,44 @@ public class PlayerAgent : Agent
         // Counts the player as buffed only while the "ATTACK" buff is present.
         return MonoSingleton<DelusionBuffs>.Instance.CheckIfBuffPresent("ATTACK");
     }
+
+    public override void SetWalking(bool value)
+    {
+
+    }
+
+    public override void Warp(Vector3 point)
+    {
+
+    }
+
+    public override bool IsCharmed()
+    {
+        return false;
+    }
+
+    public override void SetBlocking(bool blocking, GameObject target)
+    {
+
+    }
+
+    public override bool IsBlockedByDoor()
+    {
+        return false;
+    }
+
+    public override void DrinkPotion()
+    {
+
+    }
+
+    public override bool CanDrinkPotion()
+    {
+        return false;
+    }
+
+    public override void Wakeup()
+    {
+
+    }
 }

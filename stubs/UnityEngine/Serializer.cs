@@ -118,7 +118,8 @@ namespace UnityEngine
         }
 
         // A blank engine object named after the field: GameObjects and components in the owner's scene, active,
-        // at the root; other assets (Sprite, AudioClip, Material...) as bare instances.
+        // at the root, far from the play area so a placeholder collider touches nothing; other assets (Sprite,
+        // AudioClip, Material...) as bare instances.
         static Object Placeholder(Type t, string fieldName, Component owner)
         {
             if (t.IsAbstract)
@@ -132,6 +133,7 @@ namespace UnityEngine
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
                 var g = new GameObject(fieldName, owner?.go.sceneData, t == typeof(RectTransform) ? t : typeof(Transform));
+                g.transform.position = new Vector3(100000f, -100000f, 100000f);
                 Object r = t == typeof(GameObject) ? g : typeof(Transform).IsAssignableFrom(t) ? g.transform : (Object)g.AddComponent(t);
                 EngineLoop.RefreshActive(g);
                 return r;

@@ -1,0 +1,151 @@
+// Stand-in for UnityEngine.CharacterController: an upright capsule that Move slides along solid colliders (up, side, down passes).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    [Flags]
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
+
+    public class CharacterController : Collider
+    {
+        const float Gap = 0.01f;
+
+        public Vector3 center { get; set; }
+        public float height { get; set; } = 2f;
+        public float radius { get; set; } = 0.5f;
+        public float slopeLimit { get; set; } = 45f;
+        public float stepOffset { get; set; } = 0.3f;
+        public float skinWidth { get; set; } = 0.08f;
+        public float minMoveDistance { get; set; } = 0.001f;
+
+        [NonSerialized] CollisionFlags flags;
+        [NonSerialized] Vector3 vel;
+
+        public bool isGrounded => (flags & CollisionFlags.Below) != 0;
+        public CollisionFlags collisionFlags => flags;
+        public Vector3 velocity => vel;
+
+        internal override Shape WorldShape() => ShapeAt(transform.position);
+
+        Shape ShapeAt(Vector3 pos)
+        {
+            Vector3 s = transform.lossyScale;
+            float r = radius * MaxAbs(s.x, s.z), half = Math.Max(0f, height * Math.Abs(s.y) * 0.5f - r);
+            Vector3 c = pos + (transform.TransformPoint(center) - transform.position);
+            return Shape.Segment(c - Vector3.up * half, c + Vector3.up * half, r);
+        }
+
+        public CollisionFlags Move(Vector3 motion)
+        {
+            if (!Live)
+            {
+                Debug.LogError("CharacterController.Move called on inactive controller");
+                return CollisionFlags.None;
+            }
+            if (motion.magnitude < minMoveDistance) { vel = Vector3.zero; return flags; }
+            Vector3 start = transform.position, pos = start;
+            Shape s0 = ShapeAt(pos);
+            Bounds reach = s0.Bounds;
+            reach.Expand(2f * (motion.magnitude + stepOffset + Gap));
+            var solids = new List<KeyValuePair<Collider, Shape>>();
+            foreach (Collider c in EngineLoop.ActiveComponents<Collider>())
+            {
+                if (c == this || !c.Live || c.isTrigger || !PhysicsWorld.Collides(this, c)) continue;
+                Shape o = c.WorldShape();
+                if (o.Bounds.Intersects(reach)) solids.Add(new KeyValuePair<Collider, Shape>(c, o));
+            }
+            var hits = new List<ControllerColliderHit>();
+            bool wasGrounded = isGrounded;
+            CollisionFlags f = CollisionFlags.None;
+            Vector3 side = new Vector3(motion.x, 0f, motion.z);
+            if (motion.y > 0f) f |= Pass(ref pos, Vector3.up * motion.y, 0, solids, hits, motion);
+            float lift = 0f;
+            if (side.sqrMagnitude > 0f)
+            {
+                if (wasGrounded && stepOffset > 0f)
+                {
+                    Vector3 before = pos;
+                    Pass(ref pos, Vector3.up * stepOffset, 0, solids, null, motion);
+                    lift = pos.y - before.y;
+                }
+                f |= Pass(ref pos, side, 1, solids, hits, motion);
+            }
+            float down = Math.Max(0f, -motion.y) + lift;
+            if (down > 0f)
+            {
+                CollisionFlags d = Pass(ref pos, Vector3.down * down, 2, solids, hits, motion);
+                if (motion.y < 0f || (d & CollisionFlags.Below) != 0) f |= d;
+            }
+            flags = f;
+            transform.position = pos;
+            vel = Time.deltaTime > 0f ? (pos - start) / Time.deltaTime : Vector3.zero;
+            foreach (ControllerColliderHit h in hits) MessageDispatch.Send(this, "OnControllerColliderHit", h);
+            return f;
+        }
+
+        // One pass: mode 0 stops at the first contact, 1 slides along it (no climbing past the slope limit),
+        // 2 (downward) stops on walkable ground and slides down steeper ground.
+        CollisionFlags Pass(ref Vector3 pos, Vector3 move, int mode, List<KeyValuePair<Collider, Shape>> solids, List<ControllerColliderHit> hits, Vector3 motion)
+        {
+            CollisionFlags f = CollisionFlags.None;
+            float walkable = (float)Math.Cos(slopeLimit * Mathf.Deg2Rad);
+            for (int i = 0; i < 4; i++)
+            {
+                float dist = move.magnitude;
+                if (dist < 1e-6f) break;
+                Vector3 dir = move / dist;
+                Shape s = ShapeAt(pos);
+                float best = float.MaxValue;
+                int hit = -1;
+                for (int k = 0; k < solids.Count; k++)
+                {
+                    float t = Shape.Sweep(s, dir, dist, solids[k].Value, Gap);
+                    if (t >= 0f && t < best && (t > 0f || Shape.Approaching(s, dir, solids[k].Value))) { best = t; hit = k; }
+                }
+                if (hit < 0) { pos += move; break; }
+                pos += dir * best;
+                s = ShapeAt(pos);
+                Shape.Contact(s, solids[hit].Value, out Vector3 n, out Vector3 point);
+                CollisionFlags kind = n.y > 1e-3f && point.y <= s.a.y + 1e-3f ? CollisionFlags.Below
+                    : n.y < -1e-3f && point.y >= s.b.y - 1e-3f ? CollisionFlags.Above : CollisionFlags.Sides;
+                f |= kind;
+                if (hits != null && !hits.Exists(h => h.collider == solids[hit].Key))
+                    hits.Add(new ControllerColliderHit(this, solids[hit].Key, point, n, motion));
+                move = dir * (dist - best);
+                if (mode == 0 || (mode == 2 && n.y >= walkable)) break;
+                float into = Vector3.Dot(move, n);
+                if (into < 0f) move -= n * into;
+                if (mode == 1 && n.y < walkable && move.y > 0f)
+                {
+                    move.y = 0f;
+                    Vector3 wall = new Vector3(n.x, 0f, n.z).normalized;
+                    into = Vector3.Dot(move, wall);
+                    if (into < 0f) move -= wall * into;
+                }
+            }
+            return f;
+        }
+    }
+
+    public class ControllerColliderHit
+    {
+        readonly Vector3 motion;
+
+        internal ControllerColliderHit(CharacterController controller, Collider collider, Vector3 point, Vector3 normal, Vector3 motion)
+        {
+            this.controller = controller;
+            this.collider = collider;
+            this.point = point;
+            this.normal = normal;
+            this.motion = motion;
+        }
+
+        public CharacterController controller { get; }
+        public Collider collider { get; }
+        public Vector3 point { get; }
+        public Vector3 normal { get; }
+        public Vector3 moveDirection => motion.normalized;
+        public GameObject gameObject => collider.gameObject;
+    }
+}

@@ -1,0 +1,146 @@
+// Stand-in for the physics simulation step: bodies moved, then OnTrigger*/OnCollision* messages from the overlapping pairs.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct ContactPoint
+    {
+        internal ContactPoint(Vector3 point, Vector3 normal) { this.point = point; this.normal = normal; }
+
+        public Vector3 point { get; }
+        public Vector3 normal { get; }
+    }
+
+    public class Collision
+    {
+        readonly ContactPoint[] points;
+
+        internal Collision(Collider other, Vector3 relativeVelocity, ContactPoint contact)
+        {
+            collider = other;
+            this.relativeVelocity = relativeVelocity;
+            points = new[] { contact };
+        }
+
+        public Collider collider { get; }
+        public Rigidbody rigidbody => collider.attachedRigidbody;
+        public Transform transform => rigidbody != null ? rigidbody.transform : collider.transform;
+        public GameObject gameObject => transform.gameObject;
+        public Vector3 relativeVelocity { get; }
+        public ContactPoint GetContact(int index) => points[index];
+    }
+
+    internal static class PhysicsWorld
+    {
+        const float ContactOffset = 0.02f;
+
+        sealed class Pair
+        {
+            internal Collider a, b;
+            internal bool trigger;
+        }
+
+        static bool ready;
+        static Dictionary<long, Pair> pairs = new Dictionary<long, Pair>();
+
+        internal static void Init()
+        {
+            if (ready) return;
+            ready = true;
+            EngineLoop.PhysicsStep += Step;
+            EngineLoop.OnReset += () => pairs.Clear();
+        }
+
+        internal static bool Collides(Collider a, Collider b) => !Physics.GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer);
+
+        static bool Dynamic(Collider c, Rigidbody rb) => rb != null ? rb.detectCollisions : c is CharacterController;
+        static bool Moving(Rigidbody rb) => rb != null && !rb.isKinematic;
+
+        // Unity's rules: a trigger pair needs a body or character controller on one side; a solid pair needs a
+        // non-kinematic body on one side. Colliders of one body never pair.
+        static void Step(float dt)
+        {
+            var live = new List<Collider>();
+            foreach (Collider c in EngineLoop.ActiveComponents<Collider>()) if (c.enabled) live.Add(c);
+            foreach (Rigidbody rb in EngineLoop.ActiveComponents<Rigidbody>()) rb.Step(dt, live);
+
+            int n = live.Count;
+            var bodies = new Rigidbody[n];
+            var shapes = new Shape[n];
+            var boxes = new Bounds[n];
+            for (int i = 0; i < n; i++)
+            {
+                bodies[i] = live[i].attachedRigidbody;
+                shapes[i] = live[i].WorldShape();
+                boxes[i] = shapes[i].Bounds;
+                boxes[i].Expand(2f * ContactOffset);
+            }
+            var now = new Dictionary<long, Pair>();
+            for (int i = 0; i < n; i++)
+            {
+                Collider d = live[i];
+                Rigidbody drb = bodies[i];
+                if (!Dynamic(d, drb)) continue;
+                for (int j = 0; j < n; j++)
+                {
+                    Collider o = live[j];
+                    Rigidbody orb = bodies[j];
+                    if (i == j || (Dynamic(o, orb) && j < i) || (orb != null && (orb == drb || !orb.detectCollisions))) continue;
+                    bool trigger = d.isTrigger || o.isTrigger;
+                    if ((!trigger && !Moving(drb) && !Moving(orb)) || !boxes[i].Intersects(boxes[j]) || !Collides(d, o)) continue;
+                    if (Shape.Penetration(shapes[i], shapes[j], trigger ? 0f : ContactOffset, out _, out _))
+                        now[Key(d, o)] = new Pair { a = d, b = o, trigger = trigger };
+                }
+            }
+            foreach (var kv in pairs)
+                if (!now.TryGetValue(kv.Key, out Pair p) || p.trigger != kv.Value.trigger) Notify(kv.Value, "Exit");
+            Dictionary<long, Pair> before = pairs;
+            pairs = now;
+            foreach (var kv in now)
+                Notify(kv.Value, before.TryGetValue(kv.Key, out Pair p) && p.trigger == kv.Value.trigger ? "Stay" : "Enter");
+        }
+
+        static long Key(Collider a, Collider b)
+        {
+            int x = a.instanceId, y = b.instanceId;
+            return x < y ? ((long)x << 32) | (uint)y : ((long)y << 32) | (uint)x;
+        }
+
+        // Unity sends nothing for a pair whose other side was destroyed.
+        static void Notify(Pair p, string phase)
+        {
+            if (Object.IsNull(p.a) || Object.IsNull(p.b)) return;
+            if (p.trigger)
+            {
+                Send(p.a, "OnTrigger" + phase, p.b);
+                Send(p.b, "OnTrigger" + phase, p.a);
+                return;
+            }
+            Send(p.a, "OnCollision" + phase, Describe(p.a, p.b));
+            Send(p.b, "OnCollision" + phase, Describe(p.b, p.a));
+        }
+
+        static Collision Describe(Collider self, Collider other)
+        {
+            Shape s = self.WorldShape(), o = other.WorldShape();
+            Shape.Penetration(s, o, float.MaxValue, out Vector3 n, out _);
+            return new Collision(other, Velocity(self) - Velocity(other), new ContactPoint(o.Closest(s.Center), n));
+        }
+
+        static Vector3 Velocity(Collider c)
+        {
+            if (c is CharacterController cc) return cc.velocity;
+            Rigidbody rb = c.attachedRigidbody;
+            return rb != null ? rb.hitVelocity : Vector3.zero;
+        }
+
+        // To the collider's GameObject, and to its body's GameObject when that is another one.
+        static void Send(Collider self, string message, object arg)
+        {
+            if (Object.IsNull(self) || !self.gameObject.activeInHierarchy) return;
+            MessageDispatch.Send(self, message, arg);
+            Rigidbody rb = self.attachedRigidbody;
+            if (rb != null && rb.gameObject != self.gameObject) MessageDispatch.Send(rb, message, arg);
+        }
+    }
+}
