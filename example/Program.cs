@@ -1,11 +1,18 @@
+using System;
+
 namespace Delusion.Example
 {
-    // The program's start: the host of the game's scripts (see README).
+    // The program's start: boots the game to its title menu, then reads one command a line from stdin (see README)
+    // until end of input, `quit`, or the game quitting itself.
     public static class Program
     {
         public static int Main(string[] args)
         {
-            System.Console.WriteLine("Delusion host: the engine stand-in is not complete yet.");
+            var host = new GameHost();
+            if (!host.Boot()) Console.WriteLine("! the title menu did not show within 30 s");
+            string line;
+            while (!UnityEngine.Application.QuitRequested && (line = Console.ReadLine()) != null)
+                if (!host.Command(line, Console.WriteLine)) break;
             return 0;
         }
     }

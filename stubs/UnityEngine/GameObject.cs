@@ -120,13 +120,14 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 
+        // The object itself is always searched; its children only when active (or includeInactive).
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHier) return null;
             Component c = GetComponent(type);
             if (c != null) return c;
             foreach (Transform child in tr.children)
             {
+                if (!includeInactive && !child.gameObject.activeInHier) continue;
                 c = child.gameObject.GetComponentInChildren(type, includeInactive);
                 if (c != null) return c;
             }

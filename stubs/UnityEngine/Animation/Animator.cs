@@ -48,6 +48,8 @@ namespace UnityEngine
     // Each frame (after Update) every layer: a Play asked for is entered, else the first transition whose conditions
     // hold is taken (triggers consumed), then the state's time runs, its events fire and OnStateUpdate is called.
     // Enabling the Animator (again) restarts it at the default states with the default parameters, as Unity does.
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+
     public class Animator : Behaviour
     {
         static readonly uint[] crc = new uint[256];
@@ -60,7 +62,7 @@ namespace UnityEngine
                 for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
                 crc[i] = c;
             }
-            EngineLoop.AnimationStep += dt => { foreach (Animator a in EngineLoop.ActiveComponents<Animator>()) a.Advance(dt * a.speed); };
+            EngineLoop.AnimationStep += dt => { foreach (Animator a in EngineLoop.ActiveComponents<Animator>()) a.Advance((a.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : dt) * a.speed); };
         }
 
         sealed class Run
@@ -72,6 +74,7 @@ namespace UnityEngine
 
         RuntimeAnimatorController controller;
         public float speed { get; set; } = 1f;
+        public AnimatorUpdateMode updateMode { get; set; }
 
         [NonSerialized] readonly Dictionary<int, float> values = new Dictionary<int, float>();
         [NonSerialized] readonly Dictionary<int, float> weights = new Dictionary<int, float>();

@@ -7,6 +7,8 @@ namespace UnityEngine.Playables
 
     public enum DirectorWrapMode { Hold, Loop, None }
 
+    public enum DirectorUpdateMode { DSPClock, GameTime, UnscaledGameTime, Manual }
+
     // Host: CreateInstance<PlayableAsset>() and set duration (seconds), as a timeline of that length.
     public class PlayableAsset : ScriptableObject
     {
@@ -19,12 +21,13 @@ namespace UnityEngine.Playables
         // Stand-in default None (Unity's is Hold), so a timeline ends with `stopped` as the game's cinematics expect.
         public DirectorWrapMode extrapolationMode = DirectorWrapMode.None;
         public bool playOnAwake = true;
+        public DirectorUpdateMode timeUpdateMode = DirectorUpdateMode.GameTime;
         public double time;
         [NonSerialized] bool running;
 
         public event Action<PlayableDirector> stopped;
 
-        static PlayableDirector() { EngineLoop.AnimationStep += dt => { foreach (PlayableDirector d in EngineLoop.ActiveComponents<PlayableDirector>()) d.Advance(dt); }; }
+        static PlayableDirector() { EngineLoop.AnimationStep += dt => { foreach (PlayableDirector d in EngineLoop.ActiveComponents<PlayableDirector>()) d.Advance(d.timeUpdateMode == DirectorUpdateMode.UnscaledGameTime ? Time.unscaledDeltaTime : dt); }; }
 
         public PlayState state { get; private set; }
         public double duration => playableAsset != null ? playableAsset.duration : 0;
