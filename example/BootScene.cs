@@ -96,17 +96,24 @@ namespace Delusion.Example
             BuildOptions(settings);
             BuildBooks(Manager<DelusionBooks>());
             BuildCharPanels(Manager<DelusionCharPanels>());
+            BuildCharacterUi();
             Manager<DelusionDialogueNEW>();
-            Manager<DelusionDiceRoll>();
+            var dice = Manager<DelusionDiceRoll>();
+            dice.requiredNumberText = Label("RequiredNumber", Journal["rollPanel"]);
+            dice.resultNumberText = Label("ResultNumber", Journal["rollPanel"]);
             Manager<AirshipUpgradeSystem>();
             Manager<DelusionMusic>();
 
             BuildSceneControl(Manager<DelusionSceneControl>());
             Manager<DelusionPlayerActions>();
-            Manager<DelusionPlayerSpell>();
+            var spell = Manager<DelusionPlayerSpell>();
+            spell.castBarParent = Add<Image>("CastBar", HudToggle).gameObject;
+            spell.spellEffects = spell.gameObject.AddComponent<SpellEffectActivator>();
             Manager<DelusionPlayerWeapons>();
             Manager<DelusionManager>();
             BuildCinematics(Manager<DelusionCinematics>());
+            BuildDialogue();
+            BuildItemUi();
             Managers.Add(MenuCanvasRoot.parent.gameObject);
         }
 
@@ -203,7 +210,10 @@ namespace Delusion.Example
             GameObject nameParent = Go("Name", g.transform);
             Set(slot, "itemNameParent", nameParent);
             Set(slot, "itemName", Label("Text", nameParent.transform));
-            foreach (string unused in new[] { "coinAmtParent", "itemCost", "upgradeMatParent", "upgradeMatImage", "upgradeMatAmt", "questNameParent", "questName" })
+            GameObject questParent = Go("Quest", g.transform, false);
+            Set(slot, "questNameParent", questParent);
+            Set(slot, "questName", Label("Text", questParent.transform));
+            foreach (string unused in new[] { "coinAmtParent", "itemCost", "upgradeMatParent", "upgradeMatImage", "upgradeMatAmt" })
                 Set(slot, unused, null);
             return slot;
         }
@@ -288,6 +298,13 @@ namespace Delusion.Example
             foreach (CanvasGroup cg in gui.flashScript.GetComponentsInChildren<CanvasGroup>()) cg.alpha = 0f;
             gui.enemyHealthBar = Add<EnemyHealthBar>("EnemyHealthBar", HudCanvas);
             gui.enemyHealthBar.gameObject.AddComponent<CanvasGroup>().alpha = 0f;
+            var use = Add<UseIconDisplay>("UseIcon", HudToggle);
+            use.useIconIMG = Add<Image>("Icon", use.transform);
+            use.useIcon = use.useIconIMG.gameObject;
+            use.difficultyFramesIMG = Add<Image>("Frames", use.transform);
+            use.difficultyFrames = use.difficultyFramesIMG.gameObject;
+            use.difficultyGlow = Go("Glow", use.transform);
+            use.text = Label("Key", use.transform);
             gui.fadeCanvasScript = Add<FadeCanvas>("FadeCanvas", null);
             gui.fadeCanvasScript.fadeScreenCanvas = gui.fadeCanvasScript.gameObject;
             gui.fadeCanvasScript.faderCanvasGroup = gui.fadeCanvasScript.gameObject.AddComponent<CanvasGroup>();

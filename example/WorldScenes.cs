@@ -84,9 +84,9 @@ namespace Delusion.Example
             PlayerCamera = Go("PlayerCamera", Player.transform);
             PlayerCamera.tag = "MainCamera";
             PlayerCamera.transform.localPosition = new Vector3(0f, 0.7f, 0f);
-            PlayerCamera.AddComponent<Camera>();
+            PlayerCamera.AddComponent<Camera>().cullingMask = ~(1 << LayerMask.NameToLayer("LoreSpecs")); // the lore layer shows through the specs only
             var look = PlayerCamera.AddComponent<PlayerLook>();
-            PlayerCamera.AddComponent<PlayerRaycast>();
+            PlayerCamera.AddComponent<PlayerRaycast>().distanceToSee = 3f;
             var shake = PlayerCamera.AddComponent<CameraShake>();
 
             move.controller = cc;
@@ -96,7 +96,9 @@ namespace Delusion.Example
             damage.AddComponent<CapsuleCollider>().isTrigger = true;
             move.playerDamageObj = damage;
             var regionTrigger = Go("RegionTrigger", Player.transform);
+            regionTrigger.tag = "RegionTrigger";
             regionTrigger.AddComponent<SphereCollider>().isTrigger = true;
+            regionTrigger.AddComponent<Rigidbody>().isKinematic = true;
             move.regionTrigger = regionTrigger.AddComponent<RegionDetector>();
             move.regionTrigger.enabled = false;
 
@@ -105,7 +107,6 @@ namespace Delusion.Example
             look.defaultPos.localPosition = PlayerCamera.transform.localPosition;
             look.crouchPos = Go("CrouchCamPos", Player.transform).transform;
             look.crouchPos.localPosition = new Vector3(0f, 0.2f, 0f);
-            shake.camTransform = PlayerCamera.transform;
             shake.playerLook = look;
 
             steps.playerMove = move;
@@ -116,6 +117,7 @@ namespace Delusion.Example
 
             anims.camShakeScript = shake;
             Transform hands = Go("Hands", PlayerCamera.transform).transform;
+            shake.camTransform = hands;
             Transform weapons = Go("Weapons", hands).transform;
             anims.swordWeapon = Weapon("Sword", weapons, "idle", out SwordAnimator);
             anims.bowWeapon = Weapon("Bow", weapons, "idle_bows", out BowAnimator);
@@ -126,6 +128,10 @@ namespace Delusion.Example
             SpellBookAnimator.runtimeAnimatorController = Controller("closed");
             anims.blockSpellEffect = Add<SpellEffect>("BlockSpellEffect", hands);
             anims.effectParent = Go("Effects", PlayerCamera.transform);
+            var impact = Go("ImpactParticles", anims.effectParent.transform);
+            impact.AddComponent<ParticleSystem>();
+            impact.AddComponent<AudioSource>();
+            anims.ImpactParticles = new[] { impact };
             Transform fx = anims.effectParent.transform;
             anims.spellVignette = Go("SpellVignette", fx);
             anims.spellWall = Go("SpellWall", fx);
@@ -188,6 +194,17 @@ namespace Delusion.Example
             portal.spawnPointTransform = portal.transform;
             SpawnPoints.academyPortals.Add(portal);
             SpawnPoints.defaultAcademyPortal = portal;
+            DeathRespawnPoint Death(string name)
+            {
+                var d = Point(name).gameObject.AddComponent<DeathRespawnPoint>();
+                d.spawnPointName = name;
+                d.spawnPointTransform = d.transform;
+                return d;
+            }
+            SpawnPoints.tutorialRespawnOne = Death("TutorialRespawnOne");
+            SpawnPoints.tutorialRespawnTwo = Death("TutorialRespawnTwo");
+            SpawnPoints.chainedGodRespawn = Death("ChainedGodRespawn");
+            SpawnPoints.oldChainedGodRespawn = Death("OldChainedGodRespawn");
             g.SetActive(true);
         }
     }

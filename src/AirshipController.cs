@@ -120,7 +120,7 @@ public class AirshipController : MonoBehaviour, ISaveable {
             quickToggle = true;
         }
         bounds = flyingHull.GetComponent<Collider>().bounds;
-        if(!quickToggle) {
+        if(quickToggle) {
             flyingHull.SetActive(false);
         }
 

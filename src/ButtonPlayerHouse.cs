@@ -194,6 +194,7 @@ public class ButtonPlayerHouse : MonoBehaviour
         ItemInstance inventoryItem = MonoSingleton<DelusionInventory>.Instance.GetItemFromInventory(itemUpgradeMats.itemID, 
             itemUpgradeMats.rarity);
 
+        iconResourceNeeded.gameObject.SetActive(true);
         iconResourceNeeded.EnableIcon(createdItem.ReturnItemSprite(), createdItem.amount, 
             inventoryItem == null ? 0 : inventoryItem.amount, CheckItemInInv(createdItem));
     }

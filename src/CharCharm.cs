@@ -22,8 +22,8 @@ public class CharCharm : MonoBehaviour
     public bool popupsActive = true;
    
     /// <summary>
-    /// Returns true when the charm may still pay out: either it has no fact, or the stored fact
-    /// value says it is open.
+    /// Returns true when the charm may still pay out: either it has no fact, or that fact has not
+    /// been set by a success yet.
     /// </summary>
     bool CheckFactID()
     {
@@ -35,7 +35,7 @@ public class CharCharm : MonoBehaviour
         {
             bool factIsPass;
             MonoSingleton<DelusionSave>.Instance.Facts.GetFact(charmFactID, out factIsPass);
-            return factIsPass;
+            return !factIsPass;
         }
     }
 

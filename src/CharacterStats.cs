@@ -89,6 +89,14 @@ public class CharacterStats : ScriptableObject {
     public int timesDied;
 
     /// <summary>
+    /// Points allStatsList at the current stat fields again; after a load the list holds copies.
+    /// </summary>
+    public void RebuildStatList()
+    {
+        allStatsList = new List<Stat> { armour, weapon1Damage, weapon2Damage, maxHealth, maxMana, maxStamina, agility, regen, casting, damage, defence, lockpick, charm, lore, barter };
+    }
+
+    /// <summary>
     /// Appends to buffsToReload without clearing it first, so calling this twice in a row
     /// duplicates nothing only because allBuffs is already empty the second time.
     /// </summary>

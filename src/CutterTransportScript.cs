@@ -84,6 +84,7 @@ public class CutterTransportScript : UsableBase
 		if (finalLevelCheat)
 		{
 			CradleJourneyBegin();
+			return;
 		}
 		// The cradle state is checked first, so once both thresholds are met the cradle journey
 		// wins.

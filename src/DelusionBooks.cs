@@ -505,7 +505,7 @@ public class DelusionBooks : MonoSingleton<DelusionBooks>
 
 		Debug.Log("currentPagesTotal = pageX_Text.textInfo.pageCount = " + currentPagesTotal);
 
-		CalculateBookButtons();
+		RefreshBook();
 	}
 
 	void SetSingleLayout()

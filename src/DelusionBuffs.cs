@@ -122,6 +122,7 @@ public class DelusionBuffs : MonoSingleton<DelusionBuffs>
 		}
 
 		Debug.Log("removingBuffs");
+		MonoSingleton<DelusionStats>.Instance.characterStats.RebuildStatList();
 		for (int i = 0; i < MonoSingleton<DelusionStats>.Instance.characterStats.allStatsList.Count; i++)
 		{
 			MonoSingleton<DelusionStats>.Instance.characterStats.allStatsList[i].RemoveAllBuffs();
@@ -904,7 +905,7 @@ public class DelusionBuffs : MonoSingleton<DelusionBuffs>
 				SimpleItemBuff(itemID, isEquipped);
 				break;
 			case "spellTeleport":
-				SimpleItemBuff(itemID, isEquipped);
+				SpellTeleport(itemID, isEquipped);
 				break;
 			case "ringBloodSyphon":
 				SimpleItemBuff(itemID, isEquipped);

@@ -846,8 +846,8 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels>
     }
 
     /// <summary>
-    /// All page and panel scrolling goes through this gate. Scrolling is blocked while paused, in
-    /// the panels state, on a book or note page, in an item selection mode, or while a confirm
+    /// All page and panel scrolling goes through this gate. Scrolling is blocked while paused, with
+    /// no panel open, on a book or note page, in an item selection mode, or while a confirm
     /// screen is open.
     /// </summary>
     private bool CheckCanScrollPage()
@@ -857,7 +857,7 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels>
             return false;
         }
 
-        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.activePanel) 
+        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) 
         {
             return false;
         }

@@ -118,7 +118,7 @@ public class DelusionDayNight : MonoSingleton<DelusionDayNight>
         }
 
         // A manual time change made this frame skips the normal advance, so the new value is not
-        // moved or re-derived until the next frame.
+        // moved until the next frame.
         if (manualChange == false)
         {
             PassTime(Time.deltaTime);
@@ -252,6 +252,8 @@ public class DelusionDayNight : MonoSingleton<DelusionDayNight>
 
         _starTimeSeconds = hour;
         Mathf.Clamp(_starTimeSeconds, 0, 1440);
+        _starTimeHours = _starTimeSeconds / 120;
+        CalculateTypeOfDay();
     }
 
     private void DayHasPassed()
@@ -628,7 +630,7 @@ public class DelusionDayNight : MonoSingleton<DelusionDayNight>
     {
         int finalLevel = level;
 
-        Mathf.Clamp(finalLevel, 0, 3);
+        finalLevel = Mathf.Clamp(finalLevel, 0, 3);
 
         MonoSingleton<DelusionSave>.Instance.Facts.SetFact("CWK_SnowLevel", finalLevel);
 

@@ -317,7 +317,7 @@ public class DelusionGUI : MonoSingleton<DelusionGUI>
         switch(gamePanelState)
         {
             case GamePanelState.inactive:
-                if (MonoSingleton<DelusionPlayerActions>.Instance.CheckIfPlayerIdle())
+                if (InventoryIsActive() && MonoSingleton<DelusionPlayerActions>.Instance.CheckIfPlayerIdle())
                 {
                     ToggleCharPanelCanvas(GamePanelState.activePanel);
                 }
@@ -567,7 +567,7 @@ public class DelusionGUI : MonoSingleton<DelusionGUI>
     /// </summary>
     public void OpenMap()
     {
-        if (MonoSingleton<DelusionPlayerActions>.Instance.CheckIfPlayerIdle())
+        if (InventoryIsActive() && MonoSingleton<DelusionPlayerActions>.Instance.CheckIfPlayerIdle())
         {
             ToggleCharPanelCanvas(GamePanelState.activePanel);
             MonoSingleton<DelusionCharPanels>.Instance.ActivateQuest();

@@ -1221,6 +1221,8 @@ public class DelusionInput : MonoSingleton<DelusionInput>
         // Remove all overrides in the input controls asset.
         foreach (var actionMap in controls.actionMaps)
             actionMap.RemoveAllBindingOverrides();
+        StoreControlOverrides();
+        PopulateInputStrings();
     }
 
     /// <summary>

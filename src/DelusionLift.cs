@@ -140,13 +140,13 @@ public class DelusionLift : MonoBehaviour, ISaveable
             case LiftPosition.Top:
                 if (isPrimaryInput)
                 {
-                    ActivateLift(LiftPosition.Bot);
+                    return ActivateLift(LiftPosition.Bot);
                 }
                 return true;
             case LiftPosition.Bot:
                 if (isPrimaryInput)
                 {
-                    ActivateLift(LiftPosition.Top);
+                    return ActivateLift(LiftPosition.Top);
                 }
                 return true;
             default:

@@ -696,7 +696,7 @@ public class DelusionPlayerSpell : MonoSingleton<DelusionPlayerSpell>
         float baseVal = 0.7f;
         // Slow is 0.7 minus casting/30, clamped to 0.3..0.7: 6 casting gives 0.5, and 12 or more
         // casting hits the 0.3 floor.
-        float castMod = MonoSingleton<DelusionStats>.Instance.characterStats.casting.GetValue() / 10; //10 casting is 1, 50 casting is 5
+        float castMod = MonoSingleton<DelusionStats>.Instance.characterStats.casting.GetValue() / 10f; //10 casting is 1, 50 casting is 5
         castMod /= 3;
 
         float slowVal = baseVal - castMod;

@@ -1694,7 +1694,10 @@ public class DelusionStats : MonoSingleton<DelusionStats>
 
         // Rebuilds glimmers and delusions from the lifetime total, then clears the four stats so
         // every point can be spent again.
+        int totalGlimmers = characterStats.totalGlimmersGained, totalDelusions = characterStats.totalDelusions;
         IncreaseGlimmers(characterStats.totalGlimmersGained, false, false);
+        characterStats.totalGlimmersGained = totalGlimmers;
+        characterStats.totalDelusions = totalDelusions;
         characterStats.might.ResetStat();
         characterStats.guile.ResetStat();
         characterStats.wisdom.ResetStat();

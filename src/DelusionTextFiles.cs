@@ -113,8 +113,6 @@ public class DelusionTextFiles : MonoSingleton<DelusionTextFiles>
         {
             string[] speechRows = textFileRows[i].Split('|');
 
-            // The language name is added to str on each pass without resetting it. Column 2
-            // therefore gets the key "<NPC><HELLO><English><Voidspeak>".
             string str = "<" + tag + ">";
             str += "<" + speechRows[0] + ">";
 
@@ -123,14 +121,14 @@ public class DelusionTextFiles : MonoSingleton<DelusionTextFiles>
                 DelusionLanguage lang = (DelusionLanguage)(j - 1);
                 string langName = lang.ToString();
 
-                str += "<" + langName + ">";
+                string key = str + "<" + langName + ">";
 
                 string pString = speechRows[j];
                 pString = GenerateTMPTags(pString);
 
                 // Add throws when the same key appears twice, including when two assets share a
                 // tag and a row key.
-                ParsedTagToText.Add(str, pString);
+                ParsedTagToText.Add(key, pString);
             }
         }
     }

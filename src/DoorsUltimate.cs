@@ -163,6 +163,7 @@ public class DoorsUltimate : MonoBehaviour, ISaveable
                 go.SetActive(true);
             smashOnly = false;
         }
+        RefreshNavLink();
     }
 
     public void Awake()
@@ -574,6 +575,7 @@ public class DoorsUltimate : MonoBehaviour, ISaveable
         {
             st8 = DoorState.unlocked;
             UpdateLockObject();
+            RefreshNavLink();
 
             if (alsoOpen)
                 OpenDoor(null, !fromSave);

@@ -249,7 +249,7 @@ public class EnemyController : Agent
         }
 
         //data
-        enemyStartPos = this.transform.position;
+        if (!hasBeenInitialized) enemyStartPos = this.transform.position;
         if (mySpawner == null)
         {
             mySpawner = transform.parent.GetComponent<EnemySpawner>();
@@ -292,7 +292,7 @@ public class EnemyController : Agent
 
         // Starts the AI loop here when it is already enabled. OnEnable then sees the handle and
         // does not start a second one.
-        if (isActiveAndEnabled) {
+        if (isActiveAndEnabled && ongoingAIUpdate == null) {
             ongoingAIUpdate = StartCoroutine(AIUpdate());
         }
 

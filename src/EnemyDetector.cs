@@ -375,7 +375,7 @@ public class EnemyDetector : MonoBehaviour
     bool CheckCombatant(GameObject combatant)
     {
         EnemyController otherController = TryGetControllerObject(combatant);
-        if(otherController == myController)
+        if(otherController == myController || otherController == null)
         {
             return false;
         }

@@ -608,7 +608,8 @@ public class EnemyStats : MonoBehaviour
         }
         
 
-        int newDamage = damage;
+        int newDamage = damage > 0 ? DelusionStats.CalculateDefReduction(damage, enemyDefense, piercing) : damage;
+        if (damage > 0) CheckHighArmour(damage, newDamage);
         // A nonzero hyper armour from the animator replaces the base value before the multiplier
         // is applied.
         float totalArmor = (float)(animator.hyperArmor == 0 ? this.baseHyperArmor : animator.hyperArmor) * this.hyperArmorMultiplier;

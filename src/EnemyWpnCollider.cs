@@ -168,7 +168,7 @@ public class EnemyWpnCollider : MonoBehaviour
             MonoSingleton<DelusionPlayerActions>.Instance.playerState != DelusionPlayerActions.PlayerState.Dying)
         {
             // CHECK FOR BLOCK / SHIELD HERE
-            if (MonoSingleton<DelusionPlayerWeapons>.Instance.CheckIsBlocking()
+            if (MonoSingleton<DelusionPlayerWeapons>.Instance.CheckIsBlocking() && myController != null
                 && MonoSingleton<DelusionPlayerWeapons>.Instance.CheckEnemyInView(myController.gameObject))
             {
                 TryPlayerBlock();

@@ -26,6 +26,21 @@ public class FruitTree : UsableBase, ISaveable
         col = GetComponent<Collider>();
     }
 
+    private void OnEnable()
+    {
+        MonoSingleton<DelusionDayNight>.Instance.DayPassed += DayPassed;
+        MonoSingleton<DelusionDayNight>.Instance.OnRest += PlayerRest;
+    }
+
+    private void OnDisable()
+    {
+        if (MonoSingleton<DelusionDayNight>.Instance != null)
+        {
+            MonoSingleton<DelusionDayNight>.Instance.DayPassed -= DayPassed;
+            MonoSingleton<DelusionDayNight>.Instance.OnRest -= PlayerRest;
+        }
+    }
+
     /// <summary>
     /// Forced respawn check so season activation spawns fruit even if the timer already counts as
     /// active.

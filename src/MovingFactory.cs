@@ -65,14 +65,14 @@ public class MovingFactory : MonoBehaviour
         {
             // timeLeft runs from 0 to 1 over moveTime seconds. With moveTime 30 it reaches 0.5
             // after 15 seconds, which places the object halfway.
-            transform.position = Vector3.Lerp(currentMovePos, moveDestination, timeLeft);
+            moveObjectTransform.position = Vector3.Lerp(currentMovePos, moveDestination, timeLeft);
         }
         else{
             if (isRotating)
             {
                 // Lerping Euler angles goes the numeric way round, so going from 350 to 10 degrees
                 // sweeps through 340 degrees instead of 20.
-                transform.eulerAngles = Vector3.Lerp(currentRotatePos, rotateDestination, timeLeft);
+                moveObjectTransform.eulerAngles = Vector3.Lerp(currentRotatePos, rotateDestination, timeLeft);
             }
         }
 

@@ -594,11 +594,6 @@ public class NPCBase : MonoBehaviour
         // The dialogue is closed before the shop opens, so the shop UI is not stacked on the
         // conversation.
         DelusionDialogueNEW.Instance.DialogueController.EndDialogue();
-        if (shopSpeaker != null)
-        {
-            shopSpeaker = gameObject.GetComponent<ShopSpeaker>();
-        }
-        
         if(shopSpeaker != null)
         {
             shopSpeaker.Activate();

@@ -207,6 +207,7 @@ public class PlayerMove : MonoBehaviour
         MonoSingleton<DelusionStats>.Instance.CalulateRegen();
         CheckIsMoving();
         GroundedCheck();
+        MonoSingleton<DelusionPlayerActions>.Instance.isGrounded = isGrounded;
 
         float positionMagnitude = (initialPosition - tr.position).magnitude;
         // A move of more than 30 units in one frame is treated as a glitch. The player goes back

@@ -23,7 +23,7 @@ public class RotationConstant : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        GetDefaultValues();
+        if (defaultValues == null) GetDefaultValues();
     }
 
     private void GetDefaultValues()

@@ -25,10 +25,10 @@ public class SaveIcon : MonoBehaviour
 
     private IEnumerator DisplayIconRoutine()
     {
-        yield return StartCoroutine(Fade(Constants.FADE_ALPHA_TRANSPARENT,0.1f ));
+        yield return StartCoroutine(Fade(Constants.FADE_ALPHA_OPAQUE,0.1f ));
         canvasGroup.alpha = 1f;
         yield return new WaitForSecondsRealtime(decayDelay);
-        yield return StartCoroutine(Fade(Constants.FADE_ALPHA_OPAQUE, 0.1f));
+        yield return StartCoroutine(Fade(Constants.FADE_ALPHA_TRANSPARENT, 0.1f));
         yield break;
     }
 

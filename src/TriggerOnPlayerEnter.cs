@@ -99,6 +99,8 @@ public class TriggerOnPlayerEnter : MonoBehaviour {
             DelusionSave.Instance.Facts.SetFact(factToSet, setFactToThis);
         if(GetComponent<QuestObject>() != null)
             GetComponent<QuestObject>().TriggerTask();
+        if(GetComponent<QuestObject>() != null)
+            GetComponent<QuestObject>().CallApproached();
         if(taskTrig != null)
             taskTrig.ActivateTask();
         if(setsNewWorldState)

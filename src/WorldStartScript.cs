@@ -50,6 +50,7 @@ public class WorldStartScript : MonoBehaviour
     {
         if (DelusionManager.Instance.demoMode)
         {
+            yield return new WaitUntil((DelusionPlayerActions.Instance.CheckIfPlayerIdle));
             DelusionBooks.Instance.StartDemo();
         }
         else

@@ -14,6 +14,7 @@ namespace UnityEngine
         public float mass { get; set; } = 1f;
         const float AngularDrag = 0.05f;
         public bool useGravity { get; set; } = true;
+        public float drag { get; set; }
         public bool isKinematic { get; set; }
         public bool detectCollisions { get; set; } = true;
         public float maxAngularVelocity { get; set; } = 7f;
@@ -66,6 +67,7 @@ namespace UnityEngine
             v += dv + (accel + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
             w += dw + angAccel * dt;
             accel = dv = angAccel = dw = Vector3.zero;
+            v *= Math.Max(0f, 1f - drag * dt);
             w *= Math.Max(0f, 1f - AngularDrag * dt);
             if (w.magnitude > maxAngularVelocity) w = w.normalized * maxAngularVelocity;
             transform.position += v * dt;
