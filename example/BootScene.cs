@@ -14,11 +14,8 @@ using static Delusion.Example.Ui;
 
 namespace Delusion.Example
 {
-    // The boot scene: one root object per manager, built inactive and wired as the inspector would, switched on
-    // by Boot in the order listed here (a manager finds another only once that one is on): settings and text before
-    // the item database, input before its listeners, the GUI before the day/night and player managers, scene control
-    // before the player managers that listen to its scene switch, the game manager after them (its settings listener
-    // asks the player actions), the cinematics after the game manager, and the canvases last.
+    // The boot scene: one root per manager, built inactive and wired, switched on in the order below (a manager
+    // finds another only once that one is on: each comes after those it looks up).
     public partial class GameHost
     {
         public AudioMixer Mixer;
@@ -152,8 +149,7 @@ namespace Delusion.Example
             db.defaultSprite = new Sprite { name = "defaultSprite" };
         }
 
-        // The three canvases the GUI switches (menus, journal panels, HUD) under one root, switched on after the
-        // managers their widgets call.
+        // The GUI's three canvases (menus, journal panels, HUD), switched on after the managers their widgets call.
         void BuildCanvases()
         {
             Transform ui = Go("Canvases", null, false).transform;
@@ -193,8 +189,7 @@ namespace Delusion.Example
             return info;
         }
 
-        // An item slot: its Button and amount Text on the slot, the icon as first child, the name text, the shared
-        // tooltip (DelusionInventory blanks a slot through GetChild(0)'s Image and the slot's Text).
+        // An item slot: Button and amount Text, the icon as first child (DelusionInventory blanks GetChild(0)), name.
         T Slot<T>(string name, Transform parent) where T : SlotBase
         {
             Button button = Add<Button>(name, parent);
@@ -392,8 +387,7 @@ namespace Delusion.Example
             Button("Cancel", amt, menu.CancelConfirmScreen, "MENU_NO");
         }
 
-        // The options widgets, each calling OptionChanged as wired in the inspector, the language button and the
-        // resolution list (its entries instantiated from a prefab).
+        // The options widgets (each calling OptionChanged), the language button and the resolution list (a prefab's copies).
         void BuildOptions(DelusionSettings settings)
         {
             Transform root = MenuCanvasRoot.Find("OptionsScreen/OptionsRoot");

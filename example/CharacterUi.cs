@@ -6,9 +6,7 @@ using static Delusion.Example.Ui;
 
 namespace Delusion.Example
 {
-    // The character UI of the boot scene: the HUD pick and coin counters, the buff icons (HUD and journal), the
-    // journal's main tabs, sub-category tabs and pages with the character sheet's slots, and the rest panel; the sun
-    // for the scenes that need the clock running.
+    // The boot scene's character UI: HUD counters, buff icons, the journal's tabs and character sheet, the rest panel.
     public partial class GameHost
     {
         T BootManager<T>() where T : Component => Managers.Find(g => g.GetComponent<T>() != null).GetComponent<T>();
@@ -88,8 +86,7 @@ namespace Delusion.Example
             Button("RestCancel", rest.transform, () => time().CancelRest());
         }
 
-        // The sun (a main play scene's StarOrbit): while it is on, the day/night clock runs; its time is saved with
-        // the game. Not in BuildMain by default (other jobs' tests expect a still clock); scenes that need it add it.
+        // The sun (StarOrbit): the day/night clock runs while it is on. Not in BuildMain; scenes that need it add it.
         public virtual void BuildSky()
         {
             GameObject sky = Go("StarOrbit", null, false);
@@ -116,8 +113,7 @@ namespace Delusion.Example
             return icon.gameObject;
         }
 
-        // A character sheet slot: image, name and amount texts, a button, and its hover tooltip (Story and Faction
-        // slots feed it themselves, the others through their text keys).
+        // A character sheet slot: image, name and amount texts, a button and its hover tooltip.
         CharStatSlot SheetSlot(GameObject page, string name, CharStatSlot.CharSlotCategory category, bool fromSlot,
             string titleKey = null, string descriptionKey = null)
         {

@@ -5,9 +5,7 @@ using Tmp = TMPro.TextMeshProUGUI;
 
 namespace Delusion.Example
 {
-    // The dialogue panel of the boot scene: the speech text, the name plate and the three choice slots with their
-    // scroll arrows and Back/Exit/Trade buttons under the journal's speech panel, and the cinematic text and choices
-    // on the dialogue-cutscene canvas; the dialogue manager's voice source.
+    // The boot scene's dialogue UI: speech text, name plate, choices and buttons, the cutscene text and the voice.
     public partial class GameHost
     {
         void BuildDialogue()

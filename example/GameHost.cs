@@ -9,8 +9,7 @@ using UnityEngine.UI;
 
 namespace Delusion.Example
 {
-    // The engine's part of starting the game: registers the scenes by the names DelusionSceneControl loads, builds
-    // the boot scene's managers, steps frames and turns input commands into presses, clicks and waits.
+    // The engine's part: registers the scenes the game loads, builds the boot scene, steps frames, turns input into presses.
     public partial class GameHost
     {
         public const string BootScene = "DelusionBoot", AudioScene = "DelusionAudio", MenuScene = "DelusionMenu",
@@ -33,8 +32,7 @@ namespace Delusion.Example
         public bool InGame => MonoSingleton<DelusionManager>.Instance != null && State == DelusionManager.GameState.RUNNING
             && SceneManager.GetActiveScene().name == MainScene;
 
-        // A fresh world: the boot scene loads, its managers switch on in order, and the game runs to its title menu
-        // (logos and intro video included). False if the title was not reached within maxSeconds.
+        // A fresh world booted to the title menu (logos and intro video included); false if not there within maxSeconds.
         public bool Boot(float maxSeconds = 30f)
         {
             EngineLoop.Reset();

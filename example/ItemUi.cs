@@ -5,13 +5,7 @@ using static Delusion.Example.Ui;
 
 namespace Delusion.Example
 {
-    // The item UI of the boot scene: the confirm dialogs on a canvas of their own (they ask in the journal, shops and
-    // crafting, while the menu canvas is off); the journal's side panel and its tooltip kept on (only the texts
-    // change); the main tabs as the journal's required parent (books and notes hide them); the item popup (the
-    // inventory's standalone item box, closed by its accept button); price and upgrade-material widgets on the item
-    // slots; the equipment page slots (gear, spells with their locked twins, useables) and the HUD quick slots; the
-    // alchemy slots' roles and the brew button; the player house panel and its coin count; the airship page's part
-    // buttons, each showing the installed part and listing the parts for its place.
+    // The boot scene's item UI: confirm dialogs, item popup, slot widgets, equipment, alchemy, house and airship pages.
     public partial class GameHost
     {
         void BuildItemUi()
@@ -71,8 +65,7 @@ namespace Delusion.Example
             }
         }
 
-        // The player house panel: one button per section (its resources, construction and complete views), the
-        // furnishing style buttons with their selected marks, the refurbish cost and the exit.
+        // The player house panel: section buttons and views, furnishing style buttons, the refurbish cost and the exit.
         static void BuildHousePanel(PlayerHousePanel house)
         {
             Transform t = house.transform;
@@ -133,8 +126,7 @@ namespace Delusion.Example
             Set(slot, "upgradeMatAmt", Label("Text", mat.transform));
         }
 
-        // An equipment slot button: its icon, the item's name, the tooltip; a click picks an item for it, a right
-        // click empties it. Quick slots only show.
+        // An equipment slot button (icon, name, tooltip): a click picks an item, a right click empties it.
         GameObject EquipSlot(string name, Transform parent, EquippedSlot equipSlot, bool usable = true)
         {
             var slot = Slot<SlotEquipment>(name, parent);

@@ -3,8 +3,7 @@ using UnityEngine.UI;
 
 namespace Delusion.Example
 {
-    // A Button's inspector-set call to a method of a component on its own object, by name: kept by Instantiate as
-    // a scene's persistent call is (the stand-in's runtime listeners are not copied), so prefab buttons work.
+    // A Button's inspector-set call to a method on its own object, by name: Instantiate copies it, as a persistent call.
     public class PersistentCall : MonoBehaviour
     {
         public string method;

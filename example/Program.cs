@@ -2,8 +2,7 @@ using System;
 
 namespace Delusion.Example
 {
-    // The program's start: boots the game to its title menu, then reads one command a line from stdin (see README)
-    // until end of input, `quit`, or the game quitting itself.
+    // Boots to the title, then runs one stdin command a line (see README) until end of input, `quit` or the game quits.
     public static class Program
     {
         public static int Main(string[] args)

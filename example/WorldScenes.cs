@@ -8,8 +8,7 @@ using static Delusion.Example.Ui;
 
 namespace Delusion.Example
 {
-    // The scenes the game loads by name: the title scene, the music scene, the main play scene (the player rig, a
-    // floor and the spawn points; none of the game's levels) and the credits.
+    // The scenes the game loads by name: title, music, main play (player rig, floor, spawn points; no levels), credits.
     public partial class GameHost
     {
         public GameObject Player, PlayerCamera;
@@ -65,9 +64,7 @@ namespace Delusion.Example
             Go("WorldStartScript").AddComponent<WorldStartScript>();
         }
 
-        // DreadPlayer with its camera child PlayerCamera and the hand-held weapon, item and spellbook rigs under it.
-        // The weapon animators sit three levels under the camera shake and four under PlayerMove, as the
-        // animator behaviours look them up.
+        // DreadPlayer, its camera PlayerCamera and the hand rigs, at the depths the animator behaviours look them up.
         public virtual void BuildPlayer()
         {
             Player = Go("DreadPlayer", null, false);

@@ -1,7 +1,6 @@
 // Stand-in for the Input System's controls (InputControl, AxisControl, ButtonControl, KeyControl, Vector2Control, StickControl, DpadControl): values the host sets, press edges by frame.
 using System;
 using System.Collections.Generic;
-using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
 {
@@ -9,17 +8,8 @@ namespace UnityEngine.InputSystem
     {
         internal readonly Dictionary<string, InputControl> children = new Dictionary<string, InputControl>(StringComparer.OrdinalIgnoreCase);
 
-        public string name { get; internal set; }
-        public InputControl parent { get; private set; }
-        public InputDevice device => this as InputDevice ?? parent?.device;
-        public string displayName => InputBinding.Label("<" + device.name + ">/" + LocalPath);
-
-        internal string LocalPath => parent == null || parent is InputDevice ? name : parent.LocalPath + "/" + name;
-
         internal T Add<T>(string controlName, T control) where T : InputControl
         {
-            control.name = controlName;
-            control.parent = this;
             children[controlName] = control;
             return control;
         }
@@ -38,7 +28,6 @@ namespace UnityEngine.InputSystem.Controls
     {
         internal float value;
 
-        public float ReadValue() => value;
         internal override Vector2 Value => new Vector2(value, 0f);
         internal override void Set(Vector2 v) => SetFloat(v.x);
         internal virtual void SetFloat(float v) { value = v; }

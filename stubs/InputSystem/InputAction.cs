@@ -29,16 +29,14 @@ namespace UnityEngine.InputSystem
         public InputActionType type { get; }
         public string expectedControlType { get; }
         public string interactions { get; }
-        public string processors { get; }
         public InputActionMap actionMap => map;
         public bool enabled { get; private set; }
         public bool triggered => enabled && performedFrame == Time.frameCount;
-        public InputActionPhase phase => enabled ? current : InputActionPhase.Disabled;
         InputActionPhase current = InputActionPhase.Waiting;
 
         public event Action<CallbackContext> started, performed, canceled;
 
-        internal InputAction(InputActionMap map, string name, Guid id, InputActionType type, string expectedControlType, string interactions, string processors, bool initialStateCheck)
+        internal InputAction(InputActionMap map, string name, Guid id, InputActionType type, string expectedControlType, string interactions, bool initialStateCheck)
         {
             this.map = map;
             this.name = name;
@@ -46,7 +44,6 @@ namespace UnityEngine.InputSystem
             this.type = type;
             this.expectedControlType = expectedControlType ?? "";
             this.interactions = interactions ?? "";
-            this.processors = processors ?? "";
             this.initialStateCheck = initialStateCheck;
             string t = this.expectedControlType.ToLowerInvariant();
             vector = t == "vector2" || t == "stick" || t == "dpad" || t == "delta";
@@ -294,13 +291,11 @@ namespace UnityEngine.InputSystem
             }
 
             public InputAction action => owner;
-            public InputActionPhase phase => at;
             public bool started => at == InputActionPhase.Started;
             public bool performed => at == InputActionPhase.Performed;
             public bool canceled => at == InputActionPhase.Canceled;
             public IInputInteraction interaction => by;
             public TValue ReadValue<TValue>() where TValue : struct => owner.Read<TValue>();
-            public bool ReadValueAsButton() => owner.Actuation(owner.value) >= 0.5f;
         }
     }
 }

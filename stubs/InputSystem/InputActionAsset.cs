@@ -1,9 +1,8 @@
-// Stand-in for UnityEngine.InputSystem.InputActionMap and InputActionAsset: maps of actions and bindings, overrides, and the .inputactions JSON (FromJson/ToJson).
+// Stand-in for UnityEngine.InputSystem.InputActionMap and InputActionAsset: maps of actions and bindings, overrides, and the .inputactions JSON (FromJson).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using System.Text.Json;
 using UnityEngine.InputSystem.Utilities;
 
@@ -17,9 +16,7 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public Guid id { get; }
         public InputActionAsset asset { get; internal set; }
-        public ReadOnlyArray<InputAction> actions => new ReadOnlyArray<InputAction>(actionArr);
         public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(bindingArr);
-        public bool enabled => Array.Exists(actionArr, a => a.enabled);
 
         internal InputActionMap(string name, Guid id)
         {
@@ -59,8 +56,6 @@ namespace UnityEngine.InputSystem
         internal InputActionMap[] maps = new InputActionMap[0];
         internal Action<InputAction.CallbackContext> notify;   // PlayerInput's wiring
         internal int players;                                   // PlayerInputs whose input is active on this asset
-        string schemesJson = "[]";
-        readonly List<KeyValuePair<string, string>> schemeDevices = new List<KeyValuePair<string, string>>();
 
         static InputActionAsset()
         {
@@ -68,7 +63,6 @@ namespace UnityEngine.InputSystem
         }
 
         public ReadOnlyArray<InputActionMap> actionMaps => new ReadOnlyArray<InputActionMap>(maps);
-        public InputAction this[string actionNameOrId] => FindAction(actionNameOrId, true);
 
         public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false)
         {
@@ -91,14 +85,6 @@ namespace UnityEngine.InputSystem
 
         public void Enable() { foreach (InputActionMap m in maps) m.Enable(); }
         public void Disable() { foreach (InputActionMap m in maps) m.Disable(); }
-        public void RemoveAllBindingOverrides() { foreach (InputActionMap m in maps) m.RemoveAllBindingOverrides(); }
-
-        // The control scheme whose devices include the layout ("<Keyboard>", "<Gamepad>").
-        internal string SchemeFor(string devicePath)
-        {
-            foreach (var kv in schemeDevices) if (string.Equals(kv.Value, devicePath, StringComparison.OrdinalIgnoreCase)) return kv.Key;
-            return null;
-        }
 
         public static InputActionAsset FromJson(string json)
         {
@@ -111,13 +97,6 @@ namespace UnityEngine.InputSystem
                 if (root.TryGetProperty("maps", out JsonElement ms))
                     foreach (JsonElement m in ms.EnumerateArray()) maps.Add(ReadMap(m, asset));
                 asset.maps = maps.ToArray();
-                if (root.TryGetProperty("controlSchemes", out JsonElement cs))
-                {
-                    asset.schemesJson = cs.GetRawText();
-                    foreach (JsonElement s in cs.EnumerateArray())
-                        if (s.TryGetProperty("devices", out JsonElement ds))
-                            foreach (JsonElement d in ds.EnumerateArray()) asset.schemeDevices.Add(new KeyValuePair<string, string>(Str(s, "name"), Str(d, "devicePath")));
-                }
             }
             InputSystem.assets.Add(asset);
             return asset;
@@ -131,14 +110,14 @@ namespace UnityEngine.InputSystem
                 foreach (JsonElement a in acts.EnumerateArray())
                 {
                     Enum.TryParse(Str(a, "type"), true, out InputActionType type);
-                    actions.Add(new InputAction(map, Str(a, "name"), Id(a), type, Str(a, "expectedControlType"), Str(a, "interactions"), Str(a, "processors"), Bool(a, "initialStateCheck")));
+                    actions.Add(new InputAction(map, Str(a, "name"), Id(a), type, Str(a, "expectedControlType"), Str(a, "interactions"), Bool(a, "initialStateCheck")));
                 }
             var bindings = new List<InputBinding>();
             if (e.TryGetProperty("bindings", out JsonElement bs))
                 foreach (JsonElement b in bs.EnumerateArray())
                     bindings.Add(new InputBinding
                     {
-                        name = Str(b, "name"), id = Id(b), path = Str(b, "path"), interactions = Str(b, "interactions"), processors = Str(b, "processors"),
+                        name = Str(b, "name"), id = Id(b), path = Str(b, "path"), interactions = Str(b, "interactions"),
                         groups = Str(b, "groups"), action = Str(b, "action"), isComposite = Bool(b, "isComposite"), isPartOfComposite = Bool(b, "isPartOfComposite"),
                     });
             map.bindingArr = bindings.ToArray();
@@ -160,48 +139,5 @@ namespace UnityEngine.InputSystem
         static string Str(JsonElement e, string key) => e.TryGetProperty(key, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : "";
         static bool Bool(JsonElement e, string key) => e.TryGetProperty(key, out JsonElement v) && v.ValueKind == JsonValueKind.True;
         static Guid Id(JsonElement e) => Guid.TryParse(Str(e, "id"), out Guid g) ? g : Guid.NewGuid();
-
-        public string ToJson()
-        {
-            var ms = new MemoryStream();
-            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = true }))
-            {
-                w.WriteStartObject();
-                w.WriteString("name", name);
-                w.WriteStartArray("maps");
-                foreach (InputActionMap m in maps)
-                {
-                    w.WriteStartObject();
-                    w.WriteString("name", m.name);
-                    w.WriteString("id", m.id.ToString());
-                    w.WriteStartArray("actions");
-                    foreach (InputAction a in m.actionArr)
-                    {
-                        w.WriteStartObject();
-                        w.WriteString("name", a.name); w.WriteString("type", a.type.ToString()); w.WriteString("id", a.id.ToString());
-                        w.WriteString("expectedControlType", a.expectedControlType); w.WriteString("processors", a.processors);
-                        w.WriteString("interactions", a.interactions); w.WriteBoolean("initialStateCheck", a.initialStateCheck);
-                        w.WriteEndObject();
-                    }
-                    w.WriteEndArray();
-                    w.WriteStartArray("bindings");
-                    foreach (InputBinding b in m.bindingArr)
-                    {
-                        w.WriteStartObject();
-                        w.WriteString("name", b.name); w.WriteString("id", b.id.ToString()); w.WriteString("path", b.path);
-                        w.WriteString("interactions", b.interactions); w.WriteString("processors", b.processors); w.WriteString("groups", b.groups);
-                        w.WriteString("action", b.action); w.WriteBoolean("isComposite", b.isComposite); w.WriteBoolean("isPartOfComposite", b.isPartOfComposite);
-                        w.WriteEndObject();
-                    }
-                    w.WriteEndArray();
-                    w.WriteEndObject();
-                }
-                w.WriteEndArray();
-                w.WritePropertyName("controlSchemes");
-                w.WriteRawValue(schemesJson);
-                w.WriteEndObject();
-            }
-            return Encoding.UTF8.GetString(ms.ToArray());
-        }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine.InputSystem
         public string path { get; set; }
         public string overridePath { get; set; }
         public string interactions { get; set; }
-        public string processors { get; set; }
         public string groups { get; set; }
         public string action { get; set; }
         public bool isComposite { get; set; }

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine.InputSystem
 {
-    // Input given here reaches the controls in a later frame's input update (before Update), one step after another:
-    // a press is down for its frames and up before the next step starts. An action name ("Interact" or "Player/Interact")
-    // presses the control of its first binding on the device in use (overrides followed); every enabled action bound
-    // to that control reacts, as with a real key.
+    // Input reaches the controls at a later frame's input update, one step after another; an action name presses the
+    // control of its first binding on the device in use, so every action bound to that control reacts, as to a real key.
     public static class InputHost
     {
         // Keyboard and mouse (false, the start) or a gamepad (true, plugged in if none): the bindings names press.

@@ -38,7 +38,6 @@ namespace UnityEngine.InputSystem
         }
 
         public string defaultActionMap { get; set; }
-        public string currentControlScheme => asset ? asset.SchemeFor(InputSystem.usePad ? "<Gamepad>" : "<Keyboard>") : null;
 
         // Until set, the default map (or the first one).
         public InputActionMap currentActionMap

@@ -1,4 +1,4 @@
-// Stand-in for PigeonCoopToolkit.Effects.Trails (TrailRenderer_Base, SmokeTrail, PCTrailRendererData): trail settings kept, nothing drawn.
+// Stand-in for PigeonCoopToolkit.Effects.Trails (TrailRenderer_Base, PCTrailRendererData): trail settings kept, nothing drawn.
 using System;
 using UnityEngine;
 
@@ -15,6 +15,4 @@ namespace PigeonCoopToolkit.Effects.Trails
         public PCTrailRendererData TrailData = new PCTrailRendererData();
         public bool Emit;
     }
-
-    public class SmokeTrail : TrailRenderer_Base { }
 }

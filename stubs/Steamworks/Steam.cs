@@ -6,26 +6,15 @@ namespace Steamworks
 {
     public static class SteamClient
     {
-        public static bool IsValid { get; private set; }
-
-        static SteamClient()
-        {
-            EngineLoop.OnReset += () => IsValid = false;
-        }
-
         public static void Init(uint appid, bool asyncCallbacks = true)
         {
-            IsValid = true;
             Debug.Log("[Steam] signed in (app " + appid + ")");
         }
 
         // Nothing arrives asynchronously here: every call has its result at once.
         public static void RunCallbacks() { }
 
-        public static void Shutdown()
-        {
-            IsValid = false;
-        }
+        public static void Shutdown() { }
     }
 
     public static class SteamUserStats
@@ -67,12 +56,6 @@ namespace Steamworks.Data
         {
             if (SteamUserStats.unlocked.Add(Name)) Debug.Log("[Steam] achievement " + Name + " unlocked");
             if (apply) SteamUserStats.StoreStats();
-            return true;
-        }
-
-        public bool Clear()
-        {
-            if (SteamUserStats.unlocked.Remove(Name)) Debug.Log("[Steam] achievement " + Name + " cleared");
             return true;
         }
     }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.AnimationCurve and Keyframe: keys evaluated with Hermite (tangent) interpolation.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -21,21 +20,6 @@ namespace UnityEngine
         public AnimationCurve() { keys = new Keyframe[0]; }
         public AnimationCurve(params Keyframe[] keys) { this.keys = (Keyframe[])keys.Clone(); Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time)); }
 
-        public int length => keys.Length;
-        public Keyframe this[int index] => keys[index];
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-        public int AddKey(Keyframe key)
-        {
-            var l = new List<Keyframe>(keys);
-            int i = l.FindIndex(k => k.time > key.time);
-            if (i < 0) i = l.Count;
-            l.Insert(i, key);
-            keys = l.ToArray();
-            return i;
-        }
-
         public float Evaluate(float time)
         {
             if (keys.Length == 0) return 0f;
@@ -52,16 +36,7 @@ namespace UnityEngine
                  + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
         }
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float s = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
-        }
-
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
             => new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-            => new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
     }
 }

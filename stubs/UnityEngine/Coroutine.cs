@@ -203,9 +203,6 @@ namespace UnityEngine
             entries.RemoveAll(e => e.cancelled);
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-            => entries.Exists(e => !e.cancelled && e.target == target && (method == null || e.method == method));
-
         internal static void Run()
         {
             foreach (Entry e in entries.ToArray())

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Debug
     {
@@ -11,32 +11,21 @@ namespace UnityEngine
         public static bool ConsoleOutput = true;
 
         public static void Log(object message) => Write(message, LogType.Log, "");
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Write(message, LogType.Warning, "");
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write(message, LogType.Error, "");
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception)
         {
             if (ConsoleOutput) Console.WriteLine("[Exception] " + exception);
             Application.RaiseLog(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
         }
 
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void Assert(bool condition) { if (!condition) Write("Assertion failed", LogType.Assert, ""); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(message, LogType.Assert, ""); }
-
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 
         static void Write(object message, LogType type, string stackTrace)
         {

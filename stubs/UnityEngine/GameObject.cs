@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> comps = new List<Component>();
@@ -19,12 +17,6 @@ namespace UnityEngine
         public GameObject(string name) : this(name, EngineLoop.CreationScene(), typeof(Transform))
         {
             EngineLoop.RefreshActive(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name, EngineLoop.CreationScene(), Array.IndexOf(components, typeof(RectTransform)) >= 0 ? typeof(RectTransform) : typeof(Transform))
-        {
-            EngineLoop.RefreshActive(this);
-            foreach (Type t in components) if (t != typeof(Transform) && t != typeof(RectTransform)) AddComponent(t);
         }
 
         internal GameObject(string name, SceneData scene, Type transformType)
@@ -90,12 +82,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var l = new List<T>();
@@ -109,16 +95,8 @@ namespace UnityEngine
             foreach (Component c in comps) if (!c.destroyed && c is T t) results.Add(t);
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            var l = new List<Component>();
-            foreach (Component c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) l.Add(c);
-            return l.ToArray();
-        }
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 
         // The object itself is always searched; its children only when active (or includeInactive).
         public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -145,13 +123,6 @@ namespace UnityEngine
             return r;
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var l = new List<Component>();
-            CollectInChildren(type, includeInactive, l);
-            return l.ToArray();
-        }
-
         void CollectInChildren(Type type, bool includeInactive, List<Component> l)
         {
             if (!includeInactive && !activeInHier) return;
@@ -161,7 +132,6 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
 
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
@@ -174,50 +144,20 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
+        public void SendMessage(string methodName) => SendMessage(methodName, null);
 
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var l = new List<T>();
-            for (Transform t = tr; t != null; t = t.parentTr)
-            {
-                if (!includeInactive && !t.gameObject.activeInHier) continue;
-                foreach (Component c in t.gameObject.comps) if (!c.destroyed && c is T x) l.Add(x);
-            }
-            return l.ToArray();
-        }
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName, object value)
         {
             bool got = activeInHier && MessageDispatch.Deliver(this, methodName, value);
-            if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            if (!got) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void SendMessageUpwards(string methodName) => SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessageUpwards(string methodName, object value) => SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+        public void SendMessageUpwards(string methodName)
         {
             bool got = false;
             for (Transform t = tr; t != null; t = t.parentTr)
-                if (t.gameObject.activeInHier) got |= MessageDispatch.Deliver(t.gameObject, methodName, value);
-            if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool got = false;
-            foreach (Transform t in tr.GetComponentsInChildren<Transform>()) got |= MessageDispatch.Deliver(t.gameObject, methodName, parameter);
-            if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+                if (t.gameObject.activeInHier) got |= MessageDispatch.Deliver(t.gameObject, methodName, null);
+            if (!got) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
         public static GameObject Find(string name)
@@ -235,19 +175,10 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject g in EngineLoop.AllGameObjects()) if (g.activeInHier && g.tagName == tag) return g;
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var l = new List<GameObject>();
-            foreach (GameObject g in EngineLoop.AllGameObjects()) if (g.activeInHier && g.tagName == tag) l.Add(g);
-            return l.ToArray();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources and TextAsset: assets read from data/Resources under the app folder, or registered by the host.
+// Stand-in for UnityEngine.Resources and TextAsset: assets read from data/Resources under the app folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,8 +16,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { data = bytes; }
 
         public string text => new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF');
-        public byte[] bytes => data;
-        public long dataSize => data.Length;
         public override string ToString() => text;
     }
 
@@ -31,7 +29,6 @@ namespace UnityEngine
         }
 
         static readonly List<Loader> loaders = new List<Loader>();
-        static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
         static readonly string[] textExts = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".fnt" };
 
@@ -42,19 +39,10 @@ namespace UnityEngine
         internal static void AddLoader(Type assetType, string extension, Func<string, Type, Object> load)
             => loaders.Add(new Loader { type = assetType, ext = extension, load = load });
 
-        // Host: an asset made in code, returned by Load(path) (a GameObject also answers Load<SomeComponent>).
-        public static void Register(string path, Object asset) => registered[path] = asset;
-
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         public static Object Load(string path, Type type)
         {
-            if (registered.TryGetValue(path, out Object r) && r)
-            {
-                if (type.IsInstanceOfType(r)) return r;
-                if (r is GameObject g && typeof(Component).IsAssignableFrom(type)) return g.GetComponent(type);
-            }
             string key = path + "|" + type.FullName;
             if (cache.TryGetValue(key, out Object c) && c) return c;
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType) RuntimeHelpers.RunClassConstructor(t.TypeHandle);
@@ -74,28 +62,8 @@ namespace UnityEngine
             return o;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var list = new List<T>();
-            string dir = Path.Combine(Root, path.Replace('/', Path.DirectorySeparatorChar));
-            var seen = new HashSet<string>();
-            if (Directory.Exists(dir))
-                foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-                {
-                    string rel = Path.GetRelativePath(Root, f);
-                    rel = Path.ChangeExtension(rel, null).Replace(Path.DirectorySeparatorChar, '/');
-                    if (!seen.Add(rel)) continue;
-                    if (Load(rel, typeof(T)) is T t) list.Add(t);
-                }
-            string prefix = path.TrimEnd('/') + "/";
-            foreach (var kv in registered)
-                if ((path == "" || kv.Key.StartsWith(prefix)) && Load(kv.Key, typeof(T)) is T t && !list.Contains(t)) list.Add(t);
-            return list.ToArray();
-        }
-
         internal static void ResetState()
         {
-            registered.Clear();
             cache.Clear();
         }
     }

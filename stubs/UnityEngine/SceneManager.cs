@@ -27,8 +27,6 @@ namespace UnityEngine
         bool allow = true;
 
         public bool isDone { get; private set; }
-        public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get => allow; set => allow = value; }
 
         public event Action<AsyncOperation> completed
@@ -40,7 +38,6 @@ namespace UnityEngine
         internal void Complete()
         {
             isDone = true;
-            progress = 1f;
             onCompleted?.Invoke(this);
         }
     }
@@ -57,11 +54,9 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
 
         public string name => data?.name;
-        public string path => data?.path ?? "";
         public int buildIndex => data?.buildIndex ?? -1;
         public bool isLoaded => data != null && data.valid && data.loaded;
         public int handle => data?.handle ?? 0;
-        public int rootCount => data?.roots.Count ?? 0;
         public bool IsValid() => data != null && data.valid;
 
         public GameObject[] GetRootGameObjects()
@@ -106,7 +101,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => EngineLoop.scenes.Count;
-        public static int sceneCountInBuildSettings => buildNames.Count;
 
         public static Scene GetActiveScene() => new Scene(EngineLoop.ActiveScene());
 
@@ -140,11 +134,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneBuildIndex, mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-            => sceneBuildIndex >= 0 && sceneBuildIndex < buildNames.Count ? LoadSceneAsync(buildNames[sceneBuildIndex], mode) : null;
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -175,7 +164,7 @@ namespace UnityEngine.SceneManagement
             foreach (Pending p in pending.ToArray())
             {
                 if (p.frame >= Time.frameCount) continue;
-                if (p.unload == null && !p.op.allowSceneActivation) { p.op.progress = 0.9f; continue; }
+                if (p.unload == null && !p.op.allowSceneActivation) continue;
                 pending.Remove(p);
                 if (p.unload != null)
                 {

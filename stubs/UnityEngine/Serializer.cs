@@ -1,5 +1,4 @@
-// Stand-in for the engine serializer's effect on a scene-loaded object: which fields are serialized, and the
-// values it leaves in null ones ("" , empty arrays/lists, new [Serializable] instances, blank engine placeholders).
+// Stand-in for the engine serializer's effect on a scene-loaded object: which fields it serializes, what it leaves in null ones.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -117,9 +116,7 @@ namespace UnityEngine
             return o;
         }
 
-        // A blank engine object named after the field: GameObjects and components in the owner's scene, active,
-        // at the root, far from the play area so a placeholder collider touches nothing; other assets (Sprite,
-        // AudioClip, Material...) as bare instances.
+        // A blank engine object named after the field: GameObjects and components far off in the owner's scene, assets bare.
         static Object Placeholder(Type t, string fieldName, Component owner)
         {
             if (t.IsAbstract)

@@ -10,11 +10,9 @@ namespace UnityEngine
 
         public static float time => (float)(inFixed ? fixedT : scaled);
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
-        public static float unscaledTime => (float)unscaled;
         public static float unscaledDeltaTime => udt;
         public static float realtimeSinceStartup => (float)unscaled;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => (float)fixedT;
         public static float smoothDeltaTime => smooth;
         public static int frameCount => frames;
         public static float timeSinceLevelLoad => (float)(scaled - levelLoad);

@@ -11,7 +11,7 @@ namespace XNode
     {
         public enum ShowBackingValue { Never, Unconnected, Always }
         public enum ConnectionType { Multiple, Override }
-        public enum TypeConstraint { None, Inherited, Strict }
+        public enum TypeConstraint { None = 0, Strict = 2 }
 
         [AttributeUsage(AttributeTargets.Field)]
         public class InputAttribute : Attribute
@@ -19,7 +19,6 @@ namespace XNode
             public ShowBackingValue backingValue = ShowBackingValue.Unconnected;
             public ConnectionType connectionType = ConnectionType.Multiple;
             public TypeConstraint typeConstraint = TypeConstraint.None;
-            public bool dynamicPortList;
         }
 
         [AttributeUsage(AttributeTargets.Field)]
@@ -28,7 +27,6 @@ namespace XNode
             public ShowBackingValue backingValue = ShowBackingValue.Always;
             public ConnectionType connectionType = ConnectionType.Multiple;
             public TypeConstraint typeConstraint = TypeConstraint.None;
-            public bool dynamicPortList;
         }
 
         [AttributeUsage(AttributeTargets.Class)]
@@ -56,12 +54,9 @@ namespace XNode
 
         protected virtual void Init() { }
 
-        public IEnumerable<NodePort> Ports => ports;
         public IEnumerable<NodePort> Outputs => Select(p => p.IsOutput);
-        public IEnumerable<NodePort> Inputs => Select(p => p.IsInput);
         public IEnumerable<NodePort> DynamicPorts => Select(p => p.IsDynamic);
         public IEnumerable<NodePort> DynamicOutputs => Select(p => p.IsDynamic && p.IsOutput);
-        public IEnumerable<NodePort> DynamicInputs => Select(p => p.IsDynamic && p.IsInput);
 
         IEnumerable<NodePort> Select(Predicate<NodePort> match)
         {
@@ -112,12 +107,6 @@ namespace XNode
 
         // The value an output port hands to the inputs connected to it.
         public virtual object GetValue(NodePort port) => null;
-
-        public T GetInputValue<T>(string fieldName, T fallback = default)
-        {
-            NodePort p = GetPort(fieldName);
-            return p != null && p.IsConnected ? p.GetInputValue<T>() : fallback;
-        }
 
         public T[] GetInputValues<T>(string fieldName, params T[] fallback)
         {

@@ -17,7 +17,6 @@ namespace XNode
         public Node.ConnectionType connectionType { get; }
         public Node.TypeConstraint typeConstraint { get; }
         public bool IsDynamic { get; }
-        public bool IsStatic => !IsDynamic;
         public bool IsInput => direction == IO.Input;
         public bool IsOutput => direction == IO.Output;
 

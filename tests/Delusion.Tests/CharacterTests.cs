@@ -7,12 +7,12 @@ using Xunit;
 using static Delusion.Example.Ui;
 
 // Shared by the character tests: a new game played through character creation (youth Might, career Guile,
-// downfall Wisdom unless told otherwise), the notes shown and the log, and the scene pieces the jobs use.
+// downfall Wisdom), the notes shown and the log, and the scene pieces the jobs use.
 public abstract class CharacterTest : HostTest
 {
     protected readonly List<string> Notes = new List<string>(), Logs = new List<string>();
 
-    protected void Play(Action<GameObject> scene = null, params string[] story)
+    protected void Play(Action<GameObject> scene = null)
     {
         Debug.ConsoleOutput = false;
         Application.logMessageReceived += (m, s, t) => Logs.Add(t + ": " + m);
@@ -20,13 +20,8 @@ public abstract class CharacterTest : HostTest
         Assert.True(Host.Boot());
         Assert.True(Host.NewGame());
         Assert.True(GameHost.RunUntil(() => GameHost.FindClickable("QuestNoteExit") != null, 10f));
-        var w = Go("CharNoteWatch").AddComponent<CharNoteWatch>();
-        w.notes = Notes;
-        UnityEngine.Object.DontDestroyOnLoad(w.gameObject);
-        if (story.Length == 0) story = new[] { "CharStory1", "CharStory2", "CharStory3" };
-        foreach (string b in new[] { "QuestNoteExit" }.Concat(story)) { Assert.True(GameHost.Click(b)); GameHost.Step(2); }
-        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING, 10f));
-        GameHost.Wait(0.5f);
+        WatchNotes(Notes);
+        CreateCharacter(pause: 2f / 60f);   // clicks 2 frames apart: the vitals test's fatigue timing depends on it
     }
 
     protected static DelusionStats St => MonoSingleton<DelusionStats>.Instance;
@@ -107,18 +102,6 @@ public abstract class CharacterTest : HostTest
 }
 
 // Records each note as DelusionNote shows it.
-public class CharNoteWatch : MonoBehaviour
-{
-    public List<string> notes;
-    bool shown;
-    void LateUpdate()
-    {
-        DelusionNote n = MonoSingleton<DelusionNote>.Instance;
-        if (n.noteIsDisplaying && (!shown || notes.Count == 0 || notes[notes.Count - 1] != n.displayText.text)) notes.Add(n.displayText.text);
-        shown = n.noteIsDisplaying;
-    }
-}
-
 public class CharacterTests : CharacterTest
 {
     // A blade (a trap's or enemy's weapon collider) that hits the player's damage trigger when switched on.
@@ -544,13 +527,7 @@ public class CharacterTests : CharacterTest
         Play(s => { shrine = Shrine(s.transform, SkillType.Health, 10, 60f); });
         Use(shrine);
         Assert.Equal(133, Cs.maxHealth.GetValue());
-        GameHost.Press("Menu");
-        Assert.True(GameHost.Click("ReturnTitleButton"));
-        Assert.True(GameHost.Click("Accept"));
-        Assert.True(GameHost.RunUntil(() => Host.AtTitle, 10f));
-        GameHost.Wait(1f);
-        Assert.True(GameHost.Click("PlayButton") && GameHost.Click("SlotOne"));
-        Assert.True(GameHost.RunUntil(() => Host.InGame, 30f));
+        SaveAndContinue();
         Assert.Equal(1, Count("HEALTH"));
         Assert.Equal(133, Cs.maxHealth.GetValue());
         GameHost.Wait(61f);

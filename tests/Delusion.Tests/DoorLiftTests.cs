@@ -22,22 +22,7 @@ public class DoorLiftTests : HostTest
         Host.Extend[GameHost.MainScene] = s => scene();
         Assert.True(Host.Boot());
         Assert.True(Host.NewGame());
-        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.BOOK, 5f));
-        foreach (string b in new[] { "QuestNoteExit", "CharStory1", "CharStory2", "CharStory3" }) { Assert.True(GameHost.Click(b)); GameHost.Wait(0.2f); }
-        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING, 5f));
-        GameHost.Wait(0.5f);
-    }
-
-    // Pause, return to title (the game saves), then continue the slot.
-    void SaveAndContinue()
-    {
-        GameHost.Press("Menu");
-        Assert.True(GameHost.Click("ReturnTitleButton") && GameHost.Click("Accept"));
-        Assert.True(GameHost.RunUntil(() => Host.AtTitle, 10f));
-        GameHost.Wait(1f);
-        Assert.True(GameHost.Click("PlayButton") && GameHost.Click("SlotOne"));
-        Assert.True(GameHost.RunUntil(() => Host.InGame, 30f));
-        GameHost.Wait(1f);
+        CreateCharacter();
     }
 
     static T Find<T>(string name) where T : Component => UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name);

@@ -230,10 +230,7 @@ public class EnemyTests : HostTest
         };
         Assert.True(Host.Boot());
         Assert.True(Host.NewGame("SlotOne", difficulty));
-        Until(() => State == DelusionManager.GameState.BOOK, 5f);
-        foreach (string b in new[] { "QuestNoteExit", "CharStory1", "CharStory2", "CharStory3" }) { Assert.True(Click(b)); Wait(0.2f); }
-        Until(() => State == DelusionManager.GameState.RUNNING, 5f);
-        Wait(0.5f);
+        CreateCharacter();
     }
 
     bool Logged(string text) => log.Any(l => l.Contains(text));
@@ -380,15 +377,7 @@ public class EnemyTests : HostTest
         Until(() => !b.Enemy.activeSelf, 10f);
         Assert.True(Logged("Encounter: Toggling Enemies: False"));
 
-        Press("Menu");
-        Assert.True(Click("ReturnTitleButton"));
-        Assert.True(Click("Accept"));
-        Until(() => Host.AtTitle, 10f);
-        Wait(1f);
-        Assert.True(Click("PlayButton"));
-        Assert.True(Click("SlotOne"));
-        Until(() => Host.InGame, 30f);
-        Wait(0.5f);
+        SaveAndContinue();
         a = rigs[1];
         b = rigs[2];
         Move(0f, 1f);

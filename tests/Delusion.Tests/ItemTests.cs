@@ -24,11 +24,8 @@ public abstract class ItemsTest : HostTest
         bool started = Host.NewGame() && GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.BOOK, 10f);
         if (!started) Dump();
         Assert.True(started);
-        foreach (string b in new[] { "QuestNoteExit", "CharStory1", "CharStory2", "CharStory3" }) GameHost.Click(b);
-        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING, 10f));
-        var w = Go("NoteWatch").AddComponent<NoteWatch>();
-        w.notes = Notes;
-        UnityEngine.Object.DontDestroyOnLoad(w.gameObject);
+        CreateCharacter();
+        WatchNotes(Notes);
     }
 
     protected static DelusionInventory Inv => MonoSingleton<DelusionInventory>.Instance;
@@ -89,18 +86,6 @@ public abstract class ItemsTest : HostTest
 }
 
 // Records each note as DelusionNote shows it.
-public class NoteWatch : MonoBehaviour
-{
-    public List<string> notes;
-    bool shown;
-    void LateUpdate()
-    {
-        DelusionNote n = MonoSingleton<DelusionNote>.Instance;
-        if (n.noteIsDisplaying && (!shown || notes.Count == 0 || notes[notes.Count - 1] != n.displayText.text)) notes.Add(n.displayText.text);
-        shown = n.noteIsDisplaying;
-    }
-}
-
 public class ItemTests : ItemsTest
 {
     public ItemTests(ITestOutputHelper o) { Out = o; }

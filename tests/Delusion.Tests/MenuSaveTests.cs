@@ -27,25 +27,7 @@ public class MenuSaveTests : HostTest
     {
         Assert.True(Host.NewGame(slot, mode));
         CreateCharacter();
-    }
-
-    void CreateCharacter()
-    {
-        foreach (string button in new[] { "QuestNoteExit", "CharStory1", "CharStory2", "CharStory3" })
-            Assert.True(GameHost.RunUntil(() => GameHost.FindClickable(button) != null, 5f) && GameHost.Click(button), button);
-        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING
-            && Gui.gamePanelState == DelusionGUI.GamePanelState.inactive, 5f));
-    }
-
-    // Pause, return to title, accept: the game saves and the title shows again (its scene switch blocks another
-    // for 1 s).
-    void ReturnToTitle()
-    {
-        GameHost.Press("Menu");
-        Assert.True(GameHost.Click("ReturnTitleButton"));
-        Assert.True(GameHost.Click("Accept"));
-        Assert.True(GameHost.RunUntil(() => Host.AtTitle, 10f));
-        GameHost.Wait(1f);
+        Assert.True(GameHost.RunUntil(() => Gui.gamePanelState == DelusionGUI.GamePanelState.inactive, 5f));
     }
 
     // A2: a corrupt slot file is refused with its note and nothing loads; an empty slot asks the difficulty and
@@ -144,9 +126,7 @@ public class MenuSaveTests : HostTest
         Assert.Null(Inventory.GetItemFromInvAnyRarity("compass"));
         Assert.False(Save.Facts.GetFact("MenuSaveFact", out int _));
 
-        Assert.True(GameHost.Click("PlayButton") && GameHost.Click("SlotOne"));
-        Assert.True(GameHost.RunUntil(() => Host.InGame, 30f));
-        GameHost.Wait(2f);
+        ContinueSlotOne();
         Assert.Equal(DelusionGUI.GamePanelState.inactive, Gui.gamePanelState);
         Assert.Equal(1, Inventory.GetItemFromInvAnyRarity("compass").amount);
         Assert.Equal((coin, youth, world), (Stats.coin, Stats.charStoryYouth, Stats.charWorldState));

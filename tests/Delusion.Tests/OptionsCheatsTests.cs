@@ -22,9 +22,7 @@ public class OptionsCheatsTests : HostTest
     {
         if (boot) Assert.True(Host.Boot());
         Assert.True(Host.NewGame(slot, difficulty));
-        Assert.True(GameHost.RunUntil(() => GameHost.FindClickable("QuestNoteExit") != null, 10f));
-        foreach (string b in new[] { "QuestNoteExit", "CharStory1", "CharStory2", "CharStory3" }) { Assert.True(GameHost.Click(b)); GameHost.Wait(0.5f); }
-        Assert.True(GameHost.RunUntil(() => Host.InGame, 10f));
+        CreateCharacter();
     }
 
     // A resolution entry of the list, clicked by its label (the entries are copies of one prefab).

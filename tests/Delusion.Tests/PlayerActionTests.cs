@@ -19,10 +19,7 @@ public class PlayerActionTests : HostTest
         if (rig != null) Host.Extend[GameHost.MainScene] = s => rig(Host);
         Assert.True(Host.Boot());
         Assert.True(Host.NewGame());
-        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.BOOK, 5f));
-        Assert.True(GameHost.Click("QuestNoteExit"));
-        foreach (char c in story) Assert.True(GameHost.Click("CharStory" + c));
-        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING, 5f));
+        CreateCharacter(story);
     }
 
     static ItemInstance Give(string id, int amount = 1, ItemRarity rarity = ItemRarity.Common, EquippedSlot slot = EquippedSlot.None)

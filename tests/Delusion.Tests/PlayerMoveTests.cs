@@ -18,10 +18,7 @@ public class PlayerMoveTests : HostTest
     {
         Assert.True(Host.Boot());
         Assert.True(Host.NewGame());
-        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.BOOK, 5f));
-        foreach (string b in new[] { "QuestNoteExit", "CharStory1", "CharStory2", "CharStory3" }) { Assert.True(GameHost.Click(b)); GameHost.Wait(0.2f); }
-        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING, 5f));
-        GameHost.Wait(0.5f);
+        CreateCharacter();
     }
 
     static Transform Box(string name, Vector3 centre, Vector3 size, string tag = null, bool trigger = false)

@@ -26,10 +26,7 @@ public abstract class QuestHostTest : HostTest
         Assert.True(Host.Boot());
         Application.logMessageReceived += Log;
         Assert.True(Host.NewGame());
-        Assert.True(GameHost.RunUntil(() => GameHost.FindClickable("QuestNoteExit") != null, 10f));
-        foreach (string b in new[] { "QuestNoteExit", "CharStory1", "CharStory2", "CharStory3" }) { Assert.True(GameHost.Click(b)); GameHost.Wait(0.5f); }
-        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING, 10f));
-        GameHost.Wait(1f);
+        CreateCharacter();
     }
 
     protected static FactDB Facts => MonoSingleton<DelusionSave>.Instance.Facts;
@@ -226,14 +223,7 @@ public class QuestTests : QuestHostTest
         Assert.Equal(40, Stage("mainQuest"));
         Assert.Null(Held("journal"));
 
-        GameHost.Press("Menu");
-        Assert.True(GameHost.Click("ReturnTitleButton"));
-        Assert.True(GameHost.Click("Accept"));
-        Assert.True(GameHost.RunUntil(() => Host.AtTitle, 10f));
-        GameHost.Wait(1f);
-        Assert.True(GameHost.Click("PlayButton") && GameHost.Click("SlotOne"));
-        Assert.True(GameHost.RunUntil(() => Host.InGame, 30f));
-        GameHost.Wait(2f);
+        SaveAndContinue();
         Assert.Equal(40, Stage("mainQuest"));
         Assert.True(Tasks.GetPlayerTask("ignaviusTea").isComplete && Tasks.GetPlayerTask("castle").isComplete);
         Assert.Equal(30, Coin);

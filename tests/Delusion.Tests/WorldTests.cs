@@ -156,19 +156,6 @@ public class WorldTests : QuestHostTest
         GameHost.Wait(2f);
     }
 
-    // Pause, return to the title (saving) and continue the game in slot one.
-    void Continue()
-    {
-        GameHost.Wait(1f);
-        GameHost.Press("Menu");
-        Assert.True(GameHost.Click("ReturnTitleButton") && GameHost.Click("Accept"));
-        Assert.True(GameHost.RunUntil(() => Host.AtTitle, 15f));
-        GameHost.Wait(1.5f);
-        Assert.True(GameHost.Click("PlayButton") && GameHost.Click("SlotOne"));
-        Assert.True(GameHost.RunUntil(() => Host.InGame, 15f));
-        GameHost.Wait(1f);
-    }
-
     // H3: the wheel takes the helm; the ship flies into dock B's range and docks; the anchor drops, its base lets the
     // player down and the rope takes them up; Ship_Exit leaves the helm; warps on death and on the deed; save and load.
     // Mistakes: the anchor base with the anchor up; Ship_Interact with no dock in range.
@@ -233,7 +220,7 @@ public class WorldTests : QuestHostTest
         Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING, 15f));
         GameHost.Wait(1f);
 
-        Continue();
+        SaveAndContinue();
         Assert.True(ship.data.hasEverAppeared);
         Assert.True(AtDock(dockA));
 
@@ -247,7 +234,7 @@ public class WorldTests : QuestHostTest
         Assert.NotNull(Held("deedAirship"));
         Assert.True(GameHost.RunUntil(() => ship.data.dockId == "B", 5f));
         Assert.True(AtDock(dockB));
-        Continue();
+        SaveAndContinue();
         Assert.True(AtDock(dockB));
     }
 
@@ -631,7 +618,7 @@ public class WorldTests : QuestHostTest
         int best = Int("CrystalSkullFastestTime");
         Assert.True(best < first);
         string sign = master.signText.text;
-        Continue();
+        SaveAndContinue();
         Assert.True(master.challengeComplete);
         Assert.Equal(CrystalSkull_Master.CrystalSkullState.complete, skull1.skullState);
         Assert.Equal(sign, master.signText.text);

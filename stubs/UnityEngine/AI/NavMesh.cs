@@ -8,7 +8,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public bool hit { get; set; }
     }
 
     public sealed class NavMeshPath
@@ -16,15 +15,11 @@ namespace UnityEngine.AI
         internal Vector3[] points = new Vector3[0];
         internal OffMeshLink[] links = new OffMeshLink[0];   // per corner: the link entered at that corner
         internal NavMeshPathStatus state = NavMeshPathStatus.PathInvalid;
-
-        public Vector3[] corners => (Vector3[])points.Clone();
-        public NavMeshPathStatus status => state;
     }
 
     public struct OffMeshLinkData
     {
         public bool valid { get; internal set; }
-        public bool activated { get; internal set; }
         public Vector3 startPos { get; internal set; }
         public Vector3 endPos { get; internal set; }
         public OffMeshLink offMeshLink { get; internal set; }
@@ -52,7 +47,7 @@ namespace UnityEngine.AI
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
 

@@ -102,7 +102,7 @@ namespace UnityEngine.AI
 
         OffMeshLinkData LinkAt(int i) => new OffMeshLinkData
         {
-            valid = true, activated = path.links[i].activated, offMeshLink = path.links[i], startPos = path.points[i], endPos = path.points[i + 1]
+            valid = true, offMeshLink = path.links[i], startPos = path.points[i], endPos = path.points[i + 1]
         };
 
         void Step(float dt)

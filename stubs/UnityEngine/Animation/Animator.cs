@@ -23,13 +23,11 @@ namespace UnityEngine
         {
             fullPathHash = state.fullHash;
             shortNameHash = state.shortHash;
-            length = state.length;
             this.normalizedTime = normalizedTime;
         }
 
         readonly int fullPathHash, shortNameHash;
         public float normalizedTime { get; }
-        public float length { get; }
 
         public bool IsName(string name)
         {
@@ -45,10 +43,9 @@ namespace UnityEngine
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    // Each frame (after Update) every layer: a Play asked for is entered, else the first transition whose conditions
-    // hold is taken (triggers consumed), then the state's time runs, its events fire and OnStateUpdate is called.
-    // Enabling the Animator (again) restarts it at the default states with the default parameters, as Unity does.
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    // Each frame after Update, per layer: an asked-for Play or the first transition that holds (triggers consumed) is
+    // taken, then the state's time, events and OnStateUpdate run. Enabling restarts it at its defaults, as Unity does.
+    public enum AnimatorUpdateMode { Normal = 0, UnscaledTime = 2 }
 
     public class Animator : Behaviour
     {
@@ -77,7 +74,6 @@ namespace UnityEngine
         public AnimatorUpdateMode updateMode { get; set; }
 
         [NonSerialized] readonly Dictionary<int, float> values = new Dictionary<int, float>();
-        [NonSerialized] readonly Dictionary<int, float> weights = new Dictionary<int, float>();
         [NonSerialized] readonly Dictionary<StateMachineBehaviour, StateMachineBehaviour> copies = new Dictionary<StateMachineBehaviour, StateMachineBehaviour>();
         [NonSerialized] Run[] runs;
 
@@ -106,7 +102,6 @@ namespace UnityEngine
             runs = null;
             if (controller == null) return;
             values.Clear();
-            weights.Clear();
             foreach (var kv in controller.parameters) values[StringToHash(kv.Key)] = kv.Value;
             runs = new Run[controller.layers.Count];
             for (int i = 0; i < runs.Length; i++) runs[i] = new Run { state = controller.layers[i].Default, entering = true, fromStart = true };
@@ -120,7 +115,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => values[StringToHash(name)] = value;
         public int GetInteger(string name) => (int)Value(StringToHash(name));
         public void SetFloat(string name, float value) => values[StringToHash(name)] = value;
-        public float GetFloat(string name) => Value(StringToHash(name));
 
         // Damped: moves toward value by deltaTime / dampTime of the way.
         public void SetFloat(string name, float value, float dampTime, float deltaTime)
@@ -132,8 +126,7 @@ namespace UnityEngine
 
         float Value(int id) => values.TryGetValue(id, out float v) ? v : 0f;
 
-        public void SetLayerWeight(int layerIndex, float weight) => weights[layerIndex] = weight;
-        public float GetLayerWeight(int layerIndex) => weights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f;
+        public void SetLayerWeight(int layerIndex, float weight) { }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
 
@@ -231,8 +224,6 @@ namespace UnityEngine
             {
                 case 0: case 1: return v != 0f;
                 case 2: return v == 0f;
-                case 3: return v > c.threshold;
-                case 4: return v < c.threshold;
                 default: return (int)v == (int)c.threshold;
             }
         }

@@ -96,8 +96,6 @@ namespace UnityEngine
         public AnimatorTransition ExitTime(float normalizedTime = 1f) { exitTime = normalizedTime; return this; }
         public AnimatorTransition Trigger(string parameter) => Add(parameter, 0, 0f);
         public AnimatorTransition If(string parameter, bool value = true) => Add(parameter, value ? 1 : 2, 0f);
-        public AnimatorTransition Greater(string parameter, float threshold) => Add(parameter, 3, threshold);
-        public AnimatorTransition Less(string parameter, float threshold) => Add(parameter, 4, threshold);
         public AnimatorTransition Equal(string parameter, int value) => Add(parameter, 5, value);
 
         AnimatorTransition Add(string parameter, int mode, float threshold)

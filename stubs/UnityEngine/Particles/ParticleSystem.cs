@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem: emits for main.duration (again if looping), then its particles live out startLifetime; nothing drawn.
+// Stand-in for UnityEngine.ParticleSystem: emits for its duration (again if looping), then its particles live out their lifetime; nothing drawn.
 using System;
 
 namespace UnityEngine
@@ -11,21 +11,6 @@ namespace UnityEngine
         [NonSerialized] float time, lifeLeft;
 
         static ParticleSystem() { EngineLoop.AnimationStep += dt => { foreach (ParticleSystem p in EngineLoop.ActiveComponents<ParticleSystem>()) p.Advance(dt); }; }
-
-        // Host: the main module's settings (a view on this system, as in Unity).
-        public MainModule main => new MainModule(this);
-
-        public struct MainModule
-        {
-            readonly ParticleSystem ps;
-
-            internal MainModule(ParticleSystem ps) { this.ps = ps; }
-
-            public float duration { get => ps.duration; set => ps.duration = value; }
-            public bool loop { get => ps.loop; set => ps.loop = value; }
-            public float startLifetime { get => ps.startLifetime; set => ps.startLifetime = value; }
-            public bool playOnAwake { get => ps.playOnAwake; set => ps.playOnAwake = value; }
-        }
 
         // Play, Stop and IsAlive act on this system and the ones below it, as Unity's withChildren default does.
         public void Play()

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     [Flags]
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
     public class CharacterController : Collider
     {
@@ -20,11 +20,8 @@ namespace UnityEngine
         public float minMoveDistance { get; set; } = 0.001f;
 
         [NonSerialized] CollisionFlags flags;
-        [NonSerialized] Vector3 vel;
 
         public bool isGrounded => (flags & CollisionFlags.Below) != 0;
-        public CollisionFlags collisionFlags => flags;
-        public Vector3 velocity => vel;
 
         internal override Shape WorldShape() => ShapeAt(transform.position);
 
@@ -43,8 +40,8 @@ namespace UnityEngine
                 Debug.LogError("CharacterController.Move called on inactive controller");
                 return CollisionFlags.None;
             }
-            if (motion.magnitude < minMoveDistance) { vel = Vector3.zero; return flags; }
-            Vector3 start = transform.position, pos = start;
+            if (motion.magnitude < minMoveDistance) return flags;
+            Vector3 pos = transform.position;
             Shape s0 = ShapeAt(pos);
             Bounds reach = s0.Bounds;
             reach.Expand(2f * (motion.magnitude + stepOffset + Gap));
@@ -59,34 +56,33 @@ namespace UnityEngine
             bool wasGrounded = isGrounded;
             CollisionFlags f = CollisionFlags.None;
             Vector3 side = new Vector3(motion.x, 0f, motion.z);
-            if (motion.y > 0f) f |= Pass(ref pos, Vector3.up * motion.y, 0, solids, hits, motion);
+            if (motion.y > 0f) f |= Pass(ref pos, Vector3.up * motion.y, 0, solids, hits);
             float lift = 0f;
             if (side.sqrMagnitude > 0f)
             {
                 if (wasGrounded && stepOffset > 0f)
                 {
                     Vector3 before = pos;
-                    Pass(ref pos, Vector3.up * stepOffset, 0, solids, null, motion);
+                    Pass(ref pos, Vector3.up * stepOffset, 0, solids, null);
                     lift = pos.y - before.y;
                 }
-                f |= Pass(ref pos, side, 1, solids, hits, motion);
+                f |= Pass(ref pos, side, 1, solids, hits);
             }
             float down = Math.Max(0f, -motion.y) + lift;
             if (down > 0f)
             {
-                CollisionFlags d = Pass(ref pos, Vector3.down * down, 2, solids, hits, motion);
+                CollisionFlags d = Pass(ref pos, Vector3.down * down, 2, solids, hits);
                 if (motion.y < 0f || (d & CollisionFlags.Below) != 0) f |= d;
             }
             flags = f;
             transform.position = pos;
-            vel = Time.deltaTime > 0f ? (pos - start) / Time.deltaTime : Vector3.zero;
             foreach (ControllerColliderHit h in hits) MessageDispatch.Send(this, "OnControllerColliderHit", h);
             return f;
         }
 
         // One pass: mode 0 stops at the first contact, 1 slides along it (no climbing past the slope limit),
         // 2 (downward) stops on walkable ground and slides down steeper ground.
-        CollisionFlags Pass(ref Vector3 pos, Vector3 move, int mode, List<KeyValuePair<Collider, Shape>> solids, List<ControllerColliderHit> hits, Vector3 motion)
+        CollisionFlags Pass(ref Vector3 pos, Vector3 move, int mode, List<KeyValuePair<Collider, Shape>> solids, List<ControllerColliderHit> hits)
         {
             CollisionFlags f = CollisionFlags.None;
             float walkable = (float)Math.Cos(slopeLimit * Mathf.Deg2Rad);
@@ -111,7 +107,7 @@ namespace UnityEngine
                     : n.y < -1e-3f && point.y >= s.b.y - 1e-3f ? CollisionFlags.Above : CollisionFlags.Sides;
                 f |= kind;
                 if (hits != null && !hits.Exists(h => h.collider == solids[hit].Key))
-                    hits.Add(new ControllerColliderHit(this, solids[hit].Key, point, n, motion));
+                    hits.Add(new ControllerColliderHit(solids[hit].Key, n));
                 move = dir * (dist - best);
                 if (mode == 0 || (mode == 2 && n.y >= walkable)) break;
                 float into = Vector3.Dot(move, n);
@@ -130,22 +126,13 @@ namespace UnityEngine
 
     public class ControllerColliderHit
     {
-        readonly Vector3 motion;
-
-        internal ControllerColliderHit(CharacterController controller, Collider collider, Vector3 point, Vector3 normal, Vector3 motion)
+        internal ControllerColliderHit(Collider collider, Vector3 normal)
         {
-            this.controller = controller;
             this.collider = collider;
-            this.point = point;
             this.normal = normal;
-            this.motion = motion;
         }
 
-        public CharacterController controller { get; }
         public Collider collider { get; }
-        public Vector3 point { get; }
         public Vector3 normal { get; }
-        public Vector3 moveDirection => motion.normalized;
-        public GameObject gameObject => collider.gameObject;
     }
 }

@@ -5,20 +5,18 @@ namespace UnityEngine
 {
     public struct ContactPoint
     {
-        internal ContactPoint(Vector3 point, Vector3 normal) { this.point = point; this.normal = normal; }
+        internal ContactPoint(Vector3 point) { this.point = point; }
 
         public Vector3 point { get; }
-        public Vector3 normal { get; }
     }
 
     public class Collision
     {
         readonly ContactPoint[] points;
 
-        internal Collision(Collider other, Vector3 relativeVelocity, ContactPoint contact)
+        internal Collision(Collider other, ContactPoint contact)
         {
             collider = other;
-            this.relativeVelocity = relativeVelocity;
             points = new[] { contact };
         }
 
@@ -26,7 +24,6 @@ namespace UnityEngine
         public Rigidbody rigidbody => collider.attachedRigidbody;
         public Transform transform => rigidbody != null ? rigidbody.transform : collider.transform;
         public GameObject gameObject => transform.gameObject;
-        public Vector3 relativeVelocity { get; }
         public ContactPoint GetContact(int index) => points[index];
     }
 
@@ -123,15 +120,7 @@ namespace UnityEngine
         static Collision Describe(Collider self, Collider other)
         {
             Shape s = self.WorldShape(), o = other.WorldShape();
-            Shape.Penetration(s, o, float.MaxValue, out Vector3 n, out _);
-            return new Collision(other, Velocity(self) - Velocity(other), new ContactPoint(o.Closest(s.Center), n));
-        }
-
-        static Vector3 Velocity(Collider c)
-        {
-            if (c is CharacterController cc) return cc.velocity;
-            Rigidbody rb = c.attachedRigidbody;
-            return rb != null ? rb.hitVelocity : Vector3.zero;
+            return new Collision(other, new ContactPoint(o.Closest(s.Center)));
         }
 
         // To the collider's GameObject, and to its body's GameObject when that is another one.

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
+    public enum CollisionDetectionMode { Discrete = 0, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
 
     public class Rigidbody : Component
     {
@@ -24,7 +24,6 @@ namespace UnityEngine
 
         [NonSerialized] Vector3 v, w, accel, dv, angAccel, dw;
         [NonSerialized] bool sleeping;
-        [NonSerialized] internal Vector3 hitVelocity;
 
         public Vector3 velocity { get => v; set { v = value; sleeping = false; } }
         public Vector3 angularVelocity { get => w; set { w = value; sleeping = false; } }
@@ -62,7 +61,6 @@ namespace UnityEngine
         // One fixed step: moves, then pushes the body out of the solid colliders it went into (no bounce, plain friction).
         internal void Step(float dt, List<Collider> solids)
         {
-            hitVelocity = Vector3.zero;
             if (isKinematic || sleeping) { accel = dv = angAccel = dw = Vector3.zero; return; }
             v += dv + (accel + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
             w += dw + angAccel * dt;
@@ -72,7 +70,6 @@ namespace UnityEngine
             if (w.magnitude > maxAngularVelocity) w = w.normalized * maxAngularVelocity;
             transform.position += v * dt;
             if (w.sqrMagnitude > 0f) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * transform.rotation;
-            hitVelocity = v;
             if (!detectCollisions) return;
             foreach (Collider own in GetComponentsInChildren<Collider>())
             {

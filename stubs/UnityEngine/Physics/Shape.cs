@@ -137,9 +137,8 @@ namespace UnityEngine
             return true;
         }
 
-        // First distance t in [0, max] at which s, moved along the unit dir, comes within gap of o:
-        // 0 when they already touch, -1 when they never do. The distance is convex in t: its least value is
-        // found by golden-section search, the first touch before it by bisection.
+        // First distance t in [0, max] at which s, moved along unit dir, comes within gap of o (0: touching, -1: never);
+        // the distance is convex in t: golden-section search finds its least value, bisection the first touch before it.
         internal static float Sweep(Shape s, Vector3 dir, float max, Shape o, float gap)
         {
             Bounds sb = s.Bounds, ob = o.Bounds;

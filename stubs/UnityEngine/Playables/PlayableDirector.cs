@@ -7,7 +7,7 @@ namespace UnityEngine.Playables
 
     public enum DirectorWrapMode { Hold, Loop, None }
 
-    public enum DirectorUpdateMode { DSPClock, GameTime, UnscaledGameTime, Manual }
+    public enum DirectorUpdateMode { DSPClock, GameTime, UnscaledGameTime }
 
     // Host: CreateInstance<PlayableAsset>() and set duration (seconds), as a timeline of that length.
     public class PlayableAsset : ScriptableObject

@@ -8,7 +8,7 @@ namespace UnityEngine.UI
     [Serializable]
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { None = 0, Automatic = 3 }
 
         [SerializeField] Mode m_Mode;
 
@@ -42,7 +42,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -61,8 +61,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button == PointerEventData.InputButton.Left) Press();
         }
-
-        public void OnSubmit(BaseEventData eventData) => Press();
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -95,7 +93,7 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
@@ -110,7 +108,6 @@ namespace UnityEngine.UI
 
         void Flip() { if (isActiveAndEnabled && interactable) isOn = !isOn; }
         public void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Flip(); }
-        public void OnSubmit(BaseEventData eventData) => Flip();
     }
 
     [RequireComponent(typeof(RectTransform))]

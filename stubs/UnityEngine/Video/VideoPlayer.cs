@@ -22,7 +22,6 @@ namespace UnityEngine.Video
         static VideoPlayer() { EngineLoop.AnimationStep += dt => { foreach (VideoPlayer v in EngineLoop.ActiveComponents<VideoPlayer>()) v.Advance(Time.unscaledDeltaTime); }; }
 
         public bool isPlaying { get; private set; }
-        public double time { get => position; set => position = value; }
 
         public void Play()
         {
