@@ -43,6 +43,7 @@ namespace UnityEngine
             Coroutines.Clear();
             Invokes.Clear();
             Time.Reset();
+            Random.InitState(0);
             SceneManagement.SceneManager.ResetState();
             Application.ResetState();
             Resources.ResetState();

@@ -791,26 +791,6 @@ public class WorldTests : QuestHostTest
     // ---- H7 music and sound ----------------------------------------------------------------------------------
 
     // The scene's music trigger: entering and leaving its zone call MusicMommy's sub-region layer or combat layer.
-    public class MusicZone : MonoBehaviour
-    {
-        public int layer;
-        public bool combat;
-
-        void OnTriggerEnter(Collider other)
-        {
-            if (!other.CompareTag("RegionTrigger")) return;
-            if (combat) MusicMommy.instance.SetCombat(true);
-            else MusicMommy.instance.EnterSubRegion(layer);
-        }
-
-        void OnTriggerExit(Collider other)
-        {
-            if (!other.CompareTag("RegionTrigger")) return;
-            if (combat) MusicMommy.instance.SetCombat(false);
-            else MusicMommy.instance.ExitSubRegion(layer);
-        }
-    }
-
     static readonly Vector3 Hallow = new Vector3(0f, 1f, -60f);
 
     // The clips of the music sources heard now (playing, volume over 0.3), sorted.
@@ -841,8 +821,8 @@ public class WorldTests : QuestHostTest
             ("BellsZone", new Vector3(10f, 0f, 0f), 12f, 0, false), ("ChoirZone", new Vector3(13f, 0f, 0f), 4f, 1, false),
             ("BrokenZone", new Vector3(-10f, 0f, 0f), 4f, 5, false), ("BattleZone", new Vector3(0f, 0f, -12f), 6f, 0, true) })
         {
-            var zone = Zone<MusicZone>(name, root, Hallow + at, new Vector3(size, 6f, size));
-            (zone.layer, zone.combat) = (layer, combat);
+            var zone = Zone<MusicMommyTrigger>(name, root, Hallow + at, new Vector3(size, 6f, size));
+            (zone.layerIndex, zone.isCombat) = (layer, combat);
         }
 
         GameObject box = Thing("MusicBox", root, Hallow + new Vector3(1.5f, 0.7f, 0f));
