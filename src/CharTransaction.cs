@@ -268,7 +268,7 @@ public class CharTransaction : MonoBehaviour
             return false;
         } else
         {
-            // An alwaysRestable bed counts as already bought whatever its save data says.
+            // A freeToUse bed counts as already bought whatever its save data says.
             if (restableBedScript.bedRestType == RestableBed.BedRestType.freeToUse)
             {
                 

@@ -753,7 +753,7 @@ public class DelusionBooks : MonoSingleton<DelusionBooks>
 
 	bool CheckIfStoryComplete()
 	{
-		// The backstory counts as done only when all three choices are non-Null.
+		// The backstory counts as done only when all three choices are non-None.
 		if (MonoSingleton<DelusionStats>.Instance.characterStats.charStoryYouth == CharBackstoryStat.None
 		|| MonoSingleton<DelusionStats>.Instance.characterStats.charStoryCareer == CharBackstoryStat.None
 		|| MonoSingleton<DelusionStats>.Instance.characterStats.charStoryDownfall == CharBackstoryStat.None)
@@ -833,7 +833,7 @@ public class DelusionBooks : MonoSingleton<DelusionBooks>
 	public void SetCharacterFacts()
 	{
 		// The youth fact comes from the youth choice only. The career and downfall facts come from
-		// the pair of that choice plus youth, which gives 16 combinations each. Null choices set
+		// the pair of that choice plus youth, which gives 16 combinations each. None choices set
 		// no fact.
 		switch (MonoSingleton<DelusionStats>.Instance.characterStats.charStoryYouth)
 		{

@@ -1302,7 +1302,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
     //***************************************************************************************************
     public void ChangeFactionAllegiance(Factions factionToChange, int changeAmount)
     {
-        // Factions_None is ignored so it never gets an entry in the list.
+        // Factions.None is ignored so it never gets an entry in the list.
         if(factionToChange == Factions.None)
         {
             return;

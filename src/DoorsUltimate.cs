@@ -78,8 +78,8 @@ public class DoorsUltimate : MonoBehaviour, ISaveable
     private AudioSource doorAudio;
 
     /// <summary>
-    /// Starts closed; Initialize moves it to locked or unlocked, so only a door that is later
-    /// closed after opening returns to the closed state through AnimDone.
+    /// Starts unlocked; Initialize moves it to locked or unlocked, so only a door that is later
+    /// shut after opening returns to the unlocked state through AnimDone.
     /// </summary>
     DoorState st8 = DoorState.unlocked;
     private bool smashOnly;
@@ -219,7 +219,7 @@ public class DoorsUltimate : MonoBehaviour, ISaveable
     }
 
     /// <summary>
-    /// Auto lets enemies through only an unlocked door; Always also allows closed or locked, but
+    /// Auto lets enemies through only an unlocked door; Always also allows a locked one, but
     /// never an open, moving or smashed one.
     /// </summary>
     public bool CanBeOpenedByEnemy()

@@ -149,8 +149,8 @@ public class EnemyWpnCollider : MonoBehaviour
 
         if(this.myController != null)
         {
-            // Returns early when the controller reports a target and the player is not disguised
-            // as its faction.
+            // Returns early when the controller is not aggressive to the player and the player is not
+            // disguised as its faction.
             if (myController.IsHostileToPlayer() != EnemyController.HostileType.Aggressive
                 && !MonoSingleton<DelusionRegions>.Instance.PlayerIsDisguisedAsFaction(myController.myFaction))
             {

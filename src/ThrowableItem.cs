@@ -226,7 +226,7 @@ public class ThrowableItem : WeaponColliderBase {
     }
 
     void PlayerDamage(Collider other) {
-        // Returns early when IsHostileToPlayer() is true, so no damage is dealt and the object is
+        // Returns early when IsHostileToPlayer() is Aggressive, so no damage is dealt and the object is
         // not destroyed by this method.
         if (myController.IsHostileToPlayer() == EnemyController.HostileType.Aggressive) return;
         // If player is dodging, skip damage.
