@@ -90,7 +90,10 @@ namespace Delusion.Example
             move.playerLook = look;
             var damage = Go("PlayerDamage", Player.transform);
             damage.tag = "PlayerDamage";
-            damage.AddComponent<CapsuleCollider>().isTrigger = true;
+            var damageBody = damage.AddComponent<CapsuleCollider>(); // wraps the body: projectiles reach it first
+            damageBody.isTrigger = true;
+            damageBody.radius = 0.7f;
+            damageBody.height = 2.4f;
             move.playerDamageObj = damage;
             var regionTrigger = Go("RegionTrigger", Player.transform);
             regionTrigger.tag = "RegionTrigger";
@@ -135,6 +138,7 @@ namespace Delusion.Example
             anims.spellSpiral = Go("SpellSpiral", fx);
             anims.spellSpiralGlyphs = Go("SpellSpiralGlyphs", fx);
             anims.spellWallGlyphs = Go("SpellWallGlyphs", fx);
+            anims.smokePuffEffect = Add<ParticleSystem>("SmokePuff", fx);
             Player.SetActive(true);
         }
 

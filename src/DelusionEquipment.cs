@@ -144,7 +144,7 @@ public class DelusionEquipment : MonoSingleton<DelusionEquipment>
         if (equippedSlot == EquippedSlot.Weapon1 || equippedSlot == EquippedSlot.Weapon2)
         {
             //Unequip and Holster weapon first if equipped
-            if (MonoSingleton<DelusionPlayerWeapons>.Instance.currentWeapon.equippedSlot == equippedSlot)
+            if (MonoSingleton<DelusionPlayerWeapons>.Instance.currentWeapon != null && MonoSingleton<DelusionPlayerWeapons>.Instance.currentWeapon.equippedSlot == equippedSlot)
             {
                 MonoSingleton<DelusionPlayerWeapons>.Instance.InstantHolster();
             }

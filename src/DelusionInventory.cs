@@ -380,9 +380,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         //it's not a stackable or it is a stackable but doesn't exist in our inventory list
         //basically, here's where we add a stackable to the list if if doesn't exist yet.
         AddItem(itemInstance, itemPopupMode);
-        // The stackable flag is forced to false, so a new stack is counted +1 like a single copy
-        // and does not record its amount.
-        ChangeItemFact(itemInstance, true, false);
+        ChangeItemFact(itemInstance, true, itemInstance.item.isStackable);
         DelusionEquipment.Instance.RefreshEquipment();
         CheckInventoryForAchievements();
         // Uses the non-short-circuit &. Both flags are always evaluated, and the save happens only

@@ -72,7 +72,8 @@ public class DelusionRegions : MonoSingleton<DelusionRegions>
     }
     /// <summary>
     /// Replaces the whole array for that region index; myIndex must be within the matching enum's
-    /// range.
+    /// range. Points of the region the player is in now (the master region with no sub-region, or
+    /// the sub-region) come on at once.
     /// </summary>
     public void FillSpawnInfo(DeathRespawnPoint[] pts, bool isMaster, int myIndex)
     {
@@ -83,6 +84,10 @@ public class DelusionRegions : MonoSingleton<DelusionRegions>
         else
         {
             subRegionSpawns[myIndex] = pts;
+        }
+        if (isMaster ? myIndex == (int)currentMasterRegion && currentSubRegion == DreadSubRegions.None : myIndex == (int)currentSubRegion)
+        {
+            SetSpawnPoints(pts, true);
         }
     }
     /// <summary>

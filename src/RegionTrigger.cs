@@ -181,7 +181,8 @@ public class RegionTrigger : MonoBehaviour
 	//DEATH RESPAWN
 	private void SetSpawnPoints(bool isActive)
 	{
-		// isActive is not read here.
+		// isActive is not read here: FillSpawnInfo switches the points on when they belong to the
+		// region the player is in now.
 		bool isMaster = thisRegionType == RegionType.MasterRegion;
 		// The index is the enum value of whichever region kind this is, so master and sub values
 		// can overlap and the isMaster flag tells them apart.

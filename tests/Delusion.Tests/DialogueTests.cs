@@ -180,9 +180,6 @@ public class DialogueTests : QuestHostTest
             Link(menu, "Output Node 0", Line(tree, "<NPC><PLACE>", EDialogueActionType.CallOnSpeaker, "ContinueCinematic", "gate"));
             Link(menu, "Output Node 1", Line(tree, "<NPC><BYE>", EDialogueActionType.CallOnSpeaker, "ContinueCinematic", "nowhere"));
             Npc(s.transform, "NPC", tree);
-            var anims = Host.Player.GetComponent<PlayerAnimations>();
-            anims.smokePuffEffect = new GameObject("SmokePuff").AddComponent<ParticleSystem>();
-            anims.smokePuffEffect.transform.SetParent(anims.effectParent.transform, false);
         });
         var cine = MonoSingleton<DelusionCinematics>.Instance;
         cine.dialogueCinematics = new[] { Cinematic("yard", "yardBackground", true), Cinematic("gate", "gateBackground", false) };

@@ -721,8 +721,8 @@ public class DoorLiftTests : HostTest
     // before it has been used ("does not work"). Ridden down from its carriage lever (the player on it) it sets its
     // fact and unlocks recall; recalled where it is, it says so; recalled to the top it goes, pulling that lever;
     // switched off, it does not come. A second lift needs a key: without it the carriage lever is refused with its
-    // note and the lever's task does not start; with the key it goes up and the task starts. After continuing, the
-    // first lift's recall is still unlocked.
+    // note and the lever's task does not start; with the key it goes up, the player riding it, and the task starts.
+    // After continuing, the first lift's recall is still unlocked.
     [Fact]
     public void LiftsRideFromTheirLevers()
     {
@@ -782,6 +782,7 @@ public class DoorLiftTests : HostTest
         Assert.True(GameHost.RunUntil(() => GameHost.Screen().Any(l => l.Contains(": You used the ")), 5f));
         Assert.NotNull(tasks.GetPlayerTask("cradle"));
         Assert.True(GameHost.RunUntil(() => Moved(keyLift, true), 5f));
+        Assert.True(Host.Player.transform.position.y > 11f);
 
         SaveAndContinue();
         lift = Find<DelusionLift>("Lift");

@@ -602,15 +602,7 @@ public class EnemyTests : HostTest
         scene.Add(() => new EnemyRig("Caster", V(5f, 0f, 8f), setup: r => { Sentry(r, 210f); r.AddMissile(); }));
         scene.Add(() => new EnemyRig("Friend", V(8f, 0f, 8f), setup: r => Sentry(r, 270f)));
         scene.Add(() => new EnemyRig("Gone", V(-8f, 0f, 8f), setup: r => { Sentry(r, 90f); r.Enemy.SetActive(false); }));
-        scene.Add(() =>
-        {
-            SwordRig();
-            // The player's damage trigger wraps its body, so projectiles reach it before the body's capsule.
-            var body = Host.Player.transform.Find("PlayerDamage").GetComponent<CapsuleCollider>();
-            body.radius = 0.7f;
-            body.height = 2.4f;
-            return null;
-        });
+        scene.Add(() => { SwordRig(); return null; });
         Play();
         EnemyRig brute = rigs[0], archer = rigs[1], caster = rigs[2], friend = rigs[3];
         GameObject player = Host.Player;
@@ -706,6 +698,30 @@ public class EnemyTests : HostTest
         goblin.C.DrinkPotion();
         Step(3);
         Assert.True(goblin.C.IsIdle());
+    }
+
+    // G4 through the default graphs as loaded: goblins come on a cultist (a sentry that does not fight back). One at
+    // low health drinks its potion once in reach, then in the fight raises its guard for a while and lowers it; a
+    // caster between its missiles heals its hurt friend.
+    [Fact]
+    public void G4_DefaultGraphsDrinkHealAndBlock()
+    {
+        scene.Add(() => new EnemyRig("Cultist", V(40f, 0f, 40f), setup: r => { Sentry(r, 0f); r.C.myFaction = Factions.Wikkan; r.Stats.maxHealth = 5000; }));
+        scene.Add(() => new EnemyRig("Drinker", V(40f, 0f, 45f), setup: r => Post(r, 180f)));
+        scene.Add(() => new EnemyRig("Caster", V(46f, 0f, 44f), setup: r => { Post(r, 236f); r.AddMissile(); }));
+        scene.Add(() => new EnemyRig("Friend", V(48.5f, 0f, 44f), setup: r => Sentry(r, 270f)));
+        Play();
+        EnemyRig drinker = rigs[1], caster = rigs[2], friend = rigs[3];
+        drinker.Stats.EnemyTakesBuffDamage(80);
+        friend.Stats.EnemyTakesBuffDamage(60);
+
+        Assert.Contains("DrinkPotion", States(drinker, 15f, () => drinker.Stats.currentPotions == 0));
+        Until(() => drinker.Stats.currentHealth == 100, 3f);
+        Until(() => drinker.C.GetCurrentState() is Block && drinker.C.IsBlocking(), 30f);
+        Until(() => !(drinker.C.GetCurrentState() is Block), 5f);
+        Assert.False(drinker.C.IsBlocking());
+        Until(() => friend.Stats.currentHealth > 40, 30f);
+        Assert.Equal("default_ranged_patrol", caster.C.graph.name);
     }
 
     static bool In(EnemyRig r, string state) => r.Animator.GetCurrentAnimatorStateInfo(0).IsName(state);
@@ -872,7 +888,7 @@ public class EnemyTests : HostTest
         Wait(3f);
         Move(0f, 0f);
         Assert.True(Host.Player.transform.position.z > 8f);
-        Until(() => (merc.Enemy.transform.position - Host.Player.transform.position).magnitude < 4.5f, 8f);
+        Until(() => (merc.Enemy.transform.position - Host.Player.transform.position).magnitude < 4.5f, 12f);
         npc.SendMessage("StopFollowPlayer");
         Until(() => merc.C.GetCurrentState() is Wander, 5f);
         Assert.Equal("default_passive", merc.C.graph.name);

@@ -442,7 +442,7 @@ public class ItemTests : ItemsTest
     }
 
     // D5: gear, rings and spells equipped from the equipment page's slots (stats follow), unequipped with a right
-    // click; the quick slots cycle with the switch keys (not with a single spell); a spell slot locks when casting
+    // click (a weapon too, after continuing with none drawn yet); the quick slots cycle with the switch keys (not with a single spell); a spell slot locks when casting
     // drops, taking its spell off with a note; a locked slot only says so.
     [Fact]
     public void EquipmentQuickSlotsAndSpellSlots()
@@ -504,6 +504,10 @@ public class ItemTests : ItemsTest
         GameHost.Press("Inventory");
         GameHost.Press("SwitchSpell");
         Assert.Equal((QuickSlot.slot0, "spellHeal"), (Stats.spellQuickSlot, Quick(eq.quickSpells, 0).itemInstanceID));
+
+        SaveAndContinue();
+        MonoSingleton<DelusionEquipment>.Instance.UnequipItem(EquippedSlot.Weapon1);
+        Assert.False(Held("sword").isEquipped);
     }
 
     static void RightClick(string name)

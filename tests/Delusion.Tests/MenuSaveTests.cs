@@ -193,7 +193,7 @@ public class MenuSaveTests : HostTest
     }
 
     // A9: with Voidspeak stored as the language, the tables load in it: menu labels, menu text and tagged text by
-    // either lookup. A missing menu key leaves its label as it was; a missing tag shows as itself.
+    // either lookup, and each language has its column. A missing menu key leaves its label as it was; a missing tag shows as itself.
     [Fact]
     public void TextComesInTheCurrentLanguage()
     {
@@ -208,6 +208,7 @@ public class MenuSaveTests : HostTest
         Assert.Equal("~Good day, traveller. What do you need?", text.GetTextByTags("<NPC><HELLO>"));
         Assert.Equal("~Good day, traveller. What do you need?", text.GetTextByTags("NPC", "HELLO"));
         Assert.Equal("Good day, traveller. What do you need?", text.GetTextByTags("NPC", "HELLO", "English"));
+        Assert.Equal("~Good day, traveller. What do you need?", text.GetTextByTags("NPC", "HELLO", "Ascendant"));
         Assert.Equal("<NPC><GOODBYE><Voidspeak>", text.GetTextByTags("<NPC><GOODBYE>"));
         Assert.Contains("Cannot find parsed text for tag: <NPC><GOODBYE><Voidspeak>", log);
     }

@@ -338,20 +338,21 @@ public class PlayerMoveTests : HostTest
     }
 
     // E8: the player's region detector in a master region trigger registers the region (held back while loading is
-    // not allowed), its scene streams in by name and out again on leaving; a sub-region inside it fires the sub-region
-    // event (its props shown), and on leaving it the master region's death point, registered once grounded, is active.
+    // not allowed), its scene streams in by name and out again on leaving; the death points of the region the player
+    // is in come on once it is grounded there, on a first visit too: the master region's, then inside a sub-region
+    // (which fires the sub-region event: its props shown) the sub-region's, off again on leaving it.
     [Fact]
     public void RegionsRegisterStreamScenesFireSubRegionEventsAndDeathPoints()
     {
         SceneManager.RegisterBuilder("Hallowshire", s => Go("HallowshireContent"));
-        DeathRespawnPoint hallowDeath = null;
+        DeathRespawnPoint hallowDeath = null, townDeath = null;
         GameObject townProp = null;
         Host.Extend[GameHost.MainScene] = s =>
         {
             hallowDeath = DeathPoint("HallowDeath", new Vector3(5f, 1f, 30f));
             Host.SpawnPoints.deathRespawnPoints.Add(hallowDeath);
             Region("Hallowshire", new Vector3(0f, 5f, 40f), new Vector3(40f, 12f, 40f), hallowDeath).thisMasterRegion = DreadMasterRegions.Hallowshire;
-            RegionTrigger town = Region("HallowTown", new Vector3(0f, 5f, 40f), new Vector3(10f, 12f, 6f), DeathPoint("TownDeath", new Vector3(0f, 1f, 40f)));
+            RegionTrigger town = Region("HallowTown", new Vector3(0f, 5f, 40f), new Vector3(10f, 12f, 6f), townDeath = DeathPoint("TownDeath", new Vector3(0f, 1f, 40f)));
             town.thisRegionType = RegionTrigger.RegionType.SubRegion;
             town.thisSubRegion = DreadSubRegions.HallowTown;
             var props = Go("TownProps").AddComponent<DisablePropControl>();
@@ -375,12 +376,14 @@ public class PlayerMoveTests : HostTest
         Assert.Equal((int)DreadMasterRegions.Hallowshire, saved);
         Assert.True(GameHost.RunUntil(() => SceneManager.GetSceneByName("Hallowshire").isLoaded, 2f));
         Assert.NotNull(GameObject.Find("HallowshireContent"));
+        Assert.True(GameHost.RunUntil(() => hallowDeath.PointActive(), 1f));
 
         Assert.True(Walk(0f, 1f, () => regions.currentSubRegion == DreadSubRegions.HallowTown));
         Assert.True(townProp.activeSelf);
-        Assert.False(hallowDeath.PointActive());
+        Assert.True(GameHost.RunUntil(() => townDeath.PointActive(), 1f));
         Assert.True(Walk(0f, -1f, () => regions.currentSubRegion == DreadSubRegions.None));
         Assert.False(townProp.activeSelf);
+        Assert.False(townDeath.PointActive());
         Assert.True(hallowDeath.PointActive());
 
         Assert.True(Walk(0f, -1f, () => regions.currentMasterRegion == DreadMasterRegions.None));

@@ -371,9 +371,10 @@ public class QuestTests : QuestHostTest
         Assert.True(Bool("EnteredCrypt"));
         var inv = MonoSingleton<DelusionInventory>.Instance;
         inv.StoreItem(inv.CreateItem("ammo", ItemRarity.Poor, 3), ItemPopupMode.NoNote);
+        Assert.Equal(3, Int("ammo"));
         inv.StoreItem(inv.CreateItem("ammo", ItemRarity.Poor, 2), ItemPopupMode.NoNote);
         Assert.Equal(5, Int("ammo"));
-        Assert.EndsWith("ammo = 1 /  - ammo = 5", GameHost.Screen().Find(l => l.Contains("Console/ConsoleFactText:")));
+        Assert.EndsWith("ammo = 3 /  - ammo = 5", GameHost.Screen().Find(l => l.Contains("Console/ConsoleFactText:")));
         Assert.True(FactDB.ValidateFactCondition("ammo", "4", EFactValueCondition.More));
         Assert.False(FactDB.ValidateFactCondition("ammo", "5", EFactValueCondition.Less));
         Assert.True(FactDB.ValidateFactCondition("ammo", "5", EFactValueCondition.Equal));

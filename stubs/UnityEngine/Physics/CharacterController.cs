@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.CharacterController: an upright capsule that Move slides along solid colliders (up, side, down passes).
+// Stand-in for UnityEngine.CharacterController: an upright capsule that Move pushes out of solid colliders it overlaps, then slides along them (up, side, down passes).
 using System;
 using System.Collections.Generic;
 
@@ -52,6 +52,8 @@ namespace UnityEngine
                 Shape o = c.WorldShape();
                 if (o.Bounds.Intersects(reach)) solids.Add(new KeyValuePair<Collider, Shape>(c, o));
             }
+            foreach (var o in solids) // overlap recovery: out of a solid it overlaps (a carriage rising into it)
+                if (Shape.Penetration(ShapeAt(pos), o.Value, 0f, out Vector3 n, out float depth) && depth > 0f) pos += n * (depth + Gap);
             var hits = new List<ControllerColliderHit>();
             bool wasGrounded = isGrounded;
             CollisionFlags f = CollisionFlags.None;
