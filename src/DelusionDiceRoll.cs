@@ -40,7 +40,7 @@ public class DelusionDiceRoll : MonoSingleton<DelusionDiceRoll>
         }
 
         rollInProgress = true;
-        StartCoroutine(LockpickRoll(Roll(SkillRollType.lockpick, difficulty)));
+        StartCoroutine(LockpickRoll(Roll(difficulty)));
         return true;
     }
 
@@ -83,14 +83,13 @@ public class DelusionDiceRoll : MonoSingleton<DelusionDiceRoll>
     }
 
     /// <summary>
-    /// The skill needed for each difficulty (as the lore check uses) sets the number to reach:
+    /// The lockpick skill needed for each difficulty (as the lore check uses) sets the number to reach:
     /// 3 when the skill equals it, one more per 10 points short and one less per 10 points over,
     /// kept between 2 and 6. For example lockpick 5 against medium (30) needs a 6.
     /// </summary>
-    private DiceResult Roll(SkillRollType rollType, SkillDifficulty difficulty)
+    private DiceResult Roll(SkillDifficulty difficulty)
     {
-        CharacterStats stats = MonoSingleton<DelusionStats>.Instance.characterStats;
-        Stat skill = rollType == SkillRollType.lore ? stats.lore : rollType == SkillRollType.charm ? stats.charm : stats.lockpick;
+        Stat skill = MonoSingleton<DelusionStats>.Instance.characterStats.lockpick;
 
         int needed = 0;
         switch (difficulty)
