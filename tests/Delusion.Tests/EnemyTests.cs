@@ -592,14 +592,15 @@ public class EnemyTests : HostTest
 
     // G4: a goblin's swing is parried by the raised sword: it plays its parry, loses its stamina and is helpless until
     // that animation ends; its next swing is blocked (little damage), an unguarded strong one hurts. An archer's arrow
-    // and a caster's missile hit the player; the caster heals and buffs a wounded ally and heals the player.
+    // and a caster's missile hit the player, each placed where it reaches the body in the step it enters the damage
+    // trigger; the caster heals and buffs a wounded ally and heals the player.
     // Mistake: an archer aiming at a target that is gone looses nothing.
     [Fact]
     public void G4_EnemyAttacksOnThePlayer()
     {
         scene.Add(() => new EnemyRig("Brute", V(0f, 0f, 2.5f), setup: r => Sentry(r, 180f)));
-        scene.Add(() => new EnemyRig("Archer", V(-5f, 0f, 8f), setup: r => { Sentry(r, 150f); r.C.rangedAttacks = EnemyController.RangedAttacks.Ranged_Bow; }));
-        scene.Add(() => new EnemyRig("Caster", V(5f, 0f, 8f), setup: r => { Sentry(r, 210f); r.AddMissile(); }));
+        scene.Add(() => new EnemyRig("Archer", V(-5f, 0f, 6f), setup: r => { Sentry(r, 140f); r.C.rangedAttacks = EnemyController.RangedAttacks.Ranged_Bow; }));
+        scene.Add(() => new EnemyRig("Caster", V(5f, 0f, 6f), setup: r => { Sentry(r, 220f); r.AddMissile(); }));
         scene.Add(() => new EnemyRig("Friend", V(8f, 0f, 8f), setup: r => Sentry(r, 270f)));
         scene.Add(() => new EnemyRig("Gone", V(-8f, 0f, 8f), setup: r => { Sentry(r, 90f); r.Enemy.SetActive(false); }));
         scene.Add(() => { SwordRig(); return null; });

@@ -1,5 +1,6 @@
 // Stand-in for the physics simulation step: bodies moved, then OnTrigger*/OnCollision* messages from the overlapping pairs.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -35,6 +36,7 @@ namespace UnityEngine
         {
             internal Collider a, b;
             internal bool trigger;
+            internal float depth;
         }
 
         static bool ready;
@@ -85,15 +87,16 @@ namespace UnityEngine
                     if (i == j || (Dynamic(o, orb) && j < i) || (orb != null && (orb == drb || !orb.detectCollisions))) continue;
                     bool trigger = d.isTrigger || o.isTrigger;
                     if ((!trigger && !Moving(drb) && !Moving(orb)) || !boxes[i].Intersects(boxes[j]) || !Collides(d, o)) continue;
-                    if (Shape.Penetration(shapes[i], shapes[j], trigger ? 0f : ContactOffset, out _, out _))
-                        now[Key(d, o)] = new Pair { a = d, b = o, trigger = trigger };
+                    if (Shape.Penetration(shapes[i], shapes[j], trigger ? 0f : ContactOffset, out _, out float depth))
+                        now[Key(d, o)] = new Pair { a = d, b = o, trigger = trigger, depth = depth };
                 }
             }
             foreach (var kv in pairs)
                 if (!now.TryGetValue(kv.Key, out Pair p) || p.trigger != kv.Value.trigger) Notify(kv.Value, "Exit");
             Dictionary<long, Pair> before = pairs;
             pairs = now;
-            foreach (var kv in now)
+            // Deepest first: within one step a fast collider went first into what it is deepest in.
+            foreach (var kv in now.OrderByDescending(kv => kv.Value.depth))
                 Notify(kv.Value, before.TryGetValue(kv.Key, out Pair p) && p.trigger == kv.Value.trigger ? "Stay" : "Enter");
         }
 
