@@ -40,9 +40,17 @@ public class ButtonInventoryScroll : MonoBehaviour, ISelectHandler, IDeselectHan
     }
     private void OnEnable()
     {
-        // OnEnable runs before Start, so the first enable subscribes twice and disabling never
-        // unsubscribes; handlers can fire more than once per move.
+        // OnEnable runs before Start; Subscribe removes any existing registration first, so each
+        // handler is registered once, and OnDisable removes it.
         Subscribe();
+    }
+
+    private void OnDisable()
+    {
+        if (MonoSingleton<DelusionInput>.Instance != null)
+        {
+            UnSubscribe();
+        }
     }
 
     void OnDestroy()
@@ -68,8 +76,8 @@ public class ButtonInventoryScroll : MonoBehaviour, ISelectHandler, IDeselectHan
         // Needs 50 selected frames first; the timer is not reset after scrolling, so once past 50
         // every move event scrolls.
         if (buttonTimer < 50) { return; }
-        // Only the CanScrollUp setting passes here, so a CanScrollBoth button never scrolls.
-        if (EventSystem.current.currentSelectedGameObject == gameObject && buttonIsSelected && canScrollPage == CanScrollPage.CanScrollUp && MonoSingleton<DelusionInventory>.Instance.scrollUpPossible == true)
+        // The CanScrollUp and CanScrollBoth settings pass here.
+        if (EventSystem.current.currentSelectedGameObject == gameObject && buttonIsSelected && (canScrollPage == CanScrollPage.CanScrollUp || canScrollPage == CanScrollPage.CanScrollBoth) && MonoSingleton<DelusionInventory>.Instance.scrollUpPossible == true)
         {
             MonoSingleton<DelusionInventory>.Instance.ScrollUpList();
         }
@@ -78,7 +86,7 @@ public class ButtonInventoryScroll : MonoBehaviour, ISelectHandler, IDeselectHan
     public void OnMoveDown()
     {
         if (buttonTimer < 50) { return; }
-        if (EventSystem.current.currentSelectedGameObject == gameObject && buttonIsSelected && canScrollPage == CanScrollPage.CanScrollDown && MonoSingleton<DelusionInventory>.Instance.scrollDownPossible == true) 
+        if (EventSystem.current.currentSelectedGameObject == gameObject && buttonIsSelected && (canScrollPage == CanScrollPage.CanScrollDown || canScrollPage == CanScrollPage.CanScrollBoth) && MonoSingleton<DelusionInventory>.Instance.scrollDownPossible == true) 
         {
             MonoSingleton<DelusionInventory>.Instance.ScrollDownList();
         }
@@ -86,6 +94,7 @@ public class ButtonInventoryScroll : MonoBehaviour, ISelectHandler, IDeselectHan
 
     void Subscribe()
     {
+        UnSubscribe();
         switch (canScrollPage)
         {
             case CanScrollPage.CanScrollUp:
