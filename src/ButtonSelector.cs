@@ -13,11 +13,12 @@ public class ButtonSelector : MonoBehaviour
     public bool isConfirmButton;
 
     /// <summary>
-    /// Start and OnEnable both subscribe, so on the first enable SelectMe can be added twice;
-    /// unsubscribing in OnDisable removes one copy per call.
+    /// Start removes any copy added by OnEnable before subscribing, so SelectMe is held once;
+    /// unsubscribing in OnDisable removes it.
     /// </summary>
     void Start()
     {
+        MonoSingleton<DelusionInput>.Instance.GamepadDirectionsMoved -= SelectMe;
         MonoSingleton<DelusionInput>.Instance.GamepadDirectionsMoved += SelectMe;
     }
 
