@@ -14,12 +14,14 @@ public class ButtonSelectorFallback : MonoBehaviour
     public GameObject lastSelectedGameObject;
 
     /// <summary>
-    /// Subscribes in both Start and OnEnable, so the handlers can run twice per event after the
-    /// first enable.
+    /// Subscribes in both Start and OnEnable; Start removes any earlier subscription first so each
+    /// handler runs once per event.
     /// </summary>
     void Start()
     {
+        MonoSingleton<DelusionInput>.Instance.GamepadDirectionsMoved -= SelectMe;
         MonoSingleton<DelusionInput>.Instance.GamepadDirectionsMoved += SelectMe;
+        MonoSingleton<DelusionGUI>.Instance.OnGUIChange -= GUIChanged;
         MonoSingleton<DelusionGUI>.Instance.OnGUIChange += GUIChanged;
     }
 
