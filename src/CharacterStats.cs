@@ -130,6 +130,8 @@ public class CharacterStats : ScriptableObject {
         lastSavePoint = "";
 
         coin = 0;
+        maxPicks = 0;
+        totalAttributePoints = 0;
         glimmers = 0;
         delusions = 0;
         picks = 0;
