@@ -24,6 +24,12 @@ public class CombatDummy : MonoBehaviour
 
     public void ApplyDamage(int damage)
     {
+        // A hit with no damage counted since the last reset starts a new timing window.
+        if (totalDamage == 0 && startTime != 0)
+        {
+            startTime = Time.time;
+        }
+
         totalDamage += damage;
         damageText.text = totalDamage.ToString();
 
