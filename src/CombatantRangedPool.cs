@@ -112,10 +112,10 @@ public class CombatantRangedPool : MonoBehaviour
         if (target != null)
         {
             // Atan2(tan*d, d) turns the tangent back into an elevation angle, which is then
-            // applied as pitch about the arrow's right axis on top of the flat heading toward the
+            // applied as pitch about the right axis of the flat heading toward the
             // target.
-            Quaternion aimToward = Quaternion.AngleAxis(-Mathf.Atan2((zAngle * hitDistance), hitDistance) * Mathf.Rad2Deg, arrow.transform.right)
-                * Quaternion.LookRotation(new Vector3(target.transform.position.x - arrow.transform.position.x, 0, target.transform.position.z - arrow.transform.position.z), Vector3.up);
+            Quaternion aimToward = Quaternion.LookRotation(new Vector3(target.transform.position.x - arrow.transform.position.x, 0, target.transform.position.z - arrow.transform.position.z), Vector3.up)
+                * Quaternion.AngleAxis(-Mathf.Atan2((zAngle * hitDistance), hitDistance) * Mathf.Rad2Deg, Vector3.right);
 
 
             // The arrow takes the aimed pitch and the controller's yaw, then turns toward the
