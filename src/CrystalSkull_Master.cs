@@ -134,8 +134,8 @@ public class CrystalSkull_Master : UsableBase, ISaveable
     }
 
     void FailTimer() {
-        // A finished challenge makes a late timeout do nothing.
-        if (challengeComplete) {
+        // A timeout with no run in progress does nothing.
+        if (!timerActive) {
             return;
         }
 

@@ -579,7 +579,8 @@ public class WorldTests : QuestHostTest
     }
 
     // H6 (skulls): the master starts a one-minute trial; a timeout resets it; both skulls complete it (time on the sign
-    // and in the fact, the door opens); a faster trial replaces the best time, which comes back with the save.
+    // and in the fact, the door opens); a faster trial replaces the best time, which comes back with the save; a later
+    // trial that runs out resets as the first did.
     // Mistakes: a skull before the timer runs, the door before the challenge is complete.
     [Fact]
     public void CrystalSkullTimeTrialKeepsTheBestTime()
@@ -622,6 +623,15 @@ public class WorldTests : QuestHostTest
         Assert.True(master.challengeComplete);
         Assert.Equal(CrystalSkull_Master.CrystalSkullState.complete, skull1.skullState);
         Assert.Equal(sign, master.signText.text);
+
+        // A time trial after the win that runs out fails and resets, so the master starts another.
+        UseFrom(Origin, master.gameObject);
+        Assert.True(Noted("CRYSTALSKULL_TIMETRIAL"));
+        GameHost.Wait(50f);
+        Assert.True(Noted("CRYSTALSKULL_TIMERFAIL"));
+        Assert.False(master.timerActive);
+        UseFrom(Origin, master.gameObject);
+        Assert.True(Noted("CRYSTALSKULL_TIMETRIAL"));
     }
 
     NoiseBox noiseBox;
