@@ -138,8 +138,9 @@ public class DelusionCinematics : MonoSingleton<DelusionCinematics>
         videoPlayer.gameObject.SetActive(true);
         videoPlayer.Play();
 
-        // Subscribes after Play; OnVideoEnd unsubscribes itself, so each StartIntroVideo call must
-        // be matched by one video end or the handler stacks up.
+        // Subscribes after Play; any earlier subscription is removed first so the handler never
+        // stacks up, and OnVideoEnd unsubscribes itself.
+        videoPlayer.loopPointReached -= OnVideoEnd;
         videoPlayer.loopPointReached += OnVideoEnd;
     }
 
