@@ -9,9 +9,9 @@ public class FogSettings
     public float fogStart = 100;
     public float fogDistance = 1200;
     /// <summary>
-    /// Color takes 0-1 floats, so these values are not read as bytes.
+    /// Color takes 0-1 floats, so these byte values are divided by 255.
     /// </summary>
-    public UnityEngine.Color fogColor = new UnityEngine.Color(0x9c, 0x21, 0x25, 0xff);
+    public UnityEngine.Color fogColor = new UnityEngine.Color(0x9c / 255f, 0x21 / 255f, 0x25 / 255f, 0xff / 255f);
 }
 
 /// <summary>
