@@ -26,6 +26,7 @@ public class DelusionDialogueController : MonoBehaviour
 
     bool m_textProgressionDone = true;
     bool m_bPreventSkip = true;
+    Coroutine m_textProgressionRoutine;
 
     PlayerLook m_playerLookAt;
 
@@ -35,6 +36,7 @@ public class DelusionDialogueController : MonoBehaviour
     DialogueTree tree;
     DialogueGraphNode currentNode;
     DialogueGraphNode previousNode;
+    bool m_keepOverrideSpeaker;
 
     public string GetCurrentNodeText() { return m_curNodeProgressingText; }
     public int GetCurrentTextCharacterCnt() { return m_curTxtCharProgression; }
@@ -149,6 +151,7 @@ public class DelusionDialogueController : MonoBehaviour
             // SpeakerTag still switch the speaker.
             Speaker = GetNewSpeakerByTag(speakerTagOverride != null ? speakerTagOverride : currentNode.SpeakerTag);
         }
+        m_keepOverrideSpeaker = speakerTagOverride != null;
 
         MonoSingleton<DelusionInput>.Instance.Confirm += new Action(SkipManually);
     }
@@ -248,7 +251,11 @@ public class DelusionDialogueController : MonoBehaviour
             return;
         }
 
-        if (!string.IsNullOrEmpty(currentNode.SpeakerTag))
+        if (m_keepOverrideSpeaker)
+        {
+            m_keepOverrideSpeaker = false;
+        }
+        else if (!string.IsNullOrEmpty(currentNode.SpeakerTag))
         {
             Speaker = GetNewSpeakerByTag(currentNode.SpeakerTag);
         }
@@ -323,18 +330,15 @@ public class DelusionDialogueController : MonoBehaviour
                     OnDialogueChanged();
                 }
 
-                // Unlike ProcessCurrentTreeTextData, nothing runs here when TextProgression is
-                // off, so the text is not completed by this loop.
+                // As in ProcessCurrentTreeTextData, the text is typed out when TextProgression is
+                // on and completed at once when it is off.
                 if (DelusionDialogueNEW.Instance.TextProgression)
                 {
-                    if (DelusionDialogueNEW.Instance.TextProgression)
-                    {
-                        StartCoroutine(StartTreeTextProgression());
-                    }
-                    else
-                    {
-                        SkipTreeTextProgression();
-                    }
+                    m_textProgressionRoutine = StartCoroutine(StartTreeTextProgression());
+                }
+                else
+                {
+                    SkipTreeTextProgression();
                 }
             }
             
@@ -367,7 +371,7 @@ public class DelusionDialogueController : MonoBehaviour
 
         if (DelusionDialogueNEW.Instance.TextProgression)
         {
-            StartCoroutine(StartTreeTextProgression());
+            m_textProgressionRoutine = StartCoroutine(StartTreeTextProgression());
         }
         else
         {
@@ -631,7 +635,14 @@ public class DelusionDialogueController : MonoBehaviour
             OnDialogueTextUpdate();
         }
 
-        StopCoroutine(StartTreeTextProgression());
+        // A typing run stopped early never makes its own closing call, so the guard that call
+        // would use up is released here.
+        if (m_textProgressionRoutine != null)
+        {
+            StopCoroutine(m_textProgressionRoutine);
+            m_textProgressionRoutine = null;
+            if (!skipNow) m_bPreventSkip = false;
+        }
 
         SetTreeTextProgressionDone();
 
