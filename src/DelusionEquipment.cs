@@ -689,6 +689,7 @@ public class DelusionEquipment : MonoSingleton<DelusionEquipment>
             MonoSingleton<DelusionStats>.Instance.characterStats.weaponSlot = WeaponSlot.slot0;
 
             AssignEquipmentButton(quickWeapons[1], null);
+            CrosshairCheck();
             return;
         }
         else
@@ -732,8 +733,8 @@ public class DelusionEquipment : MonoSingleton<DelusionEquipment>
 
         }
 
-        // Reached only when at least one weapon is equipped; the early returns above skip the
-        // crosshair check.
+        // Reached only when at least one weapon is equipped; the no-weapon early return above
+        // skips the crosshair check.
         CrosshairCheck();
     }
 
@@ -815,6 +816,7 @@ public class DelusionEquipment : MonoSingleton<DelusionEquipment>
         {
             AssignEquipmentButton(quickItems[0], null);
             AssignEquipmentButton(quickItems[1], null);
+            CrosshairCheck();
             return;
         }
 
@@ -848,6 +850,7 @@ public class DelusionEquipment : MonoSingleton<DelusionEquipment>
         if (equipCount == 1)
         {
             AssignEquipmentButton(quickItems[1], null);
+            CrosshairCheck();
             return;
         }
 
