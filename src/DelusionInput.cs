@@ -891,9 +891,9 @@ public class DelusionInput : MonoSingleton<DelusionInput>
     {
         shipLookValue = context.ReadValue<Vector2>();
 
-        if (Ship_Move != null && context.performed == true)
+        if (Ship_Look != null && context.performed == true)
         {
-            Ship_Move();
+            Ship_Look();
         }
     }
 
@@ -1099,16 +1099,11 @@ public class DelusionInput : MonoSingleton<DelusionInput>
             return;
         }
 
-        if (Gamepad.current == null)
-        {
-            return;
-        }
-
         Gamepad gamepad = Gamepad.current;
-        var LSValue = gamepad.leftStick.ReadValue();
-        var DpadValue = gamepad.dpad.ReadValue();
-        bool isPressedDown = gamepad.dpad.down.wasPressedThisFrame;
-        bool isPressedUp = gamepad.dpad.up.wasPressedThisFrame;
+        var LSValue = gamepad != null ? gamepad.leftStick.ReadValue() : Vector2.zero;
+        var DpadValue = gamepad != null ? gamepad.dpad.ReadValue() : Vector2.zero;
+        bool isPressedDown = gamepad != null && gamepad.dpad.down.wasPressedThisFrame;
+        bool isPressedUp = gamepad != null && gamepad.dpad.up.wasPressedThisFrame;
         // Also reads the default UI Navigate action, so keyboard navigation moves menus the same
         // way the stick does.
         var navigateVec = defaultNavAction.ReadValue<Vector2>();
