@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 
@@ -400,7 +401,7 @@ public class DelusionItemDatabase : MonoSingleton<DelusionItemDatabase>
 				// back to 1 and logs an error.
 				if (!string.IsNullOrEmpty(lineSplit[7].Trim()))
 				{
-					if (!float.TryParse(lineSplit[7], out newItem.castTime))
+					if (!float.TryParse(lineSplit[7], NumberStyles.Float, CultureInfo.InvariantCulture, out newItem.castTime))
 					{
 						Debug.LogError("Can't parse cast time for " + newItem.itemID);
 						newItem.castTime = 1;
@@ -553,7 +554,7 @@ public class DelusionItemDatabase : MonoSingleton<DelusionItemDatabase>
 								Debug.LogError("Can't parse Skill Mod Amount for " + newItem.itemID);
 								newItem.skillModAmount = 10;
 							}
-							if (!float.TryParse(lineSplit[14], out newItem.skillModMultiplier))
+							if (!float.TryParse(lineSplit[14], NumberStyles.Float, CultureInfo.InvariantCulture, out newItem.skillModMultiplier))
 							{
 								Debug.LogError("Can't parse Skill Multiplier for " + newItem.itemID);
 								newItem.skillModMultiplier = 3;
