@@ -442,6 +442,7 @@ public class DelusionLift : MonoBehaviour, ISaveable
     void PositionInstant(LiftPosition finalPos)
     {
         StopAllCoroutines();
+        isMoving = false;
         if (liftAnim != null)
         {
             liftAnim.SetBool("active", false);
