@@ -7,6 +7,7 @@ public class DelusionLiftLever : UsableBase
     public enum LiftLeverType { leverCarriage, leverTop, leverBot, proximity, proximityBounceBack };
     public DelusionLift delusionLift;
     public LiftLeverType liftLeverType;
+    private Coroutine bounceBackRoutine;
 
     public override void PlayerUse()
     {
@@ -48,6 +49,7 @@ public class DelusionLiftLever : UsableBase
             }
             else if (liftLeverType == LiftLeverType.proximityBounceBack)
             {
+                if (bounceBackRoutine != null) StopCoroutine(bounceBackRoutine);
                 LiftBounceBack(true);
             }
         }
@@ -59,10 +61,9 @@ public class DelusionLiftLever : UsableBase
         {
             if (liftLeverType == LiftLeverType.proximityBounceBack)
             {
-                // A new iterator instance is passed each time, so this stop doesn't cancel an
-                // earlier pending delay; each exit schedules its own call 2 s later.
-                StopCoroutine(DelayedBounceBack());
-                StartCoroutine(DelayedBounceBack());
+                // Any earlier pending delay is cancelled before a new call is scheduled 2 s later.
+                if (bounceBackRoutine != null) StopCoroutine(bounceBackRoutine);
+                bounceBackRoutine = StartCoroutine(DelayedBounceBack());
             }
         }
     }
