@@ -696,14 +696,14 @@ public class DelusionManager : MonoSingleton<DelusionManager>
     #region PLAYER
     //Disable and Enables for the checkpoint triggers.
     public void DisablePlayerDamageTrig() {
-        if (player == null)
+        if (player == null || playerMove == null)
         {
             player = GetPlayer(false);
         }
         playerMove.TogglePlayerDamageTrig(false);
     }
     public void EnablePlayerDamageTrig() {
-        if (player == null)
+        if (player == null || playerMove == null)
         {
             player = GetPlayer(false);
         }
@@ -714,7 +714,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
     {
         // This checks playerCamera but assigns playerCameraObj. GetPlayer(true) still fills
         // playerCamera as a side effect.
-        if (player == null) player = GetPlayer(false);
+        if (player == null || cc == null) player = GetPlayer(false);
         if (playerCamera == null) playerCameraObj = GetPlayer(true);
 
         MonoSingleton<DelusionRegions>.Instance.OnTeleport();
@@ -771,10 +771,10 @@ public class DelusionManager : MonoSingleton<DelusionManager>
 
     //Player finds and returns object.
     public GameObject GetPlayer(bool getCamera = false) {
-        // A cached camera or player is returned straight away. Note that asking for the camera
-        // while only the player is cached still returns the player object.
+        // A cached camera or player is returned straight away. The player is only returned from
+        // the cache when its components have been cached as well.
         if (getCamera && playerCamera != null) return playerCamera.gameObject;
-        else if (player != null) return player;
+        else if (!getCamera && player != null && playerMove != null && cc != null) return player;
 
         // From here on the objects are found by name. Renaming "PlayerCamera" or "DreadPlayer" in
         // the scene breaks every player lookup in this class.
@@ -904,7 +904,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
 
     public void PlayerCameraZoom(float multiplier, bool returnToDefault = false, bool overTime = true)
     {
-        if (playerCameraObj == null) playerCameraObj = GetPlayer(true);
+        if (playerCameraObj == null || playerCamera == null) playerCameraObj = GetPlayer(true);
         if (returnToDefault) {
             ReturnFOVToDefault();
             return;
