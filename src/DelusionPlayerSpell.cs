@@ -229,6 +229,7 @@ public class DelusionPlayerSpell : MonoSingleton<DelusionPlayerSpell>
         if (MonoSingleton<DelusionPlayerActions>.Instance.playerState == DelusionPlayerActions.PlayerState.Dying)
         {
             CancelCharging();
+            return;
         }
 
         // The shield is held only while current mana covers the spell's stat value; once mana
