@@ -147,7 +147,7 @@ public class DelusionSceneControl : MonoSingleton<DelusionSceneControl>
             SceneManager.SetActiveScene(SceneManager.GetSceneAt(SceneManager.sceneCount - 1));
 
 
-            if (currentSceneName == bootScene)
+            if (currentSceneName == menuScene)
             {
                 MonoSingleton<DelusionManager>.Instance.UpdateState(DelusionManager.GameState.PREGAME);
                 SetDummyCameraActive(true);
