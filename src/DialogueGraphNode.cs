@@ -272,9 +272,9 @@ public class DialogueGraphNode : Node
         }
 
         // Remove ports
-        foreach (NodePort p in portsToRemove)
+        for (int r = portsToRemove.Count - 1; r >= 0; r--)
         {
-            RemoveDynamicPort(p);
+            RemovePort(int.Parse(portsToRemove[r].fieldName.Substring("Output Node ".Length)));
         }
 
         // Remove choices
