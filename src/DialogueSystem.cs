@@ -108,17 +108,18 @@ public class DialogueNodeTextData : IEquatable<DialogueNodeTextData>
     }
 
     /// <summary>
-    /// The list fields are hashed by reference, so two equal instances can give different hashes;
-    /// the HashSet lookup depends on this.
+    /// The list fields are hashed by content, so equal instances give equal hashes; IsHidden is
+    /// left out because it follows live facts and would change the hash while stored in a HashSet.
     /// </summary>
     public override int GetHashCode()
     {
         int hashCode = 1035057838;
         hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Default);
-        hashCode = hashCode * -1521134295 + EqualityComparer<List<string>>.Default.GetHashCode(ExtendedDefault);
-        hashCode = hashCode * -1521134295 + EqualityComparer<List<FactBasedConditionText>>.Default.GetHashCode(FactBasedConditions);
+        for (var i = 0; i < ExtendedDefault.Count; i++)
+            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(ExtendedDefault[i]);
+        for (int i = 0; i < FactBasedConditions.Count; ++i)
+            hashCode = hashCode * -1521134295 + EqualityComparer<FactBasedConditionText>.Default.GetHashCode(FactBasedConditions[i]);
         hashCode = hashCode * -1521134295 + EqualityComparer<HideChoiceCondition>.Default.GetHashCode(HideCondition);
-        hashCode = hashCode * -1521134295 + IsHidden.GetHashCode();
         return hashCode;
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// A text tag shown instead of the default text while its fact condition holds.
@@ -28,5 +29,15 @@ public class FactBasedConditionText : IEquatable<FactBasedConditionText>
                FactValue == other.FactValue &&
                Condition == other.Condition &&
                Text == other.Text;
+    }
+
+    public override int GetHashCode()
+    {
+        int hashCode = -1063928143;
+        hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(FactKey);
+        hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(FactValue);
+        hashCode = hashCode * -1521134295 + Condition.GetHashCode();
+        hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Text);
+        return hashCode;
     }
 }
