@@ -268,6 +268,7 @@ public class DoorsDelusionBridge : UsableBase, ISaveable
         isAnimating = false;
         isOpen = true;
         EnemyNavMeshObstacle.SetActive(false);
+        EnemyNavMeshObj.SetActive(true);
     }
 
 
