@@ -113,8 +113,8 @@ public class DoorsDelusionVert : UsableBase, ISaveable
     //keyed door only
     public void TriggerOnFact()
     {
-        // Once the save data shows the door open, fact changes stop moving it.
-        if (saveData.IsActive()) return; //keyed door has been opened before
+        // Once the save data shows the door open, fact changes stop moving it unless closeOnFactFalse is set.
+        if (saveData.IsActive() && !closeOnFactFalse) return; //keyed door has been opened before
         if (string.IsNullOrEmpty(openOnFactTrue)) return; //keyed door is undefined
 
         bool doorOpen = false;

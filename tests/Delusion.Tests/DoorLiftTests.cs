@@ -531,9 +531,10 @@ public class DoorLiftTests : HostTest
     static bool In(Animator a, string state) => a.GetCurrentAnimatorStateInfo(0).IsName(state);
 
     // H1: a vertical door rises on Interact (a use while it moves is dropped) and comes down again; a keyed one the
-    // player cannot use shows no use and rises when its fact comes true, as does a gatebridge on that fact; a
-    // gatebridge sold by a transaction stays shut while the coin is short and lowers once paid for. After
-    // continuing, the raised door, the keyed door and both gatebridges are open at once.
+    // player cannot use shows no use and rises when its fact comes true, as does a gatebridge on that fact, and a keyed
+    // one set to close on its fact comes down when the fact turns false; a gatebridge sold by a transaction stays shut
+    // while the coin is short and lowers once paid for. After continuing, the raised door, the keyed door and both
+    // gatebridges are open at once.
     [Fact]
     public void VerticalDoorsAndGatebridges()
     {
@@ -542,6 +543,7 @@ public class DoorLiftTests : HostTest
         {
             VerticalDoor("VertDoor", new Vector3(0f, 1.5f, 2f), true);
             VerticalDoor("KeyedVert", new Vector3(6f, 1.5f, 2f), false, "VaultOpen");
+            VerticalDoor("WardVert", new Vector3(-6f, 1.5f, 2f), false, "WardOpen").closeOnFactFalse = true;
             toll = Go("Tollkeeper").AddComponent<CharTransaction>();
             toll.transactionCost = CharTransaction.TransactionCost.coin;
             toll.coinCost = 50;
@@ -569,6 +571,11 @@ public class DoorLiftTests : HostTest
         Facts.SetFact("VaultOpen", true);
         Assert.True(GameHost.RunUntil(() => In(keyed.doorAnim, "open") && In(vault.bridgeAnim, "open"), 3f));
         Assert.False(vault.blockingCLIP.activeSelf);
+        DoorsDelusionVert ward = Find<DoorsDelusionVert>("WardVert");
+        Facts.SetFact("WardOpen", true);
+        Assert.True(GameHost.RunUntil(() => In(ward.doorAnim, "open"), 3f));
+        Facts.SetFact("WardOpen", false);
+        Assert.True(GameHost.RunUntil(() => In(ward.doorAnim, "closed"), 3f));
 
         StatsMgr.ChangeCoin(-Stats.coin + 20);
         Assert.False(toll.Transaction(0));
