@@ -103,7 +103,13 @@ public class EnemyAudio : MonoBehaviour {
 	}
 
 	public void EnemyAudioDamage() {
-		SelectAlternateAudio(audioDamage_Metal, audioDamage_Flesh);
+		if (armourMaterial == AudioAttackType.Metal && CheckAudioExists(audioDamage_Metal)) {
+			PlayEnemyAudio(audioDamage_Metal);
+		} else if (CheckAudioExists(audioDamage_Flesh)) {
+			PlayEnemyAudio(audioDamage_Flesh);
+		} else {
+			PlayEnemyAudio(audioDamage_Metal);
+		}
 	}
 
 	void SelectAlternateAudio(AudioClip[] metalAudioClips, AudioClip[] fleshAudioClips) {
