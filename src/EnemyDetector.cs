@@ -833,7 +833,7 @@ public class EnemyDetector : MonoBehaviour
         GameObject output = null;
         for (int i = 0; i < combatants.Count; i++)
         {
-            if (GetComponent<EnemyController>() != null)
+            if (combatants[i].GetComponent<EnemyController>() != null)
             {
                 EnemyStats stats = combatants[i].GetComponent<EnemyController>().myStats;
                 float healthAmt = stats.currentHealth / stats.maxHealth;
@@ -867,7 +867,7 @@ public class EnemyDetector : MonoBehaviour
         // Iterates backwards, so removing dead entries during the loop skips nothing.
         for (int i = combatants.Count - 1; i >= 0; i--)
         {
-            if(!CheckCombatantIsAlive(combatants[i]))
+            if(combatants[i] == null || !CheckCombatantIsAlive(combatants[i]))
             {
                 combatants.Remove(combatants[i]);
                 continue;
