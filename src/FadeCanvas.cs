@@ -90,12 +90,11 @@ public class FadeCanvas : MonoBehaviour
         this.faderCanvasGroup.blocksRaycasts = true;
 
         float fadeSpeed = Mathf.Abs(this.faderCanvasGroup.alpha - finalAlpha) / fadeDuration;
-        var startTime = Time.realtimeSinceStartup;
         while (!Mathf.Approximately(this.faderCanvasGroup.alpha, finalAlpha))
         {
-            // The step is elapsed time divided by 10, and it grows over time. The fade therefore
-            // speeds up, and its real length does not equal fadeDuration.
-            var timeDelta = (Time.realtimeSinceStartup - startTime) / 10;
+            // The step is the unscaled time since the last frame, so the fade lasts fadeDuration
+            // even while the game is paused.
+            var timeDelta = Time.unscaledDeltaTime;
             this.faderCanvasGroup.alpha = Mathf.MoveTowards(this.faderCanvasGroup.alpha, finalAlpha, fadeSpeed * timeDelta);
             yield return null;
         }
