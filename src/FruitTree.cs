@@ -139,9 +139,9 @@ public class FruitTree : UsableBase, ISaveable
         // if it's not active, or if BECOMING active (forced respawn, even if not dead)...
         if (ignoreIfAlreadySpawned || !respawn.IsActive())
         {
-            // Spawns only once the countdown has reached zero; trees with canRespawn false never
-            // spawn here.
-            if (canRespawn && respawn.daysUntilRespawn <= 0)
+            // Spawns once the countdown has reached zero, or shows fruit that is still present;
+            // trees with canRespawn false never regrow here.
+            if ((canRespawn && respawn.daysUntilRespawn <= 0) || respawn.IsActive())
             {
                 SpawnFruit();
             }
