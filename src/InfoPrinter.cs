@@ -23,7 +23,8 @@ public class InfoPrinter : MonoBehaviour
     private void Start()
     {
         infoAnimation.SetBool("canBounce", bouncesOnIdle);
-        DisableAllPages();
+        if (!constantPrint)
+            DisableAllPages();
     }
 
     /// <summary>
@@ -135,7 +136,7 @@ public class InfoPrinter : MonoBehaviour
             infoAnimation.Play("printer_quickPrint");
         else if (!instant && quickAnimations)
             infoAnimation.SetBool("printQuick", true);
-        else if (!instant && !quickAnimations)
+        else if (instant && !quickAnimations)
             infoAnimation.Play("printer_printing");
         else
             infoAnimation.SetBool("printSlow", true);
