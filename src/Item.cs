@@ -84,8 +84,7 @@ public class Item
 
     /// <summary>
     /// Overwrites this item with the database item's values and returns this. The name, sprite,
-    /// description and buy arrays are copied, but statValues stays the same array as the source, so
-    /// changing it changes the database item.
+    /// description, buy and stat arrays are copied.
     /// </summary>
     public Item CloneItemIdentical(Item databaseItem)
     {
@@ -117,7 +116,7 @@ public class Item
 
         this.castTime = databaseItem.castTime;
 
-        this.statValues = databaseItem.statValues;
+        this.statValues = (int[])databaseItem.statValues.Clone();
 
         this.skillModifier = databaseItem.skillModifier;
 
