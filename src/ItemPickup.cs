@@ -192,8 +192,9 @@ public class ItemPickup : MonoBehaviour, ISaveable
 
     void NullifyItem()
     {
+        bool wasActive = respawn.IsActive();
         respawn.ToggleActivate(false);
-        if(canRespawn)
+        if(canRespawn && wasActive)
         {
             // Restarts the countdown from the full number of days on every collection, for example
             // 2 days with the default.
