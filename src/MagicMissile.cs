@@ -22,8 +22,8 @@ public class MagicMissile : MonoBehaviour {
     public AudioClip exposionSFX;
     public float missileSpeed = 15f;
     /// <summary>
-    /// Working speed that acceleration changes during a shot. Start seeds it from missileSpeed, but
-    /// ShootMissile does not reset it, so an accelerating missile keeps its changed speed on reuse.
+    /// Working speed that acceleration changes during a shot. Start seeds it from missileSpeed, and
+    /// ShootMissile resets it from missileSpeed for every shot.
     /// </summary>
     private float missleDynamicSpeed = 15f;
     public float missileTurnSpeed = 80f;
@@ -131,6 +131,7 @@ public class MagicMissile : MonoBehaviour {
         missileDamage = missileDmg;
         explosionDamage = explosionDmg;
         missileLifetime = selfDestructTime;
+        missleDynamicSpeed = missileSpeed;
         // Detaches from the launcher so the missile no longer follows it in flight.
         gameObject.transform.parent = null;
         explosionGfx.SetActive(false);
@@ -141,6 +142,7 @@ public class MagicMissile : MonoBehaviour {
         missileCollider.burnTimer = m_burnTimer;
         missileCollider.poisonTimer = m_poisonTimer;
         missileCollider.charmPower = charmPower;
+        this.charmPower = charmPower;
         missileCollider.enabled = true;
         // The hit list is cleared so targets struck on the previous use of this pooled missile can
         // be hit again.
