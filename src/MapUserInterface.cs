@@ -342,6 +342,7 @@ public class MapUserInterface : MonoBehaviour
         areaList.Add("clockworkNorth");
 
         areaList.Add("endlessSouth");
+        areaList.Add("endlessMid");
         areaList.Add("endlessNorth");
 
         areaList.Add("hallowMid");
