@@ -11,6 +11,9 @@ public class MusicMommyAudioPool : MonoBehaviour
 
     public void SetBase( AudioClip clip, float vol, float fadeTime, float fadeInDelay, AudioMixerGroup mixerGroup, bool sync = false )
     {
+        if(baseSource != null && !baseSource.isOn)
+            baseSource = null;
+
         // Asking for the clip already on the base does nothing, so repeated region entry does not
         // restart it.
         if(baseSource != null && clip == baseSource.asrc.clip )
