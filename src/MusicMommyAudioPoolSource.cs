@@ -144,6 +144,8 @@ class MusicMommyAudioPoolSource
         // frame.
         fadeRate = 1f / fadeInTime;
         mutedFadeRate = 1f;
+        muted = false;
+        mutedF = 1f;
 
         if(delay > 0f)
         {
