@@ -147,6 +147,13 @@ public class PlantPickup : UsableBase, ISaveable
         }
        
         StoreItem();
+
+        if(lookTarget != null && !isCreature && respawn.IsActive())
+        {
+            // The item was refused, so no animation will call AnimComplete; restore control here.
+            MonoSingleton<DelusionManager>.Instance.CancelPlayerForcedLook();
+            MonoSingleton<DelusionManager>.Instance.UpdateState(DelusionManager.GameState.RUNNING);
+        }
     }
 
     void StoreItem()

@@ -315,7 +315,8 @@ public class ItemTests : ItemsTest
 
     // D3 (plants and fruit): a herb and a creature are harvested (the creature holds the player until its animation
     // ends), say so when used bare, and regrow after a day; fruit trees come into season on a fact, are eaten for
-    // health and mana, regrow after a rest (their day and rest handlers subscribed) and go bare out of season.
+    // health and mana, regrow after a rest (their day and rest handlers subscribed) and go bare out of season. A herb
+    // that holds the player's look and is refused by a full stack lets the player go again.
     [Fact]
     public void PlantsCreaturesAndFruitTrees()
     {
@@ -377,6 +378,12 @@ public class ItemTests : ItemsTest
         Sleep();
         Assert.True(herb.flowerGraphics[0].activeSelf && beast.flowerGraphics[0].activeSelf);
         Assert.True(apple.fruitModel.activeSelf && plum.fruitModel.activeSelf);
+        Held("herbRed").amount = Inv.inventoryItemCap;
+        herb.lookTarget = herb.transform;
+        Use(herb);
+        Assert.Equal(DelusionManager.GameState.RUNNING, GameHost.State);
+        Assert.True(herb.flowerGraphics[0].activeSelf);
+        Away(herb);
         MonoSingleton<DelusionSave>.Instance.Facts.SetFact("FruitSeason", false);
         GameHost.Step(2);
         Assert.False(apple.fruitModel.activeSelf);
