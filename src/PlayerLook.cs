@@ -152,14 +152,14 @@ public class PlayerLook : MonoBehaviour
 
     private void ForceLookInstant()
     {
-        Quaternion bodyRotation = Quaternion.LookRotation(snapLookTarget.position - transform.position);
+        Vector3 toTarget = snapLookTarget.position - transform.position;
+        Quaternion bodyRotation = Quaternion.Euler(0f, Mathf.Atan2(toTarget.x, toTarget.z) * Mathf.Rad2Deg, 0f);
         playerBody.rotation = bodyRotation;
 
-        Quaternion wantedTiltAngle = Quaternion.LookRotation(snapLookTarget.position - transform.position);
-        // Keeps only the quaternion's x and w parts, which makes it an x-axis tilt without
-        // re-normalizing. Slerp and localRotation work from that reduced value.
-        wantedTiltAngle.y = 0;
-        wantedTiltAngle.z = 0;
+        // Pitch toward the target as a pure x-axis tilt, stored in xRotation so free look
+        // continues from it.
+        xRotation = -Mathf.Atan2(toTarget.y, new Vector2(toTarget.x, toTarget.z).magnitude) * Mathf.Rad2Deg;
+        Quaternion wantedTiltAngle = Quaternion.Euler(xRotation, 0f, 0f);
         transform.localRotation = wantedTiltAngle;
     }
 
@@ -179,10 +179,8 @@ public class PlayerLook : MonoBehaviour
         float speed = forcedLookSpeed * Time.unscaledDeltaTime;
         // Pitch converges five times faster than yaw.
         speed *= 5;
-        Quaternion wantedTiltAngle = Quaternion.LookRotation(forcedTarget.position - transform.position);
-
-        wantedTiltAngle.y = 0;
-        wantedTiltAngle.z = 0;
+        Vector3 toTarget = forcedTarget.position - transform.position;
+        Quaternion wantedTiltAngle = Quaternion.Euler(-Mathf.Atan2(toTarget.y, new Vector2(toTarget.x, toTarget.z).magnitude) * Mathf.Rad2Deg, 0f, 0f);
 
         Quaternion newAngle = Quaternion.Slerp(transform.localRotation, wantedTiltAngle, speed);
         transform.localRotation = newAngle;
