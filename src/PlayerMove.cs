@@ -757,9 +757,8 @@ public class PlayerMove : MonoBehaviour
                 slideSmoothTimer += Time.deltaTime;
             }
             float slideSmoothRatio = slideSmoothTimer / slideSmoothTime;
-            // Slide speed is added only while x + z stays under maxSlideSpeed. The sum, not the
-            // magnitude, is what is compared.
-            if (velocity.x + velocity.z < maxSlideSpeed)
+            // Slide speed is added only while the horizontal speed stays under maxSlideSpeed.
+            if (new Vector2(velocity.x, velocity.z).magnitude < maxSlideSpeed)
             {
                 velocity.x += (1 - groundSlope.y) * groundSlope.x * slideSmoothRatio;
                 velocity.z += (1 - groundSlope.y) * groundSlope.z * slideSmoothRatio;
