@@ -16,10 +16,10 @@ public class Randomly : AITransition {
 	public float chance = 0.5f;
 
 	/// <summary>
-	/// Time of the last reroll; ClearState resets it to zero so the next roll depends only on time
-	/// since level load.
+	/// Time of the last reroll; ClearState resets it to before any time, so the first evaluation
+	/// always rolls.
 	/// </summary>
-	float lastEvalTime;
+	float lastEvalTime = float.NegativeInfinity;
 	float storedRandomValue;
 
 	//Get random value from selected mode
@@ -56,7 +56,7 @@ public class Randomly : AITransition {
 
 	public override void ClearState()
 	{
-		lastEvalTime = 0;
+		lastEvalTime = float.NegativeInfinity;
 	}
 
 	public enum RandomlyMode : int {
