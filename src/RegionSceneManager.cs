@@ -77,6 +77,7 @@ public class RegionSceneManager : MonoSingleton<RegionSceneManager>
         for (int i = 0; i < regions.Count; i++)
         {
             if (regions[i].scene.IsValid()) SceneManager.UnloadSceneAsync(RegionSceneLoader.SceneFromMasterRegion(regions[i].region));
+            if (regions[i].state == RegionLoadingState.Loading) regions[i].discardOnLoad = true;
         }
 
         // Restarts the five-frame wait so the next initial load is reported afresh.
@@ -225,6 +226,8 @@ public class RegionSceneManager : MonoSingleton<RegionSceneManager>
 
         public bool needsUnloading = false;
 
+        public bool discardOnLoad = false;
+
         AsyncOperation op;
 
         public void Load()
@@ -261,6 +264,12 @@ public class RegionSceneManager : MonoSingleton<RegionSceneManager>
         void SceneLoaded(Scene s, LoadSceneMode mode)
         {
             if (s.name != RegionSceneLoader.SceneFromMasterRegion(this.region)) return;
+            if (this.discardOnLoad)
+            {
+                SceneManager.sceneLoaded -= this.SceneLoaded;
+                SceneManager.UnloadSceneAsync(s);
+                return;
+            }
             this.scene = s;
             this.state = RegionSceneManager.RegionLoadingState.Loaded;
             // Save data is applied each time a region scene finishes loading.
