@@ -189,7 +189,7 @@ public class ShopSpeaker : MonoBehaviour, ISaveable
 
     object ISaveable.CaptureState()
     {
-        Debug.Log($"[SHOP RESTOCK] - capturing shop data - {gameObject.transform.parent.name}");
+        Debug.Log($"[SHOP RESTOCK] - capturing shop data - {(gameObject.transform.parent != null ? gameObject.transform.parent.name : gameObject.name)}");
         // Write current shop state to savedShop before exporting it.
         savedShop.itemList = new List<ItemInstance>(shopInventory);
 
