@@ -309,6 +309,7 @@ public class SkiffManager : MonoBehaviour
 		if (isPlayerMyChild)
 		{
 			MusicMommy.instance.ExitAirship ();
+			RegionSceneManager.Instance.AllowLoadingRegions (true);
 			SetPlayerIsMyChild (false);
 		}
 	}

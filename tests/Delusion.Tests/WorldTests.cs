@@ -393,8 +393,9 @@ public class WorldTests : QuestHostTest
         Assert.True((PlayerT.position - spawn.position).magnitude < 0.5f);
     }
 
-    // H4: the skiff's trip A to B and back (Depart by its lever, ignored before the skiff is in); the cutter's refusals
-    // (broken, no confessor, fortress grounded), journeys to the Underlands and the Cradle, and the return.
+    // H4: the skiff's trip A to B and back (Depart by its lever, ignored before the skiff is in), and a death on a trip,
+    // after which regions load again; the cutter's refusals (broken, no confessor, fortress grounded), journeys to the
+    // Underlands and the Cradle, and the return.
     [Fact]
     public void SkiffFerryAndCutterJourneys()
     {
@@ -402,6 +403,15 @@ public class WorldTests : QuestHostTest
         Ferry(LandingB, skiff.activateOnBoardA, skiff.activateOnTravelA, skiff.activateOnDeboardA);
         WalkTo(LandingB + new Vector3(3f, 0f, -3f));
         Ferry(LandingA, skiff.activateOnBoardB, skiff.activateOnTravelB, skiff.activateOnDeboardB);
+        WalkTo(LandingA + new Vector3(3f, 0f, -3f));
+        Assert.True(GameHost.RunUntil(() => boat.activeSelf, 3f));
+        GameHost.Wait(3f);
+        UseFrom(boat.transform.position + Vector3.up, departLever);
+        Assert.Equal(skiff.parentObject.transform, PlayerT.parent);
+        Assert.False(RegionSceneManager.Instance.IsLoadingAllowed());
+        MonoSingleton<DelusionStats>.Instance.ChangeHealth(-1000, true);
+        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING, 10f));
+        Assert.True(PlayerT.parent == null && RegionSceneManager.Instance.IsLoadingAllowed());
 
         UseFrom(Origin, cutter.gameObject);
         Assert.True(Noted("NOTE_CUTTER_BROKEN"));
