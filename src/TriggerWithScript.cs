@@ -173,7 +173,7 @@ public class TriggerWithScript : UsableBase, ISaveable {
                 // Throws if animatorsToSetBool is unassigned, since only activatedAnimOnLoad is
                 // checked.
                 foreach(Animator anim in animatorsToSetBool)
-                    anim.SetBool(activatedAnimOnLoad, false);
+                    anim.SetBool(activatedAnimOnLoad, true);
             } else if(onLoadTriggerType == BoolOrTrigger.Trigger) {
                 foreach(Animator anim in animatorsToSetBool)
                     anim.SetTrigger(activatedAnimOnLoad);
