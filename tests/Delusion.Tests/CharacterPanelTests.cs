@@ -10,7 +10,7 @@ public class CharacterPanelTests : CharacterTest
     static bool Shows(string text) => GameHost.Screen().Any(l => l.Contains(text));
     static bool Fact(string key) => Facts.GetFact(key, out bool v) && v;
 
-    // C6: the new game's creation from its prelude note through youth, career and downfall, with Back twice, the
+    // The new game's creation from its prelude note through youth, career and downfall, with Back twice, the
     // choices' stats and facts applied; a creation trigger walked into afterwards skips it; a class kit replaces
     // the loadout and backstory.
     [Fact]
@@ -94,7 +94,7 @@ public class CharacterPanelTests : CharacterTest
             UnityEngine.EventSystems.ExecuteEvents.pointerEnterHandler);
     }
 
-    // C7: the journal opened with the Inventory action; its main tabs and sub-category tabs, the panel and page
+    // The journal opened with the Inventory action; its main tabs and sub-category tabs, the panel and page
     // inputs (stopping at the ends); the character sheet's story, skill, status, faction and fact slots and their
     // tooltips.
     [Fact]
@@ -191,7 +191,7 @@ public class CharacterPanelTests : CharacterTest
         GameHost.Step(3);
     }
 
-    // C8: the clock runs with the sun (noon, dusk, night; a street lamp lit at night); a free bed's rest panel
+    // The clock runs with the sun (noon, dusk, night; a street lamp lit at night); a free bed's rest panel
     // greys out the current period and rests until noon (a day passes, full vitals, the bedroom's noon light on at
     // once though the player is in the room); rest is
     // refused in combat, in someone's bed and in a rented bed not yet or no longer paid for; an unsafe bed robs or

@@ -126,7 +126,7 @@ public class CharacterTests : CharacterTest
 
     static UnityEngine.UI.Slider Bar(string name) => UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Slider>().First(b => b.name == name);
 
-    // C1: an enemy blade hits (defence applied) and god mode ignores it; raising a guard spends stamina and is
+    // An enemy blade hits (defence applied) and god mode ignores it; raising a guard spends stamina and is
     // refused when short (red flash); stamina and a regeneration ring's health come back over time; minutes of
     // play wear the stamina threshold down to fatigue; a fruit heals and lifts the threshold. The HUD follows.
     [Fact]
@@ -202,7 +202,7 @@ public class CharacterTests : CharacterTest
     }
 
 
-    // C2: walking over coin and lockpick pickups (notes, HUD counters, facts), picks clamped at the most the
+    // Walking over coin and lockpick pickups (notes, HUD counters, facts), picks clamped at the most the
     // lockpick skill carries and a full pouch refusing the next pickup, which stays; an NPC's price paid in coin
     // and refused when short.
     [Fact]
@@ -249,7 +249,7 @@ public class CharacterTests : CharacterTest
         Assert.Contains("Lost 20 coins", Notes);
     }
 
-    // C3: glimmer pickups turn into delusions (then only glimmers once the cost rises), the journal's level-up
+    // Glimmer pickups turn into delusions (then only glimmers once the cost rises), the journal's level-up
     // buttons raise a core stat until 10 and while delusions last (then refuse), and a respec shrine gives back the
     // same delusions each time, the lifetime totals unchanged.
     [Fact]
@@ -329,7 +329,7 @@ public class CharacterTests : CharacterTest
 
     static FactionReputations Rep(Factions f) => MonoSingleton<DelusionRegions>.Instance.CheckFactionReputation(f);
 
-    // C4: reputation changed through DelusionRegions moves through the tiers (a note on each rise, the faction fact,
+    // Reputation changed through DelusionRegions moves through the tiers (a note on each rise, the faction fact,
     // clamped at the ends, no entry for no faction); a faction lock bars its door to a stranger and lets a friend
     // through; a cultist hood disguises the player from the cult, which is hostile otherwise.
     [Fact]
@@ -435,7 +435,7 @@ public class CharacterTests : CharacterTest
         Assert.True(GameHost.RunUntil(() => MonoSingleton<DelusionPlayerActions>.Instance.playerState == DelusionPlayerActions.PlayerState.Idle, 5f));
     }
 
-    // C5: a shrine's timed charm buff (icon with its cooldown and tooltip, a second use during the animation
+    // A shrine's timed charm buff (icon with its cooldown and tooltip, a second use during the animation
     // ignored, a later use replacing it rather than stacking, gone when its time is up); the Underlands' infinite
     // curse lifted by an equipped gas mask; the specs' lore layer; two wines making the player very drunk, then
     // sobering stage by stage.
@@ -518,7 +518,7 @@ public class CharacterTests : CharacterTest
         Assert.True(GameHost.RunUntil(() => Noted("You feel sober again."), 5f));
     }
 
-    // C5 after a load: a timed health buff saved with the game counts once when the game is continued, and is gone
+    // After a load: a timed health buff saved with the game counts once when the game is continued, and is gone
     // (the stat back to its base) when its time is up.
     [Fact]
     public void BuffsCountOnceAfterContinuingASave()

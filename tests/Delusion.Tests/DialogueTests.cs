@@ -19,7 +19,7 @@ public class DialogueTests : QuestHostTest
         Assert.Fail("no choice " + text);
     }
 
-    // F1. Start: Interact on an NPC (the speaker named on the name plate). Its graph: a fact branch (met before?) into
+    // Start: Interact on an NPC (the speaker named on the name plate). Its graph: a fact branch (met before?) into
     // a menu of seven choices, three to a page (scrolled); "ask" hides once picked, "gift" hides by the fact its choice
     // sets; node actions reach the NPC's gift, transaction, charm reward and shop; a charm check fails, passes on luck
     // with the perfume worn, and passes once Persona is raised in the journal; "follow" is refused (logged) by an NPC
@@ -166,7 +166,7 @@ public class DialogueTests : QuestHostTest
         return c;
     }
 
-    // F2. Start: Interact on an NPC whose first node starts a dialogue cinematic (its text and choices on the cutscene
+    // Start: Interact on an NPC whose first node starts a dialogue cinematic (its text and choices on the cutscene
     // canvas), a choice continues it with other art, the end of the conversation closes it; an unknown cinematic ID is
     // only logged. Then a vision bottle from the quick slot opens its own dialogue.
     [Fact]

@@ -6,7 +6,7 @@ using UnityEngine.AI;
 using Xunit;
 using static Delusion.Example.Ui;
 
-// Doors, lifts and levers (H1, H2), built as their prefabs hold them and driven from Interact, a weapon's swing,
+// Doors, lifts and levers, built as their prefabs hold them and driven from Interact, a weapon's swing,
 // a fact change, a dice roll, a lever or an enemy's path.
 public class DoorLiftTests : HostTest
 {
@@ -126,7 +126,7 @@ public class DoorLiftTests : HostTest
 
     static int OpenParam(DoorsUltimate d) => d.GetComponentInChildren<Animator>().GetInteger("open");
 
-    // H1: a plain door opens (the front way, or the back way from behind) and closes through its animator's resting
+    // A plain door opens (the front way, or the back way from behind) and closes through its animator's resting
     // states, ignoring a use while it moves, and sets its fact; a key door refuses without the key and opens with it,
     // taking it; a smash-only door ignores Interact, refuses a swing without the might and breaks with it (rubble
     // shown, then cleared). After continuing, the key door is still unlocked and the smashed door still broken.
@@ -278,7 +278,7 @@ public class DoorLiftTests : HostTest
         return (needed, thrown);
     }
 
-    // H1: with no picks the roll is refused with its note; a brutal lock (gold) needs a 6 and a throw of 1 fails:
+    // With no picks the roll is refused with its note; a brutal lock (gold) needs a 6 and a throw of 1 fails:
     // the pick breaks, the door stays locked and the player may look again; an easy lock (silver) needs a 2 with
     // the raised skill and is thrown until it opens, each failure costing a pick.
     [Fact]
@@ -339,7 +339,7 @@ public class DoorLiftTests : HostTest
         return g.AddComponent<TriggerWithScript>();
     }
 
-    // H1: a door locked by a fact refuses the player ("will not open yet") and a lore-sealed door tells that it
+    // A door locked by a fact refuses the player ("will not open yet") and a lore-sealed door tells that it
     // opens from elsewhere. A switch setting the fact unlocks both fact doors: one swings open, the other only
     // unlocks. A switch completing the lore challenge unseals both seals; with the last one the lore door notes
     // the marks understood and opens. After continuing, all three are unlocked and the seals show unsealed again.
@@ -421,7 +421,7 @@ public class DoorLiftTests : HostTest
         return b;
     }
 
-    // H1: a classic door opens and closes through its animator (a use while it swings is ignored); a barred door
+    // A classic door opens and closes through its animator (a use while it swings is ignored); a barred door
     // refuses from the front ("barred from the other side"), and from behind the bar is lifted and the door swings
     // the back way; a drawbridge wanting an item stays up without it and comes down with it, clearing the enemies'
     // obstacle. After continuing, the unbarred door is no longer barred and opens from the front, and the
@@ -530,7 +530,7 @@ public class DoorLiftTests : HostTest
 
     static bool In(Animator a, string state) => a.GetCurrentAnimatorStateInfo(0).IsName(state);
 
-    // H1: a vertical door rises on Interact (a use while it moves is dropped) and comes down again; a keyed one the
+    // A vertical door rises on Interact (a use while it moves is dropped) and comes down again; a keyed one the
     // player cannot use shows no use and rises when its fact comes true, as does a gatebridge on that fact, and a keyed
     // one set to close on its fact comes down when the fact turns false; a gatebridge sold by a transaction stays shut
     // while the coin is short and lowers once paid for. After continuing, the raised door, the keyed door and both
@@ -605,7 +605,7 @@ public class DoorLiftTests : HostTest
         link.area = NavMesh.GetAreaFromName("Door");
     }
 
-    // H1 (mend: RefreshNavLink now follows the lock): a goblin that opens doors patrols from behind two locked doors.
+    // RefreshNavLink follows the lock: a goblin that opens doors patrols from behind two locked doors.
     // The first lets enemies through always: it unlocks and opens it. The second lets them through only unlocked:
     // its link is off, so the goblin waits before it, and the door stays locked. Once a fact unlocks that door the
     // goblin's next round goes through, opening it.
@@ -724,7 +724,7 @@ public class DoorLiftTests : HostTest
     static bool Moved(DelusionLift lift, bool toTop) => lift.liftPosition == (toTop ? DelusionLift.LiftPosition.Top : DelusionLift.LiftPosition.Bot)
         && (lift.liftCarriage.transform.position - (toTop ? lift.topPos : lift.botPos).position).magnitude < 0.01f;
 
-    // H2 (mend: TryActivateCarriage reports a refused trip): a lift waiting at the top cannot be recalled from below
+    // TryActivateCarriage reports a refused trip: a lift waiting at the top cannot be recalled from below
     // before it has been used ("does not work"). Ridden down from its carriage lever (the player on it) it sets its
     // fact and unlocks recall; recalled where it is, it says so; recalled to the top it goes, pulling that lever;
     // switched off, it does not come. A second lift needs a key: without it the carriage lever is refused with its
@@ -816,7 +816,7 @@ public class DoorLiftTests : HostTest
         return lift;
     }
 
-    // H2: the fortress lift's lever refuses while the world is not far enough ("does not work yet"). Once it is,
+    // The fortress lift's lever refuses while the world is not far enough ("does not work yet"). Once it is,
     // pulling it from the ground plays the fortress cutscene (the player hidden meanwhile); when it ends the
     // fortress rises, its lever pulled, the sky-only objects shown, the raising animation played and the main quest
     // moved on (stage 80), refusing another pull while it moves; at the top the lever springs back and the lift

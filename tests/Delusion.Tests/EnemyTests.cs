@@ -273,11 +273,11 @@ public class EnemyTests : HostTest
         return RunUntil(() => State == DelusionManager.GameState.RUNNING && Single<DelusionGUI>().gamePanelState == DelusionGUI.GamePanelState.inactive, 6f);
     }
 
-    // G1: levels 2 and 3 scale health and damage, show their hat and sword and set the rare drop chance. Hard mode
+    // Levels 2 and 3 scale health and damage, show their hat and sword and set the rare drop chance. Hard mode
     // raises the level (capped), scales health and damage by 1.5, halves the rare drop, shows the hard-mode enemy.
     // Mistake: a spawner with no enemy object logs its error.
     [Fact]
-    public void G1_EnemySetUpAtItsLevelAndHardMode()
+    public void EnemySetUpAtItsLevelAndHardMode()
     {
         foreach (var level in new[] { CL.Level_1, CL.Level_2, CL.Level_3 })
             scene.Add(() => new EnemyRig("Goblin" + level, new Vector3(40f + 5f * (int)level, 0f, 40f), level, r =>
@@ -327,11 +327,11 @@ public class EnemyTests : HostTest
         return zone.transform;
     }
 
-    // G1: an encounter zone hides its spawners, shows them when the player's region trigger walks in (one gated on an
+    // An encounter zone hides its spawners, shows them when the player's region trigger walks in (one gated on an
     // unset fact stays hidden), hides them when it leaves. A killed enemy stays dead on rest until its days pass,
     // then is back home at full health; another returns on the player's death. Its timer is kept in the save.
     [Fact]
-    public void G1_EncounterZoneRespawnAndSave()
+    public void EncounterZoneRespawnAndSave()
     {
         Transform zone = null, gated = null;
         scene.Add(() => { zone = Encounter("Encounter", V(0f, 1f, 14f)); gated = Encounter("GatedEncounter", V(0f, 1f, 14f), "gateFact"); return null; });
@@ -408,12 +408,12 @@ public class EnemyTests : HostTest
         r.C.patrolPoints = new[] { r.Spawner.transform };
     }
 
-    // G2: a lone goblin wanders about its home; one facing the player finds it, wakes (its wakeup animation ends the
+    // A lone goblin wanders about its home; one facing the player finds it, wakes (its wakeup animation ends the
     // action), chases it into range and attacks. A passive goblin hit by a cultist hears the attack message and turns
     // on it. A respawned goblin's graph ticks once per update (a known agent is kept for the forget time).
     // Mistake: a graph with no starting node logs its error.
     [Fact]
-    public void G2_AiTicksTheDefaultGraphs()
+    public void AiTicksTheDefaultGraphs()
     {
         scene.Add(() => new EnemyRig("Wanderer", V(40f, 0f, 40f)));
         scene.Add(() => new EnemyRig("Guard", V(0f, 0f, 18f), setup: r => Post(r, 180f)));
@@ -483,12 +483,12 @@ public class EnemyTests : HostTest
 
     static bool NoteShows(string text) => RunUntil(() => GameHost.Screen().Any(l => l.Contains(text)), 10f);
 
-    // G3: a sentry facing the player sees it (its target); one behind a wall does not. A cultist takes a player in a
+    // A sentry facing the player sees it (its target); one behind a wall does not. A cultist takes a player in a
     // cultist hood for a friend and sees a foe once it is off. Crouching behind a goblin stays unseen, standing up is
     // heard; the alerted goblin fights and the bed near it refuses rest (which it gave before). Mistake: a
     // "Combatant" trigger with no controller (the player's own) inside a detector is ignored.
     [Fact]
-    public void G3_PerceptionAndHostility()
+    public void PerceptionAndHostility()
     {
         scene.Add(() => new EnemyRig("Watcher", V(0f, 0f, 8f), setup: r => Sentry(r, 180f)));
         scene.Add(() =>
@@ -590,13 +590,13 @@ public class EnemyTests : HostTest
     static float Health => Single<DelusionStats>().characterStats.currentHealth;
     static string Console_ => Single<DelusionNote>().consoleText.text;
 
-    // G4: a goblin's swing is parried by the raised sword: it plays its parry, loses its stamina and is helpless until
+    // A goblin's swing is parried by the raised sword: it plays its parry, loses its stamina and is helpless until
     // that animation ends; its next swing is blocked (little damage), an unguarded strong one hurts. An archer's arrow
     // and a caster's missile hit the player, each placed where it reaches the body in the step it enters the damage
     // trigger; the caster heals and buffs a wounded ally and heals the player.
     // Mistake: an archer aiming at a target that is gone looses nothing.
     [Fact]
-    public void G4_EnemyAttacksOnThePlayer()
+    public void EnemyAttacksOnThePlayer()
     {
         scene.Add(() => new EnemyRig("Brute", V(0f, 0f, 2.5f), setup: r => Sentry(r, 180f)));
         scene.Add(() => new EnemyRig("Archer", V(-5f, 0f, 6f), setup: r => { Sentry(r, 140f); r.C.rangedAttacks = EnemyController.RangedAttacks.Ranged_Bow; }));
@@ -656,11 +656,11 @@ public class EnemyTests : HostTest
         Until(() => Single<DelusionBuffs>().CheckIfBuffPresent("RegenHeal"), 5f);
     }
 
-    // G4: a goblin in a fight blocks: a 25 blow from the front deals 3, heavy ones cost stamina until its guard
+    // A goblin in a fight blocks: a 25 blow from the front deals 3, heavy ones cost stamina until its guard
     // breaks; helpless, it recovers when that animation ends. A heavy blow staggers it (same recovery), not while it
     // swings (hyper armour). Wounded, it drinks its potion (+100). Mistake: with none left it drinks nothing.
     [Fact]
-    public void G4_EnemyBlocksIsStaggeredAndDrinksItsPotion()
+    public void EnemyBlocksIsStaggeredAndDrinksItsPotion()
     {
         scene.Add(() => new EnemyRig("Shield", V(0f, 0f, 3f), setup: r => { Sentry(r, 180f); r.Stats.maxHealth = 400; }));
         Play();
@@ -701,11 +701,11 @@ public class EnemyTests : HostTest
         Assert.True(goblin.C.IsIdle());
     }
 
-    // G4 through the default graphs as loaded: goblins come on a cultist (a sentry that does not fight back). One at
+    // Through the default graphs as loaded: goblins come on a cultist (a sentry that does not fight back). One at
     // low health drinks its potion once in reach, then in the fight raises its guard for a while and lowers it; a
     // caster between its missiles heals its hurt friend.
     [Fact]
-    public void G4_DefaultGraphsDrinkHealAndBlock()
+    public void DefaultGraphsDrinkHealAndBlock()
     {
         scene.Add(() => new EnemyRig("Cultist", V(40f, 0f, 40f), setup: r => { Sentry(r, 0f); r.C.myFaction = Factions.Wikkan; r.Stats.maxHealth = 5000; }));
         scene.Add(() => new EnemyRig("Drinker", V(40f, 0f, 45f), setup: r => Post(r, 180f)));
@@ -730,12 +730,12 @@ public class EnemyTests : HostTest
     static FactDB Facts => Single<DelusionSave>().Facts;
     static int IntFact(string key) => Facts.GetFact(key, out int v) ? v : -1;
 
-    // G5: a burning, slowing blow with poisoned weapons: the health bar shows the health left and the three icons,
+    // A burning, slowing blow with poisoned weapons: the health bar shows the health left and the three icons,
     // burn and poison tick each second, slow halves its animation speed, then the bar fades. An armoured knight takes
     // less (armour icon). Mistake: a villager that cannot fight takes nothing. The killing blow: loot and rare item
     // where it fell, the kill facts, goblin reputation down and that of their enemies (cultists) up.
     [Fact]
-    public void G5_DamageStatusEffectsDeathLootAndKillRecords()
+    public void DamageStatusEffectsDeathLootAndKillRecords()
     {
         GameObject ear = null, gem = null;
         scene.Add(() =>
@@ -807,12 +807,12 @@ public class EnemyTests : HostTest
 
     static List<SummonUI> Rows() => Single<DelusionStats>().summonUIParent.GetComponentsInChildren<SummonUI>().ToList();
 
-    // G6: a strong charm entices a goblin: its note, a summon row "Enticed" counting down, and it turns on its kin;
+    // A strong charm entices a goblin: its note, a summon row "Enticed" counting down, and it turns on its kin;
     // the player's next blow ends it and the row goes (mistake: a weak charm fails with its note). A summoned skeleton
     // stands ahead with its row, wastes away and dies with the player. A mercenary asked to follow trails the player;
     // asked to stop, it goes back to its own graph (mistake: a speaker with no controller logs it).
     [Fact]
-    public void G6_CharmSummonsAndFollower()
+    public void CharmSummonsAndFollower()
     {
         Host.Extend[BootScene] = s =>
         {
@@ -938,13 +938,13 @@ public class EnemyTests : HostTest
         return trap;
     }
 
-    // G7: a spike trap springs on the player stepping on its plate and hurts it a moment later; re-armed after its
+    // A spike trap springs on the player stepping on its plate and hurts it a moment later; re-armed after its
     // retract animation, it springs on a player holding the sword raised (no wielder to face: the blow lands in full).
     // Mistake: with no lockpicks, disarming is refused with its note. The training dummy shows damage and DPS, clear
     // after 5 s. A door guard unfolds facing the near player, folds when it is far behind. The crypt wyrm lands (its
     // dialogue shows) when the player comes by, flies off when it leaves, and no longer lands once its quest is done.
     [Fact]
-    public void G7_TrapDummyDoorGuardAndCryptWyrm()
+    public void TrapDummyDoorGuardAndCryptWyrm()
     {
         Trap trap = null;
         CombatDummy dummy = null;

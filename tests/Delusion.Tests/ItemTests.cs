@@ -90,7 +90,7 @@ public class ItemTests : ItemsTest
 {
     public ItemTests(ITestOutputHelper o) { Out = o; }
 
-    // D1: the boot scene's item database reads the item, description, alchemy and house tables as it wakes; a row
+    // The boot scene's item database reads the item, description, alchemy and house tables as it wakes; a row
     // with a misspelt category is warned about and read as a key item, the rows after it still load.
     [Fact]
     public void ItemDatabaseLoadsEveryTable()
@@ -140,7 +140,7 @@ public class ItemTests : ItemsTest
         GameHost.Step(2);
     }
 
-    // D2: pickups the player walks over: a first sword opens the item popup, a second one only notes it; coins and a
+    // Pickups the player walks over: a first sword opens the item popup, a second one only notes it; coins and a
     // pick are used at once, a full stack and full picks leave their pickups lying; the infinite lockpick gives a
     // pick only to a player who has none; a respawning pickup returns after its days.
     [Fact]
@@ -227,7 +227,7 @@ public class ItemTests : ItemsTest
         return chest;
     }
 
-    // D3 (objects and chests): an object that gives an item and one that takes it (asked before the player holds it:
+    // Objects and chests: an object that gives an item and one that takes it (asked before the player holds it:
     // nothing changes), an unlocked chest, and a locked one opened by a lockpick roll that fails once (a pick
     // breaks) and then succeeds; with no picks left no roll starts.
     [Fact]
@@ -313,7 +313,7 @@ public class ItemTests : ItemsTest
         return plant;
     }
 
-    // D3 (plants and fruit): a herb and a creature are harvested (the creature holds the player until its animation
+    // Plants and fruit: a herb and a creature are harvested (the creature holds the player until its animation
     // ends), say so when used bare, and regrow after a day; fruit trees come into season on a fact, are eaten for
     // health and mana, regrow after a rest (their day and rest handlers subscribed) and go bare out of season. A herb
     // that holds the player's look and is refused by a full stack lets the player go again.
@@ -389,7 +389,7 @@ public class ItemTests : ItemsTest
         Assert.False(apple.fruitModel.activeSelf);
     }
 
-    // D4: the journal's inventory: the Inventory key opens it on equipment, a page of twelve with the scroll buttons
+    // The journal's inventory: the Inventory key opens it on equipment, a page of twelve with the scroll buttons
     // paging on, the tooltip following the selected slot, the other category tabs; a weapon clicked is equipped and
     // a potion drunk through the confirm panel, a key item clicked asks nothing.
     [Fact]
@@ -448,7 +448,7 @@ public class ItemTests : ItemsTest
 
     }
 
-    // D5: gear, rings and spells equipped from the equipment page's slots (stats follow), unequipped with a right
+    // Gear, rings and spells equipped from the equipment page's slots (stats follow), unequipped with a right
     // click (a weapon too, after continuing with none drawn yet); the quick slots cycle with the switch keys (not with a single spell); a spell slot locks when casting
     // drops, taking its spell off with a note; a locked slot only says so.
     [Fact]

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static Delusion.Example.Ui;
 
-// Title, slots, saving, continuing, pause and text (issue 13: A2-A6, A9), driven from the menu buttons and keys.
+// Title, slots, saving, continuing, pause and text, driven from the menu buttons and keys.
 public class MenuSaveTests : HostTest
 {
     readonly List<string> log = new List<string>();
@@ -30,7 +30,7 @@ public class MenuSaveTests : HostTest
         Assert.True(GameHost.RunUntil(() => Gui.gamePanelState == DelusionGUI.GamePanelState.inactive, 5f));
     }
 
-    // A2: a corrupt slot file is refused with its note and nothing loads; an empty slot asks the difficulty and
+    // A corrupt slot file is refused with its note and nothing loads; an empty slot asks the difficulty and
     // starts a hard game.
     [Fact]
     public void NewGameRefusesACorruptSlotAndStartsHardOnAnEmptyOne()
@@ -55,7 +55,7 @@ public class MenuSaveTests : HostTest
         Assert.True(GameHost.RunUntil(() => Gui.gamePanelState == DelusionGUI.GamePanelState.activeQuestNote, 5f));
     }
 
-    // A3: entering a sub-region saves to the slot file, with the save icon shown and hidden again; quitting from
+    // Entering a sub-region saves to the slot file, with the save icon shown and hidden again; quitting from
     // the pause menu saves before the game quits. A save asked for while the game still loads is refused.
     [Fact]
     public void SavesOnRegionChangeAndOnQuitButNotWhileLoading()
@@ -94,7 +94,7 @@ public class MenuSaveTests : HostTest
         Assert.True(Application.QuitRequested);
     }
 
-    // A4: continuing a saved slot skips character creation and brings back the inventory, stats, tasks, facts and a
+    // Continuing a saved slot skips character creation and brings back the inventory, stats, tasks, facts and a
     // walk-over pickup's state as they were saved (the title had reset them all).
     [Fact]
     public void ContinueRestoresTheSavedGame()
@@ -137,7 +137,7 @@ public class MenuSaveTests : HostTest
         Assert.False(restored.boxCollider.enabled);
     }
 
-    // A5: the slot list shows a slot's delusions and difficulty, an empty slot and a corrupt one; erasing goes
+    // The slot list shows a slot's delusions and difficulty, an empty slot and a corrupt one; erasing goes
     // through the confirm panel, where cancel keeps the file.
     [Fact]
     public void SlotListShowsEachSlotAndErasesThroughTheConfirmPanel()
@@ -163,7 +163,7 @@ public class MenuSaveTests : HostTest
         Assert.Null(GameHost.FindClickable("EraseSlotTwo"));
     }
 
-    // A6: the Menu key pauses (time stops) and resumes; with the return-to-title panel open it only closes the
+    // The Menu key pauses (time stops) and resumes; with the return-to-title panel open it only closes the
     // panel; accepting saves and shows the title. Quitting from the title has no slot to save to, and quits.
     [Fact]
     public void PauseResumeReturnToTitleAndQuit()
@@ -192,7 +192,7 @@ public class MenuSaveTests : HostTest
         Assert.True(Application.QuitRequested);
     }
 
-    // A9: with Voidspeak stored as the language, the tables load in it: menu labels, menu text and tagged text by
+    // With Voidspeak stored as the language, the tables load in it: menu labels, menu text and tagged text by
     // either lookup, and each language has its column. A missing menu key leaves its label as it was; a missing tag shows as itself.
     [Fact]
     public void TextComesInTheCurrentLanguage()

@@ -66,7 +66,7 @@ public class PlayerActionTests : HostTest
     static bool NoNote() => GameHost.RunUntil(() => !MonoSingleton<DelusionNote>.Instance.noteIsDisplaying, 30f);
     static bool Noted(string text) => GameHost.RunUntil(() => GameHost.Screen().Any(l => l.Contains(text)), 10f);
 
-    // B4: each consumable family drunk from the quick slot (Item action) with its effect; the spent stack then refuses
+    // Each consumable family drunk from the quick slot (Item action) with its effect; the spent stack then refuses
     // with its note; a potion used from the inventory (UseItemFromInv, what the journal's use calls) takes one of two.
     [Fact]
     public void DrinksEachConsumableFromQuickSlotAndInventory()
@@ -236,7 +236,7 @@ public class PlayerActionTests : HostTest
         return fired && Idle();
     }
 
-    // B8: missiles (lightning, fireball with its burn) and the slow burst charged and cast at a goblin ahead, mana
+    // Missiles (lightning, fireball with its burn) and the slow burst charged and cast at a goblin ahead, mana
     // spent. The slow is 0.7 - casting/30: the brawler backstory ("111", casting 5) gets 0.53 (the integer division
     // gave 0.7, clamped 0.6). With too little mana the cast is refused with its note.
     [Fact]
@@ -271,7 +271,7 @@ public class PlayerActionTests : HostTest
         Assert.True(Noted("You do not have enough mana."));
     }
 
-    // B8: speed, regeneration and fade buffs with their effects, mana spent; the time spell opens the rest panel and
+    // Speed, regeneration and fade buffs with their effects, mana spent; the time spell opens the rest panel and
     // time passes to the rest chosen.
     [Fact]
     public void CastsSelfSpellsAndPassesTime()
@@ -325,7 +325,7 @@ public class PlayerActionTests : HostTest
         transit.GetComponent<TransitCrystalPoint>().spawnPointTransform.localPosition = new Vector3(0f, -0.7f, -2f);
     }
 
-    // B8: the airship return is refused inside a no-teleport zone; the teleport spell (equipping it turns on aiming at
+    // The airship return is refused inside a no-teleport zone; the teleport spell (equipping it turns on aiming at
     // a transit crystal) is refused with nothing aimed at, then carries the player to the crystal in view; the home
     // spell then brings the player back to the save crystal last used.
     [Fact]
@@ -380,7 +380,7 @@ public class PlayerActionTests : HostTest
         };
     }
 
-    // B8: a skeleton ally summoned ahead; a second summon past the limit is refused with its note and costs nothing;
+    // A skeleton ally summoned ahead; a second summon past the limit is refused with its note and costs nothing;
     // dispel ends the ally and the buffs and gives back 40 mana for it.
     [Fact]
     public void SummonsAnAllyAndDispels()
@@ -443,7 +443,7 @@ public class PlayerActionTests : HostTest
 
     static bool Out() => GameHost.RunUntil(() => Actions.playerState == DelusionPlayerActions.PlayerState.UsingEquipment, 2f);
 
-    // B9: the compass and the scope come out from the quick slot (the scope zooms the view four times and shows its
+    // The compass and the scope come out from the quick slot (the scope zooms the view four times and shows its
     // screen) and go away on the next item or attack press; the map charts the landmark the player stands at (its
     // sketch item's panel closed with UI Cancel), and a second try there is refused with its note.
     [Fact]
@@ -523,7 +523,7 @@ public class PlayerActionTests : HostTest
         g.SetActive(true);
     }
 
-    // B11: using a lore seal (Interact at it) charges a short lore cast, takes its mana and unseals it; with too
+    // Using a lore seal (Interact at it) charges a short lore cast, takes its mana and unseals it; with too
     // little mana the next seal is refused with its note; once every seal of the door is open the door unlocks.
     [Fact]
     public void UnsealsLoreAndUnlocksItsDoor()
@@ -674,7 +674,7 @@ public class PlayerActionTests : HostTest
         && Actions.playerState == DelusionPlayerActions.PlayerState.Idle, 3f);
     static string ConsoleText => MonoSingleton<DelusionNote>.Instance.consoleText.text;
 
-    // B5: the first attack draws the sword (its Common model shows); a swing and a queued combo swing each cost
+    // The first attack draws the sword (its Common model shows); a swing and a queued combo swing each cost
     // stamina and hurt the goblin through its damage trigger; a held power swing hurts more; each returns to idle
     // through the weapon animator. Blocking, the goblin's swing is parried, then (after the parry window) blocked;
     // switching draws the dagger and holstering puts it away.
@@ -727,7 +727,7 @@ public class PlayerActionTests : HostTest
         Assert.False(Anims.daggerWeapon.gameObject.activeSelf);
     }
 
-    // B6: the bow drawn, held until ready and let go shoots an arrow into the goblin, spending the ammo; with none
+    // The bow drawn, held until ready and let go shoots an arrow into the goblin, spending the ammo; with none
     // left the next draw is refused with its note. The clockwork dagger, drawn by switching, turns into its gun form
     // on block and shoots a bullet per attack until the ammo runs out.
     [Fact]
@@ -811,7 +811,7 @@ public class PlayerActionTests : HostTest
         anims.thowablePool = pool;
     }
 
-    // B7: a throwing knife, a star and a bomb thrown from the quick slot each hurt the goblin ahead (the bomb by its
+    // A throwing knife, a star and a bomb thrown from the quick slot each hurt the goblin ahead (the bomb by its
     // blast) and the player is idle again after the throw; the spent bomb stack then refuses with its note.
     [Fact]
     public void ThrowsKnifeStarAndBomb()

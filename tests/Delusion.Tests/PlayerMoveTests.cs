@@ -70,7 +70,7 @@ public class PlayerMoveTests : HostTest
         return ok;
     }
 
-    // B1: walk, sprint (faster, stamina spent), jump and land, crouch (lower and slower), standing up refused under a
+    // Walk, sprint (faster, stamina spent), jump and land, crouch (lower and slower), standing up refused under a
     // low ceiling and allowed outside it; gravity off a 50 m tower and the fall damage on landing.
     [Fact]
     public void MovesSprintsJumpsCrouchesAndTakesFallDamage()
@@ -144,7 +144,7 @@ public class PlayerMoveTests : HostTest
         return (Yaw(Host.Player.transform) - yaw0, Pitch(Host.PlayerCamera.transform) - pitch0);
     }
 
-    // B2: free look turns the body and tilts the camera by the settings' sensitivity, with invert; a forced look turns
+    // Free look turns the body and tilts the camera by the settings' sensitivity, with invert; a forced look turns
     // to its target whatever the look input says, ends when the target is destroyed, and free look resumes.
     [Fact]
     public void LooksWithSettingsSensitivityAndInvertAndForcedLook()
@@ -177,7 +177,7 @@ public class PlayerMoveTests : HostTest
         Assert.Equal(fast.yaw, LookFor(100f, 0f).yaw, 1);
     }
 
-    // B3: the use icon follows the tag of what the camera looks at (Use, Bed; none for an untagged usable), and
+    // The use icon follows the tag of what the camera looks at (Use, Bed; none for an untagged usable), and
     // Interact reaches the target's PlayerUse: the crystal becomes the save point and saves, the owned bed refuses
     // with its note, and the untagged usable is not used.
     [Fact]
@@ -242,7 +242,7 @@ public class PlayerMoveTests : HostTest
 
     static void AssertAt(Transform point, Vector3 at) => Assert.True((at - point.position).magnitude < 0.1f, point.name + " " + point.position + " player " + at);
 
-    // B10: health to zero from a fall, the death sequence, and the respawn: the tutorial point in the first cell; later,
+    // Health to zero from a fall, the death sequence, and the respawn: the tutorial point in the first cell; later,
     // with no active death point, the default one; then the nearest active point (a nearer inactive one is passed over).
     [Fact]
     public void DiesAndRespawnsAtTheNearestActiveDeathPoint()
@@ -285,7 +285,7 @@ public class PlayerMoveTests : HostTest
         Assert.Equal(3, deaths);
     }
 
-    // B10: a crystal used by Interact becomes the home the home spell returns to (before any, the default crystal); a
+    // A crystal used by Interact becomes the home the home spell returns to (before any, the default crystal); a
     // portal teleport lands on the portal of that type, which activates it; a teleport repositions and resets the look.
     [Fact]
     public void ReturnsToTheUsedCrystalAndTeleportsThroughPortalAndReposition()
@@ -337,7 +337,7 @@ public class PlayerMoveTests : HostTest
         return r;
     }
 
-    // E8: the player's region detector in a master region trigger registers the region (held back while loading is
+    // The player's region detector in a master region trigger registers the region (held back while loading is
     // not allowed), its scene streams in by name and out again on leaving; the death points of the region the player
     // is in come on once it is grounded there, on a first visit too: the master region's, then inside a sub-region
     // (which fires the sub-region event: its props shown) the sub-region's, off again on leaving it.

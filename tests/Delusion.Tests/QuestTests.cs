@@ -157,7 +157,7 @@ public class QuestTests : QuestHostTest
         return g;
     }
 
-    // E1: task triggers used with Interact (SimpleTaskTrigger) and an enter-zone (its QuestObject) start, advance and
+    // Task triggers used with Interact (SimpleTaskTrigger) and an enter-zone (its QuestObject) start, advance and
     // finish tasks (notes, facts, the stage popup, coin and faction rewards, an item handed over); an unknown task, a
     // lower stage and a missing item are refused; after return to title and continue, the save written on each
     // update restores the tasks with no reward paid twice, the stage's key item given back, the quest log listing them.
@@ -247,7 +247,7 @@ public class QuestTests : QuestHostTest
         return g;
     }
 
-    // E2: objects switched by a task's stage (TriggerByTask, ToggleObjectByTask), a fact (TriggerByFactOrTask, set by
+    // Objects switched by a task's stage (TriggerByTask, ToggleObjectByTask), a fact (TriggerByFactOrTask, set by
     // a lever), the world state (set by enter-zones) and an item held (TriggerWithItem), each as its trigger fires.
     // A task not started and a missing fact leave them off; a world state going back is ignored.
     [Fact]
@@ -336,7 +336,7 @@ public class QuestTests : QuestHostTest
         Assert.False(mark.activeSelf);
     }
 
-    // E3: the new game's initial facts; facts set by an animator state (SetFactOnAnim), an enter-zone and items
+    // The new game's initial facts; facts set by an animator state (SetFactOnAnim), an enter-zone and items
     // stored, read back and validated (int and bool conditions; a missing key gives ifNull, an unreadable value
     // false); the fact console (DebugPublic) lists the int facts as they change.
     [Fact]
@@ -385,7 +385,7 @@ public class QuestTests : QuestHostTest
         Assert.False(FactDB.ValidateFactCondition("EnteredCrypt", "maybe", EFactValueCondition.Equal, true));
     }
 
-    // E4: DelusionQuest.ActivateQuest starts the scenario quest Q1 (data/QuestDatabase.json, its subquests wired to
+    // DelusionQuest.ActivateQuest starts the scenario quest Q1 (data/QuestDatabase.json, its subquests wired to
     // the scene's QuestObjects as the inspector would); an enemy killed, a gate approached (enter-zone), a lever
     // used, the keeper talked to and the compass used complete its mandatory subquests; the quest then finishes with
     // its note, fact and object change. An unknown quest ID is refused.
@@ -476,7 +476,7 @@ public class QuestTests : QuestHostTest
         return seen;
     }
 
-    // E5: notes from their callers queue and show one at a time, fading in over 0.5 s, staying 3 s and fading out
+    // Notes from their callers queue and show one at a time, fading in over 0.5 s, staying 3 s and fading out
     // (on unscaled time, so also while paused); a non-stackable note (the map's "nothing to chart") is dropped while
     // another shows; the console lists the last eleven lines and the errors.
     [Fact]
@@ -533,7 +533,7 @@ public class QuestTests : QuestHostTest
         return g.AddComponent<T>();
     }
 
-    // E6: books read at a lectern and a ledger (BookUse, Interact): title, pages of the paged text, page turns by
+    // Books read at a lectern and a ledger (BookUse, Interact): title, pages of the paged text, page turns by
     // the PageRight/PageLeft actions and the buttons, exit; an unknown book opens nothing. The library shelf lists
     // the books read (an unread one stays hidden) and opens one; a dialogue's TaskPopup shows the quest-note popup.
     [Fact]
@@ -633,7 +633,7 @@ public class QuestTests : QuestHostTest
         Assert.Equal(10, Int("academyGod"));
     }
 
-    // E7: with the map in the quick slot, the player walks into chart zones (RegionMapLandmark) and uses the map
+    // With the map in the quick slot, the player walks into chart zones (RegionMapLandmark) and uses the map
     // (Item): each charts once ("nothing new" away from a zone or when charted), gives a chart or landmark item, and
     // the four Hallow charts advance mapHallow; the Map action opens the map view with the charted regions, the
     // landmark and the player icon; charts handed in through a dialogue pay 8 and 4 coin each and move the tasks on.
@@ -739,7 +739,7 @@ public class QuestTests : QuestHostTest
         Assert.True(Bool("ChartsForAcademy"));
     }
 
-    // E9: an enter-zone lights a torch, opens a gate (animator bool) and sets a fact while the player stands in it;
+    // An enter-zone lights a torch, opens a gate (animator bool) and sets a fact while the player stands in it;
     // an item-gated zone waits for the compass to be used inside; a use-to-activate switch (TriggerWithScript)
     // toggles a lamp and a fact, ignoring a second use within its 0.5 s delay; send-message triggers call the keeper
     // (with a string) and the switch (no argument), one with no message does nothing; the keeper's charm reward

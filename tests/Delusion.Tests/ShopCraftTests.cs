@@ -53,7 +53,7 @@ public class ShopCraftTests : ItemsTest
         for (int i = 0; i < 6 && GameHost.State == DelusionManager.GameState.SPEECH && !MonoSingleton<DelusionCharPanels>.Instance.inventoryPanel.activeInHierarchy; i++) { GameHost.Press("Confirm"); GameHost.Wait(0.2f); }
     }
 
-    // D6: a shop opened from a dialogue choice, its stock on another object: single items and stacks bought (the
+    // A shop opened from a dialogue choice, its stock on another object: single items and stacks bought (the
     // amount slider), items sold, the guild mask's bargain, a purchase the player cannot afford refused, and the
     // shop restocked after a day.
     [Fact]
@@ -152,7 +152,7 @@ public class ShopCraftTests : ItemsTest
         return t;
     }
 
-    // D7: NPC transactions from a dialogue choice: a bed bought at an inn (refused while the player is short of
+    // NPC transactions from a dialogue choice: a bed bought at an inn (refused while the player is short of
     // coin, nothing charged), picks, an item for items, a bridge opened, and a faction reward for a whole stack.
     [Fact]
     public void NpcTransactions()
@@ -208,7 +208,7 @@ public class ShopCraftTests : ItemsTest
         Assert.Equal((52, union + 8, outlaw - 8), (Stats.coin, stats.CheckFactionRepAsInt(Factions.Union), stats.CheckFactionRepAsInt(Factions.Outlaw)));
     }
 
-    // D8: at a forge the craft list holds the equipment that can be upgraded: a Poor sword becomes Common for three
+    // At a forge the craft list holds the equipment that can be upgraded: a Poor sword becomes Common for three
     // Poor ore (equipped, its stats follow), a higher tier it lacks the ore for is greyed and refused; the weave
     // page upgrades clothing with thread.
     [Fact]
@@ -250,7 +250,7 @@ public class ShopCraftTests : ItemsTest
         Assert.Equal(5, Stats.armour.GetValue());
     }
 
-    // D9: at an alchemy table: brewing with one ingredient refused, a red herb and aqua brewed into a health potion
+    // At an alchemy table: brewing with one ingredient refused, a red herb and aqua brewed into a health potion
     // (shown as unknown until brewed once, then by name), and two aqua, a pair no recipe knows, giving aqua.
     [Fact]
     public void Alchemy()
@@ -328,7 +328,7 @@ public class ShopCraftTests : ItemsTest
         return rack;
     }
 
-    // D10: the player house: the deed bought from its sign (refused while short of coin), its ledger opening the
+    // The player house: the deed bought from its sign (refused while short of coin), its ledger opening the
     // house panel (each room's materials as have/need, also after the panel showed another house's room needing
     // fewer); the hall built (paid, under construction, finished after a rest, a second build refused meanwhile)
     // and furnished, then given the Union style; the trophy stand cycling unlocked trophies; the weapon mount taking
@@ -441,7 +441,7 @@ public class ShopCraftTests : ItemsTest
         Assert.False(mount.swords.rusty[0].activeSelf);
     }
 
-    // D11: the airship page (opened by the GUI's airship entry, which no scene object of the code calls): each part
+    // The airship page (opened by the GUI's airship entry, which no scene object of the code calls): each part
     // slot lists the airship parts for its place; a hull, sails and cabin chosen change the ship's speed and handling
     // and the parts shown on its model; a place with no parts held shows the empty list's cancel.
     [Fact]

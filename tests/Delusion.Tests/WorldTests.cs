@@ -75,7 +75,7 @@ public class WorldTests : QuestHostTest
     static string Music => MusicMommy.instance.GetComponents<AudioSource>().Where(s => s.isPlaying && s.volume > 0.05f)
         .OrderByDescending(s => s.volume).Select(s => s.clip.name).FirstOrDefault();
 
-    // ---- H3 airship ------------------------------------------------------------------------------------------
+    // ---- airship ---------------------------------------------------------------------------------------------
 
     AirshipController ship;
     GameObject wheel, flyingHull, anchorBase;
@@ -156,7 +156,7 @@ public class WorldTests : QuestHostTest
         GameHost.Wait(2f);
     }
 
-    // H3: the wheel takes the helm; the ship flies into dock B's range and docks; the anchor drops, its base lets the
+    // The wheel takes the helm; the ship flies into dock B's range and docks; the anchor drops, its base lets the
     // player down and the rope takes them up; Ship_Exit leaves the helm; warps on death and on the deed; save and load.
     // Mistakes: the anchor base with the anchor up; Ship_Interact with no dock in range.
     [Fact]
@@ -238,7 +238,7 @@ public class WorldTests : QuestHostTest
         Assert.True(AtDock(dockB));
     }
 
-    // ---- H4 skiff and cutter ---------------------------------------------------------------------------------
+    // ---- skiff and cutter ------------------------------------------------------------------------------------
 
     // The skiff's travel clip: it carries the skiff from one landing to the other over its state's length.
     public class SailClip : StateMachineBehaviour
@@ -393,7 +393,7 @@ public class WorldTests : QuestHostTest
         Assert.True((PlayerT.position - spawn.position).magnitude < 0.5f);
     }
 
-    // H4: the skiff's trip A to B and back (Depart by its lever, ignored before the skiff is in), and a death on a trip,
+    // The skiff's trip A to B and back (Depart by its lever, ignored before the skiff is in), and a death on a trip,
     // after which regions load again; the cutter's refusals (broken, no confessor, fortress grounded), journeys to the
     // Underlands and the Cradle, and the return.
     [Fact]
@@ -433,12 +433,12 @@ public class WorldTests : QuestHostTest
         Journey(cutter, Host.SpawnPoints.cradleSpawn);
     }
 
-    // ---- H5 cinematics ---------------------------------------------------------------------------------------
+    // ---- cinematics ------------------------------------------------------------------------------------------
 
     static DelusionCinematics Cine => MonoSingleton<DelusionCinematics>.Instance;
     static float MusicVolume { get { MonoSingleton<DelusionCinematics>.Instance.mixer.GetFloat("musicVolume", out float v); return v; } }
 
-    // H5 (boot): logos with the music muted; the pause button skips them into the intro video, then the title.
+    // Boot: logos with the music muted; the pause button skips them into the intro video, then the title.
     [Fact]
     public void BootLogosSkipIntoTheIntroVideoAndTitle()
     {
@@ -492,7 +492,7 @@ public class WorldTests : QuestHostTest
     NPCBase stranger, angel, guard, keeper, vela;
     CinematicsManager cinematics;
 
-    // H5 (world): dialogue starts the angel and Vela cutscenes (the second skipped); an unknown id only logs. The ending
+    // World: dialogue starts the angel and Vela cutscenes (the second skipped); an unknown id only logs. The ending
     // computes the karma on the next finished conversation, Vela's closing one rolls the credits, then the title.
     [Fact]
     public void WorldCutscenesFromDialogueEndingKarmaAndCredits()
@@ -550,7 +550,7 @@ public class WorldTests : QuestHostTest
         Assert.Equal(3, completed);
     }
 
-    // ---- H6 crystal skulls and world props -------------------------------------------------------------------
+    // ---- crystal skulls and world props ----------------------------------------------------------------------
 
     CrystalSkull_Master master;
     CrystalSkull_Trig skull1, skull2;
@@ -588,7 +588,7 @@ public class WorldTests : QuestHostTest
         UseFrom(Origin, skull2.gameObject);
     }
 
-    // H6 (skulls): the master starts a one-minute trial; a timeout resets it; both skulls complete it (time on the sign
+    // Skulls: the master starts a one-minute trial; a timeout resets it; both skulls complete it (time on the sign
     // and in the fact, the door opens); a faster trial replaces the best time, which comes back with the save; a later
     // trial that runs out resets as the first did.
     // Mistakes: a skull before the timer runs, the door before the challenge is complete.
@@ -739,7 +739,7 @@ public class WorldTests : QuestHostTest
 
     static bool Ringing(Animator a) => a.GetCurrentAnimatorStateInfo(0).IsName("Ring");
 
-    // H6 (props): the noise box, the clockwork replicator (once), the quake zone (not after the hope ending), the storm
+    // Props: the noise box, the clockwork replicator (once), the quake zone (not after the hope ending), the storm
     // cloud, the tundra's snow from dialogue and the bell (a level that is no number gives none), and Hallowshire's
     // props, distant objects and moving factory by region.
     [Fact]
@@ -808,7 +808,7 @@ public class WorldTests : QuestHostTest
         Assert.True(!factory.gameObject.activeSelf && !lamp.activeSelf && imposter.activeSelf && tower.distantGraphics[0].activeSelf);
     }
 
-    // ---- H7 music and sound ----------------------------------------------------------------------------------
+    // ---- music and sound -------------------------------------------------------------------------------------
 
     // The scene's music trigger: entering and leaving its zone call MusicMommy's sub-region layer or combat layer.
     static readonly Vector3 Hallow = new Vector3(0f, 1f, -60f);
@@ -882,7 +882,7 @@ public class WorldTests : QuestHostTest
         GameHost.Wait(3f);
     }
 
-    // H7: Hallowshire's music by day and night (rest), the bells layer, the solo choir, the combat layer, a missing
+    // Hallowshire's music by day and night (rest), the bells layer, the solo choir, the combat layer, a missing
     // layer (logged); wind and cave ambience; the music box; the windmill's creaks from its animation event.
     [Fact]
     public void RegionMusicLayersAtmosphereMusicBoxAndSoundEffects()
