@@ -42,9 +42,9 @@ public class CloudLightning : MonoBehaviour
 		// One random draw serves as both the first delay and an addition to the period. With a
 		// timer of 60, randomisation of 30 and a draw of 12, the first strike comes at 12 s, then
 		// one every 72 s.
-		float num = Random.Range(0f, timerRandomisation);
-		float num2 = lightningTimer + num;
-		InvokeRepeating("LightningStrike", num, num2);
+		float firstDelay = Random.Range(0f, timerRandomisation);
+		float repeatRate = lightningTimer + firstDelay;
+		InvokeRepeating("LightningStrike", firstDelay, repeatRate);
 	}
 
 	private void LightningStrike()

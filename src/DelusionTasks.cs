@@ -56,13 +56,13 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 
 	public PersistentTaskDataList GetPersistentTaskData()
 	{
-		List<PersistentTaskData> list = new List<PersistentTaskData>();
+		List<PersistentTaskData> persistentTasks = new List<PersistentTaskData>();
 		for (int i = 0; i < playerTasks.taskDataList.Count; i++)
 		{
 			Task task = playerTasks.taskDataList[i];
 			if (task != null)
 			{
-				list.Add(new PersistentTaskData
+				persistentTasks.Add(new PersistentTaskData
 				{
 					id = task.taskID,
 					stage = task.activeStage.stageID
@@ -71,7 +71,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		}
 		return new PersistentTaskDataList
 		{
-			list = list
+			list = persistentTasks
 		};
 	}
 
@@ -230,7 +230,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		// to the ordering check.
 		if (stage.requiresActiveStage != null)
 		{
-			bool flag = false;
+			bool requiredStageActive = false;
 			if (stage.requiresActiveStage.Count > 0)
 			{
 				if (activeStage == null)
@@ -238,14 +238,14 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 					Debug.LogWarning("TASK NOT TRIGGERED: " + newTaskID + " stage " + newStageID + " task requires a specific stage, but activeStage is null.");
 					return false;
 				}
-				foreach (int item in stage.requiresActiveStage)
+				foreach (int requiredStageID in stage.requiresActiveStage)
 				{
-					if (item == activeStage.stageID)
+					if (requiredStageID == activeStage.stageID)
 					{
-						flag = true;
+						requiredStageActive = true;
 					}
 				}
-				if (flag)
+				if (requiredStageActive)
 				{
 					return UpdateTask(playerTask, newStageID);
 				}
@@ -364,15 +364,14 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 
 	public void AddTaskCompleteFacts()
 	{
-		List<string> list = MonoSingleton<DelusionTextFiles>.Instance.ReturnAllTaskIDs();
-		foreach (string item in list)
+		foreach (string taskID in MonoSingleton<DelusionTextFiles>.Instance.ReturnAllTaskIDs())
 		{
-			string text = item + completeString;
+			string completeFact = taskID + completeString;
 			// Only adds facts that are missing, so existing "Complete" facts that are already true
 			// are never reset to false.
-			if (!MonoSingleton<DelusionSave>.Instance.Facts.GetFact(text, out bool isData))
+			if (!MonoSingleton<DelusionSave>.Instance.Facts.GetFact(completeFact, out bool isData))
 			{
-				MonoSingleton<DelusionSave>.Instance.Facts.SetFact(text, false);
+				MonoSingleton<DelusionSave>.Instance.Facts.SetFact(completeFact, false);
 			}
 		}
 	}
@@ -408,18 +407,18 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		}
 		if (stage.factsToSetTrue != null)
 		{
-			foreach (string item in stage.factsToSetTrue)
+			foreach (string fact in stage.factsToSetTrue)
 			{
-				MonoSingleton<DelusionSave>.Instance.Facts.SetFact(item, true);
+				MonoSingleton<DelusionSave>.Instance.Facts.SetFact(fact, true);
 			}
 		}
 		if (stage.factsToSetFalse == null)
 		{
 			return;
 		}
-		foreach (string item2 in stage.factsToSetFalse)
+		foreach (string fact in stage.factsToSetFalse)
 		{
-			MonoSingleton<DelusionSave>.Instance.Facts.SetFact(item2, false);
+			MonoSingleton<DelusionSave>.Instance.Facts.SetFact(fact, false);
 		}
 	}
 
@@ -455,7 +454,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 
 	private List<ItemInstance> GetMultipleReqdItems(TaskStage stage)
 	{
-		List<ItemInstance> list = new List<ItemInstance>();
+		List<ItemInstance> requiredItems = new List<ItemInstance>();
 		if (stage.itemsToRemove.Count < 1)
 		{
 			return null;
@@ -465,14 +464,14 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 			Debug.Log("[TRY REMOVE ITEM] - " + stage.itemsToRemove[i].ToString());
 			if (stage.removeItemHasRarity)
 			{
-				list.Add(MonoSingleton<DelusionInventory>.Instance.GetItemFromInventory(stage.itemsToRemove[i], stage.removedRarity));
+				requiredItems.Add(MonoSingleton<DelusionInventory>.Instance.GetItemFromInventory(stage.itemsToRemove[i], stage.removedRarity));
 			}
 			else
 			{
-				list.Add(MonoSingleton<DelusionInventory>.Instance.GetItemFromInvAnyRarity(stage.itemsToRemove[i]));
+				requiredItems.Add(MonoSingleton<DelusionInventory>.Instance.GetItemFromInvAnyRarity(stage.itemsToRemove[i]));
 			}
 		}
-		return list;
+		return requiredItems;
 	}
 
 	private void RemoveItem(TaskStage stage)
@@ -487,14 +486,14 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		ItemInstance requiredItem = GetRequiredItem(stage);
 		if (requiredItem != null)
 		{
-			int num = 1;
+			int amountToRemove = 1;
 			// Stackable key items are removed as the whole stack, for example all 3 of 3; other
 			// items lose only one.
 			if (requiredItem.item.itemCategory == ItemCategory.KEY && requiredItem.item.isStackable)
 			{
-				num = requiredItem.amount;
+				amountToRemove = requiredItem.amount;
 			}
-			MonoSingleton<DelusionInventory>.Instance.RemoveItem(requiredItem, num, true);
+			MonoSingleton<DelusionInventory>.Instance.RemoveItem(requiredItem, amountToRemove, true);
 			MonoSingleton<DelusionNote>.Instance.DebugAndConsole("[QUEST] An item has been removed successfully:" + requiredItem.ReturnItemName());
 		}
 		else
@@ -526,12 +525,12 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 				{
 					if (item != null)
 					{
-						int num = 1;
+						int amountToRemove = 1;
 						if (item.item.itemCategory == ItemCategory.KEY && item.item.isStackable)
 						{
-							num = item.amount;
+							amountToRemove = item.amount;
 						}
-						MonoSingleton<DelusionInventory>.Instance.RemoveItem(item, num, true);
+						MonoSingleton<DelusionInventory>.Instance.RemoveItem(item, amountToRemove, true);
 						MonoSingleton<DelusionNote>.Instance.DebugAndConsole("[QUEST] An item has been removed successfully:" + item.ReturnItemName());
 					}
 				}
@@ -622,20 +621,20 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 		{
 			return true;
 		}
-		bool flag = false;
-		bool flag2 = false;
+		bool activeStageListed = false;
+		bool inactiveStageListed = false;
 		if (playerTask.activeStage != null)
 		{
-			flag = CheckActiveStage(taskCnd.stagesWhenActive, playerTask);
-			flag2 = CheckActiveStage(taskCnd.stagesWhenInactive, playerTask);
+			activeStageListed = CheckActiveStage(taskCnd.stagesWhenActive, playerTask);
+			inactiveStageListed = CheckActiveStage(taskCnd.stagesWhenInactive, playerTask);
 		}
 		// A stage listed in stagesWhenInactive wins over stagesWhenActive; for example, stage 30
 		// in both lists returns false.
-		if (flag && !flag2)
+		if (activeStageListed && !inactiveStageListed)
 		{
 			return true;
 		}
-		if (flag2)
+		if (inactiveStageListed)
 		{
 			return false;
 		}
@@ -655,10 +654,9 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 
 	public bool CheckActiveStage(int[] intArray, Task taskToCheck)
 	{
-		int[] array = intArray;
-		foreach (int num in array)
+		foreach (int stageID in intArray)
 		{
-			if (num == taskToCheck.activeStage.stageID)
+			if (stageID == taskToCheck.activeStage.stageID)
 			{
 				return true;
 			}

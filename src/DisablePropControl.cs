@@ -194,17 +194,15 @@ public class DisablePropControl : MonoBehaviour
 		{
 			if (isNear)
 			{
-				DisableProp[] array = disableProps;
-				foreach (DisableProp disableProp in array)
+				foreach (DisableProp disableProp in disableProps)
 				{
 					disableProp.ActivateNear();
 				}
 				return;
 			}
-			DisableProp[] array2 = disableProps;
-			foreach (DisableProp disableProp2 in array2)
+			foreach (DisableProp disableProp in disableProps)
 			{
-				disableProp2.ActivateDistant();
+				disableProp.ActivateDistant();
 			}
 		}
 	}

@@ -44,8 +44,7 @@ public class DisableSnowControl : MonoBehaviour
 	{
 		if (snowChildren != null)
 		{
-			DisableSnow[] array = snowChildren;
-			foreach (DisableSnow disableSnow in array)
+			foreach (DisableSnow disableSnow in snowChildren)
 			{
 				disableSnow.DisableSnowGfx();
 			}
@@ -56,8 +55,7 @@ public class DisableSnowControl : MonoBehaviour
 	{
 		if (snowChildren != null)
 		{
-			DisableSnow[] array = snowChildren;
-			foreach (DisableSnow disableSnow in array)
+			foreach (DisableSnow disableSnow in snowChildren)
 			{
 				disableSnow.ActivateSnowGfx();
 			}

@@ -79,8 +79,7 @@ public class DistantObjControl : MonoBehaviour
 	{
 		if (distantChildren != null)
 		{
-			DistantObject[] array = distantChildren;
-			foreach (DistantObject distantObject in array)
+			foreach (DistantObject distantObject in distantChildren)
 			{
 				distantObject.ActivateNear();
 			}
@@ -91,8 +90,7 @@ public class DistantObjControl : MonoBehaviour
 	{
 		if (distantChildren != null)
 		{
-			DistantObject[] array = distantChildren;
-			foreach (DistantObject distantObject in array)
+			foreach (DistantObject distantObject in distantChildren)
 			{
 				distantObject.ActivateDistant();
 			}

@@ -544,8 +544,8 @@ public class PlayerMove : MonoBehaviour
         if ((Time.time > DrainTime) && MonoSingleton<DelusionStats>.instance.characterStats.agility.GetValue() < 50)
         {
             MonoSingleton<DelusionStats>.Instance.ChangeStamina(-1, false, 1f);
-            float num = Mathf.Lerp(0.1f, 0.5f, MonoSingleton<DelusionStats>.Instance.characterStats.agility.GetValue() / 50f);
-            DrainTime = Time.time + num;
+            float drainDelay = Mathf.Lerp(0.1f, 0.5f, MonoSingleton<DelusionStats>.Instance.characterStats.agility.GetValue() / 50f);
+            DrainTime = Time.time + drainDelay;
         }
     }
     public void ChangeHolster(bool state)
