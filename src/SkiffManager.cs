@@ -169,9 +169,9 @@ public class SkiffManager : MonoBehaviour
 
 		case SkiffState.Travel:
 			SetPlayerIsMyChild (true);
-			// The region cast is 3 when leaving A and 1 when leaving B; other region loading is
+			// Clockwork when leaving A and Hallowshire when leaving B; other region loading is
 			// blocked for the trip.
-			RegionSceneManager.Instance.DisallowLoadingExcept ((DreadMasterRegions)(startedAtA ? 3 : 1));
+			RegionSceneManager.Instance.DisallowLoadingExcept (startedAtA ? DreadMasterRegions.Clockwork : DreadMasterRegions.Hallowshire);
 			MusicMommy.instance.EnterAirship ();
 			
 			if (animShipDoor)
