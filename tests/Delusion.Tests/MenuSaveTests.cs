@@ -213,7 +213,7 @@ public class MenuSaveTests : HostTest
         Assert.Contains("Cannot find parsed text for tag: <NPC><GOODBYE><Voidspeak>", log);
     }
 
-    // Mend (DelusionGUI.InventoryInput, OpenMap): in the cell the journal and map keys do nothing until the player
+    // DelusionGUI.InventoryInput and OpenMap: in the cell the journal and map keys do nothing until the player
     // owns the journal.
     [Fact]
     public void JournalOpensOnlyOnceThePlayerOwnsIt()
