@@ -55,8 +55,8 @@ public class CombatDummy : MonoBehaviour
 
     private void Update()
     {
-        // Resets run every frame while idle, which restarts the window, so a later hit always
-        // counts from a fresh start.
+        // While idle the tally resets every 5 seconds; the next hit then starts a new timing
+        // window.
         cancelTimer += Time.deltaTime;
 
         if (cancelTimer > 5f)
