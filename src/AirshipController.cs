@@ -601,14 +601,19 @@ public class AirshipController : MonoBehaviour, ISaveable {
     }
 
     void WarpToClosestDock() {
-        data.dockId = AirshipDock.GetClosestDock(transform.position).id;
+        // With no dock loaded the ship stays where it is and keeps its dock id.
+        AirshipDock closest = AirshipDock.GetClosestDock(transform.position);
+        if (closest == null) return;
+        data.dockId = closest.id;
         WarpToDock();
     }
 
     public void WarpToClosestDockToPlayer() {
         GameObject player = MonoSingleton<DelusionManager>.Instance.GetPlayer();
         if (player == null) return;
-        data.dockId = AirshipDock.GetClosestDock(player.transform.position).id;
+        AirshipDock closest = AirshipDock.GetClosestDock(player.transform.position);
+        if (closest == null) return;
+        data.dockId = closest.id;
         Debug.Log(data.dockId + " is the closest");
         WarpToDock();
     }

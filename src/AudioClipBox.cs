@@ -50,10 +50,11 @@ public class AudioClipBox
         // unchanged.
         aSrc.pitch = Random.Range(pitchRange.x, pitchRange.y);
         aSrc.volume = Random.Range(volumeRange.x, volumeRange.y);
-        // The start time must fall within the chosen clip's length.
-        aSrc.time = Random.Range(startTimeRange.x, startTimeRange.y);
         // The integer Random.Range excludes its maximum, so every index stays valid.
         aSrc.clip = audioClips[Random.Range(0, audioClips.Length)];
+        // Set after the clip, whose assignment resets the time. The start time must fall within
+        // the chosen clip's length.
+        aSrc.time = Random.Range(startTimeRange.x, startTimeRange.y);
 
         aSrc.Play();
     }

@@ -1592,9 +1592,6 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
     void QuestScreen()
     {
         activeSelectionMode = SelectionMode.Quests;
-        // This sets the category back to active, so StartCompletedQuests still shows active quests
-        // first.
-        activeQuestCat = ActiveQuestCategory.active;
 
         invCategoryTabsParent.SetActive(true);
         coinsPanel.SetActive(false);

@@ -273,7 +273,7 @@ public class DelusionSave : MonoSingleton<DelusionSave>
         
         using (FileStream stream = File.Open(path, FileMode.Open))
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveTypesBinder() };
             return (Dictionary<string, object>)formatter.Deserialize(stream);
         }
     }
@@ -294,7 +294,7 @@ public class DelusionSave : MonoSingleton<DelusionSave>
         try
         {
             stream = File.Open(path, FileMode.Open);
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveTypesBinder() };
             var optionalState = (Dictionary<string, object>)formatter.Deserialize(stream);
         }
         catch (System.Exception e) when (e is System.IO.IOException || e is System.Runtime.Serialization.SerializationException)
@@ -542,7 +542,7 @@ public class DelusionSave : MonoSingleton<DelusionSave>
             CharacterStats charStats = ScriptableObject.CreateInstance<CharacterStats>();
             using (FileStream stream = File.Open(path, FileMode.Open))
             {
-                BinaryFormatter formatter = new BinaryFormatter();
+                BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveTypesBinder() };
                 Debug.Log("[CHECKING FILE: slot "+slot.ToString());
                 state = (Dictionary<string, object>)formatter.Deserialize(stream);
             }
@@ -585,4 +585,43 @@ public class DelusionSave : MonoSingleton<DelusionSave>
         }
     }
 
+    /// <summary>
+    /// Save files are read back only as the types a save holds: the game's and the engine's own,
+    /// and the system's primitives, strings and generic collections. Any other type in a file
+    /// fails as a SerializationException, so such a file counts as corrupt.
+    /// </summary>
+    sealed class SaveTypesBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !IsSaveType(type))
+            {
+                throw new SerializationException("A save file may not hold " + typeName);
+            }
+            return type;
+        }
+
+        static bool IsSaveType(Type type)
+        {
+            if (type.IsArray)
+            {
+                return IsSaveType(type.GetElementType());
+            }
+            if (type.IsGenericType)
+            {
+                if (!type.GetGenericArguments().All(IsSaveType))
+                {
+                    return false;
+                }
+                type = type.GetGenericTypeDefinition();
+            }
+            if (type.Assembly == typeof(DelusionSave).Assembly || type.Assembly == typeof(Vector3).Assembly)
+            {
+                return true;
+            }
+            return type.Assembly == typeof(object).Assembly
+                && (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(object) || type.Namespace == "System.Collections.Generic");
+        }
+    }
 }

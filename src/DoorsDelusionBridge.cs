@@ -101,7 +101,7 @@ public class DoorsDelusionBridge : UsableBase, ISaveable
     public void UnlockDoor()
     {
         MonoSingleton<DelusionManager>.Instance.CancelPlayerForcedLook();
-        doorStats.isLocked = DoorsDelusionStats.IsLocked.Unlocked;
+        doorStats.ToggleLock(DoorsDelusionStats.IsLocked.Unlocked);
         CalculateLock();
 
         // OpenDoor runs after CalculateLock so the lock meshes are already hidden when the door

@@ -74,8 +74,8 @@ public class EnemyCombatEncounter : MonoBehaviour
             GetEnemySpawners();
         }
 
-        // When the gate fails, nothing changes, so spawners are not switched off on exit either.
-        if (CheckFact() == false)
+        // The gate only keeps spawners from switching on; switching off always goes ahead.
+        if (isActive && CheckFact() == false)
         {
             return;
         }

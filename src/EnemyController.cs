@@ -201,6 +201,9 @@ public class EnemyController : Agent
         StopAllCoroutines();
         ongoingSlowUpdate = null;
         ongoingAIUpdate = null;
+        // A door crossing stopped above hands the transform back to the agent.
+        traversingDoor = false;
+        agent.updatePosition = true;
     }
 
     void SetGraphAuto()
@@ -732,7 +735,7 @@ public class EnemyController : Agent
         // SetDestination.
         if (!agent.pathPending && needsPathAssignment)
         {
-            switch(agent.pathStatus)
+            switch(currentPath.status)
             {
                 case NavMeshPathStatus.PathComplete:
                 case NavMeshPathStatus.PathPartial:
@@ -886,6 +889,9 @@ public class EnemyController : Agent
         }
     }
     
+    // The follower's matched speed before any slow, which is applied to agent.speed every frame.
+    float followSpeed;
+
     //handle speed and related animations
     void EnemySpeedCalculation() 
     {
@@ -898,12 +904,13 @@ public class EnemyController : Agent
                 {
                     // Beyond 8 units from the player, speed becomes the larger of 1.25 times the
                     // player's move speed and the normal run speed, so a follower can catch up.
-                    // Within range it keeps the last speed set.
+                    // Within range it keeps the last speed matched, the run speed before any.
                     if (agent.remainingDistance > 8)
                     {
                         //matching player speed
-                        agent.speed = Mathf.Max(DelusionManager.Instance.GetPlayer().GetComponent<PlayerMove>().moveSpeed * 1.25f, enemyRunSpeed);
+                        followSpeed = Mathf.Max(DelusionManager.Instance.GetPlayer().GetComponent<PlayerMove>().moveSpeed * 1.25f, enemyRunSpeed);
                     }
+                    agent.speed = followSpeed > 0f ? followSpeed : enemyRunSpeed;
                 }
             }
             else
@@ -942,7 +949,7 @@ public class EnemyController : Agent
 
     void EnemyWalkSounds()
     {
-        if (agent.speed > 0.1)
+        if (CurrentSpeed() > 0.1)
         {
             myAudio.ToggleConstantAudio(true, true);
         }

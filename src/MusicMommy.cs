@@ -134,7 +134,8 @@ public class MusicMommy : MonoBehaviour
         // a region exists.
         inCombat = b;
 
-        if(currentRegion < 0) return; // disable MusicMommy when in level editor
+        // No region data is entered in the level editor or in a region without an entry.
+        if(currentRegion < 0 || mommyData == null) return;
 
         if( inCombat )
         {
@@ -153,7 +154,8 @@ public class MusicMommy : MonoBehaviour
 
         nightTime = isNight;
 
-        if(currentRegion < 0) return; // disable MusicMommy when in level editor
+        // No region data is entered in the level editor or in a region without an entry.
+        if(currentRegion < 0 || mommyData == null) return;
 
         // Without a night base clip the day clip keeps playing and only the layers crossfade.
         if(mommyData.baseClipNight)
@@ -408,6 +410,10 @@ public class MusicMommy : MonoBehaviour
 
         currentSubTriggers = new List<int>();
         currentSubs = new List<int>();
+
+        // The fades above worked out the solo state while the dumped layers were still listed.
+        if(count > 0)
+            UpdateSoloingState();
     }
 
     void FadeOutSubRegion( int i, bool fromBase )
@@ -519,9 +525,9 @@ public class MusicMommy : MonoBehaviour
 
         int count = currentSubs.Count;
 
-        // check combat layer
+        // check combat layer, only while it plays
         // this is 0 when there is no combat layer
-        if(mommyData.combatLayer.blendType >= MommySubBlendMode.OverrideSync) 
+        if(inCombat && mommyData.combatLayer.blendType >= MommySubBlendMode.OverrideSync) 
         {
             soloModeOn = true;
         }

@@ -268,9 +268,8 @@ public class NPCBase : MonoBehaviour
                 StartCoroutine(IsReturning());
         }
         
-        // The FOV is only reset when fovZoomMultiplier is above 1. Values from 0.5 to 1 start a
-        // zoom in StartTalking but are not reset here.
-        if (fovZoomMultiplier > 1)
+        // The FOV is reset for every multiplier that started a zoom in StartTalking.
+        if (fovZoomMultiplier > 0.5f)
             DelusionManager.Instance.ReturnFOVToDefault();
 
         isSpeaking = false;

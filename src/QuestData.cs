@@ -19,9 +19,9 @@ public class QuestData : QuestBaseData
     public QuestData() { }
 
     /// <summary>
-    /// Base fields, including ID, are not copied here.
+    /// Base fields, including ID, are copied by the base constructor.
     /// </summary>
-    public QuestData(QuestData copyFrom)
+    public QuestData(QuestData copyFrom) : base(copyFrom)
     {
         Title = copyFrom.Title;
         SpriteRefStr = copyFrom.SpriteRefStr;

@@ -9,9 +9,9 @@ public class QuestScenarioData : QuestBaseData
     public QuestScenarioData() { }
 
     /// <summary>
-    /// Only subquests are copied; base fields stay at their defaults.
+    /// Base fields are copied by the base constructor, then the subquests.
     /// </summary>
-    public QuestScenarioData(QuestScenarioData copyFrom) 
+    public QuestScenarioData(QuestScenarioData copyFrom) : base(copyFrom)
     {
         for (int i = 0; i < copyFrom.SubQuests.Count; i++) {
             SubQuests.Add(new SubQuestData(copyFrom.SubQuests[i]));

@@ -22,9 +22,10 @@ public class SubQuestData : QuestBaseData
     public SubQuestData() { }
 
     /// <summary>
-    /// Base fields such as ID, Description and ObjectsChangedOnCompleted are not copied.
+    /// Base fields such as ID, Description and ObjectsChangedOnCompleted are copied by the base
+    /// constructor.
     /// </summary>
-    public SubQuestData(SubQuestData copyFrom) 
+    public SubQuestData(SubQuestData copyFrom) : base(copyFrom)
     {
         Mandatory = copyFrom.Mandatory;
         QuestType = copyFrom.QuestType;

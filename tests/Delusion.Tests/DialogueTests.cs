@@ -23,7 +23,8 @@ public class DialogueTests : QuestHostTest
     // a menu of seven choices, three to a page (scrolled); "ask" hides once picked, "gift" hides by the fact its choice
     // sets; node actions reach the NPC's gift, transaction, charm reward and shop; a charm check fails, passes on luck
     // with the perfume worn, and passes once Persona is raised in the journal; "follow" is refused (logged) by an NPC
-    // with no enemy controller and taken by a mercenary; text types out and Confirm completes it, then moves on.
+    // with no enemy controller and taken by a mercenary; text types out and Confirm completes it, then moves on. The
+    // NPC's slight zoom ends with the talk, so a field of view set afterwards holds.
     [Fact]
     public void ConversationWithAnNpcFromInteract()
     {
@@ -32,6 +33,7 @@ public class DialogueTests : QuestHostTest
         Play(s =>
         {
             npc = Npc(s.transform, "NPC", KeeperTree());
+            npc.fovZoomMultiplier = 0.8f;
             var trade = npc.gameObject.AddComponent<CharTransaction>();
             trade.transactionCost = CharTransaction.TransactionCost.item;
             trade.itemCostID = "potionHealth";
@@ -100,6 +102,9 @@ public class DialogueTests : QuestHostTest
         GameHost.Click("Choice3");
         Next();
         Assert.Equal(DelusionManager.GameState.RUNNING, GameHost.State);
+        MonoSingleton<DelusionSettings>.Instance.fieldOfViewSlider.value = 90f;
+        GameHost.Wait(1f);
+        Assert.Equal(90f, Camera.main.fieldOfView);
 
         MonoSingleton<DelusionEquipment>.Instance.EquipItem(Held("perfume"), EquippedSlot.Accessory1);
         Talk();

@@ -406,6 +406,7 @@ public class DoorLiftTests : HostTest
         GameObject winch = Box("Winch", root.transform, new Vector3(0f, 1.5f, 0f), new Vector3(1.2f, 2.4f, 0.2f), "RayTrigPick");
         winch.AddComponent<QuestObject>();
         Set(winch.AddComponent<SaveableObject>(), "uniqueIdentifier", id);
+        Go("NavLink", winch.transform).AddComponent<OffMeshLink>();
         var stats = winch.AddComponent<DoorsDelusionStats>();
         var b = winch.AddComponent<DoorsDelusionBridge>();
         b.doorStats = stats;
@@ -424,8 +425,8 @@ public class DoorLiftTests : HostTest
     // A classic door opens and closes through its animator (a use while it swings is ignored); a barred door
     // refuses from the front ("barred from the other side"), and from behind the bar is lifted and the door swings
     // the back way; a drawbridge wanting an item stays up without it and comes down with it, clearing the enemies'
-    // obstacle. After continuing, the unbarred door is no longer barred and opens from the front, and the
-    // drawbridge lies open at once.
+    // obstacle and switching on their link. After continuing, the unbarred door is no longer barred and opens from
+    // the front, and the drawbridge lies open at once.
     [Fact]
     public void ClassicDoorsBarsAndDrawbridge()
     {
@@ -462,8 +463,10 @@ public class DoorLiftTests : HostTest
         Assert.Equal(DoorsDelusionStats.IsLocked.needItem, bridge.doorStats.isLocked);
         Assert.True(bridge.itemLock.activeSelf);
         Inv.StoreItem(Inv.CreateItem("spectralFinger", ItemRarity.Common, 1), ItemPopupMode.NoNote);
+        Assert.False(bridge.GetComponentInChildren<OffMeshLink>().activated);
         Use();
         Assert.False(bridge.itemLock.activeSelf);
+        Assert.True(bridge.GetComponentInChildren<OffMeshLink>().activated);
         Assert.True(GameHost.RunUntil(() => !bridge.EnemyNavMeshObstacle.activeSelf, 3f));
         Assert.NotNull(Inv.GetItemFromInvAnyRarity("spectralFinger"));
 
@@ -606,9 +609,10 @@ public class DoorLiftTests : HostTest
     }
 
     // RefreshNavLink follows the lock: a goblin that opens doors patrols from behind two locked doors.
-    // The first lets enemies through always: it unlocks and opens it. The second lets them through only unlocked:
-    // its link is off, so the goblin waits before it, and the door stays locked. Once a fact unlocks that door the
-    // goblin's next round goes through, opening it.
+    // The first lets enemies through always: it unlocks and opens it (switched off and on while crossing, the goblin
+    // still goes on). The second lets them through only unlocked: its link is off, so the goblin waits before it,
+    // its footsteps silent, and the door stays locked. Once a fact unlocks that door the goblin's next round goes
+    // through, opening it.
     [Fact]
     public void EnemyPassesADoorOnlyWhenItMay()
     {
@@ -623,16 +627,24 @@ public class DoorLiftTests : HostTest
             {
                 r.C.canOpenDoors = true;
                 r.C.patrolPoints = new[] { r.Spawner.transform, far };
+                r.C.myAudio.constantAudio = EnemyAudio.ConstantAudio.PlaysWhenMoving;
+                r.C.myAudio.constantEnemyAudio = Go("Footsteps", r.Enemy.transform).AddComponent<AudioSource>();
+                (r.C.myAudio.constantEnemyAudio.clip, r.C.myAudio.constantEnemyAudio.loop) = (Clip("steps"), true);
             });
         });
         DoorsUltimate always = Find<DoorsUltimate>("AlwaysDoor"), auto = Find<DoorsUltimate>("AutoDoor");
         Transform enemy = goblin.Enemy.transform;
         Assert.False(auto.GetComponentInChildren<OffMeshLink>().activated);
 
+        Assert.True(GameHost.RunUntil(() => enemy.position.z < 10.5f, 10f));
+        Assert.True(goblin.C.myAudio.constantEnemyAudio.isPlaying);
+        goblin.Enemy.SetActive(false);
+        goblin.Enemy.SetActive(true);
         Assert.True(GameHost.RunUntil(() => enemy.position.z < 8.5f, 10f));
         Assert.NotEqual(DoorState.locked, always.GetSt8());
         GameHost.Wait(3f);
         Assert.True(enemy.position.z > 6.5f);
+        Assert.False(goblin.C.myAudio.constantEnemyAudio.isPlaying);
         Assert.Equal(DoorState.locked, auto.GetSt8());
 
         Facts.SetFact("AutoDoorFree", true);

@@ -339,8 +339,7 @@ public class EnemyTests : HostTest
             parent: zone));
         scene.Add(() => new EnemyRig("GoblinB", V(3f, 0f, 16f), setup: r => { r.C.hostileType = HT.Passive; r.S.respawnsOnPlayerDeath = true; },
             parent: zone));
-        scene.Add(() => new EnemyRig("GoblinC", V(0f, 0f, 17f), setup: r => { r.C.hostileType = HT.Passive; r.Enemy.SetActive(false); },
-            parent: gated));
+        scene.Add(() => new EnemyRig("GoblinC", V(0f, 0f, 17f), setup: r => r.C.hostileType = HT.Passive, parent: gated));
         Play();
         EnemyRig a = rigs[1], b = rigs[2], c = rigs[3];
         Assert.All(new[] { a, b, c }, r => Assert.False(r.Enemy.activeSelf));

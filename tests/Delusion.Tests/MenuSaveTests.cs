@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Delusion.Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -137,12 +138,13 @@ public class MenuSaveTests : HostTest
         Assert.False(restored.boxCollider.enabled);
     }
 
-    // The slot list shows a slot's delusions and difficulty, an empty slot and a corrupt one; erasing goes
-    // through the confirm panel, where cancel keeps the file.
+    // The slot list shows a slot's delusions and difficulty, an empty slot and a corrupt one (a file holding a type
+    // no save holds); erasing goes through the confirm panel, where cancel keeps the file.
     [Fact]
     public void SlotListShowsEachSlotAndErasesThroughTheConfirmPanel()
     {
-        File.WriteAllText(SlotFile(3), "not a save");
+        using (FileStream file = File.Create(SlotFile(3)))
+            new BinaryFormatter().Serialize(file, new Dictionary<string, object> { ["statsAsJSON"] = "{}", ["version"] = new System.Version(1, 0) });
         Assert.True(Host.Boot());
         Play("SlotTwo", "HardMode");
         int delusions = Stats.totalDelusions;

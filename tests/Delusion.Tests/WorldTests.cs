@@ -157,7 +157,8 @@ public class WorldTests : QuestHostTest
     }
 
     // The wheel takes the helm; the ship flies into dock B's range and docks; the anchor drops, its base lets the
-    // player down and the rope takes them up; Ship_Exit leaves the helm; warps on death and on the deed; save and load.
+    // player down and the rope takes them up; Ship_Exit leaves the helm; warps on death (stays put when no dock is
+    // loaded) and on the deed; save and load.
     // Mistakes: the anchor base with the anchor up; Ship_Interact with no dock in range.
     [Fact]
     public void AirshipHelmFlightDockAnchorWarpsAndSave()
@@ -218,6 +219,16 @@ public class WorldTests : QuestHostTest
         GameHost.Wait(1f);
         Assert.True(AtDock(dockA));
         Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING, 15f));
+        GameHost.Wait(1f);
+        dockA.gameObject.SetActive(false);
+        dockB.gameObject.SetActive(false);
+        Logged.Clear();
+        MonoSingleton<DelusionStats>.Instance.TakeDamage(1000, true, false, true);
+        Assert.True(GameHost.RunUntil(() => GameHost.State == DelusionManager.GameState.RUNNING, 15f));
+        Assert.False(WasLogged("Exception"));
+        Assert.Equal("A", ship.data.dockId);
+        dockA.gameObject.SetActive(true);
+        dockB.gameObject.SetActive(true);
         GameHost.Wait(1f);
 
         SaveAndContinue();
@@ -837,6 +848,8 @@ public class WorldTests : QuestHostTest
     {
         Hallowshire(root, Hallow + new Vector3(0f, 4f, 0f));
         Thing("Bed", root, Hallow + new Vector3(0f, 0.7f, 1.5f), "RayTrigBed").AddComponent<RestableBed>();
+        var town = Zone<RegionTrigger>("HallowTown", root, Hallow + new Vector3(16f, 0f, 0f), new Vector3(3f, 6f, 3f));
+        (town.thisRegionType, town.thisSubRegion, town.deathSpawnPoints) = (RegionTrigger.RegionType.SubRegion, DreadSubRegions.HallowTown, new DeathRespawnPoint[0]);
         foreach ((string name, Vector3 at, float size, int layer, bool combat) in new[] {
             ("BellsZone", new Vector3(10f, 0f, 0f), 12f, 0, false), ("ChoirZone", new Vector3(13f, 0f, 0f), 4f, 1, false),
             ("BrokenZone", new Vector3(-10f, 0f, 0f), 4f, 5, false), ("BattleZone", new Vector3(0f, 0f, -12f), 6f, 0, true) })
@@ -882,8 +895,9 @@ public class WorldTests : QuestHostTest
         GameHost.Wait(3f);
     }
 
-    // Hallowshire's music by day and night (rest), the bells layer, the solo choir, the combat layer, a missing
-    // layer (logged); wind and cave ambience; the music box; the windmill's creaks from its animation event.
+    // Hallowshire's music by day and night (rest), the bells layer, the solo choir (dropped, the base heard again, on
+    // entering a town), the combat layer (also playing solo), a missing layer (logged), a fight in a region without
+    // music; wind and cave ambience; the music box; the windmill's creaks from its animation event.
     [Fact]
     public void RegionMusicLayersAtmosphereMusicBoxAndSoundEffects()
     {
@@ -911,14 +925,32 @@ public class WorldTests : QuestHostTest
         WalkTo(Hallow);
         GameHost.Wait(4f);
         Assert.Equal("music_Hallowshire", Heard);
-        WalkTo(Hallow + new Vector3(-10f, 0f, 0f));
-        Assert.True(WasLogged("MusicMommy tried to fade in sub-layer # 5"));
-        WalkTo(Hallow + new Vector3(0f, 0f, -12f));
-        GameHost.Wait(4f);
-        Assert.Equal("hallow_combat,music_Hallowshire", Heard);
-        WalkTo(Hallow);
+        WalkTo(Hallow + new Vector3(13f, 0f, 0f));
+        WalkTo(Hallow + new Vector3(15f, 0f, 0f));
         GameHost.Wait(4f);
         Assert.Equal("music_Hallowshire", Heard);
+        WalkTo(Hallow);
+        WalkTo(Hallow + new Vector3(-10f, 0f, 0f));
+        Assert.True(WasLogged("MusicMommy tried to fade in sub-layer # 5"));
+        foreach ((MommySubBlendMode blend, string fight) in new[] { (MommySubBlendMode.Add, "hallow_combat,music_Hallowshire"), (MommySubBlendMode.OverrideSync, "hallow_combat") })
+        {
+            MusicMommy.instance.regionDatabase[(int)DreadMasterRegions.Hallowshire].combatLayer.blendType = blend;
+            WalkTo(Hallow + new Vector3(0f, 0f, -12f));
+            GameHost.Wait(4f);
+            Assert.Equal(fight, Heard);
+            WalkTo(Hallow);
+            GameHost.Wait(4f);
+            Assert.Equal("music_Hallowshire", Heard);
+        }
+        MusicMommy.instance.regionDatabase[(int)DreadMasterRegions.Hallowshire] = null;
+        WalkTo(Origin);
+        WalkTo(Hallow);
+        Logged.Clear();
+        WalkTo(Hallow + new Vector3(0f, 0f, -12f));
+        WalkTo(Hallow);
+        GameHost.Wait(4f);
+        Assert.False(WasLogged("Exception"));
+        Assert.Equal("", Heard);
 
         Assert.False(musicBox.cylinder.activeSelf);
         UseFrom(Hallow, musicBox.gameObject);

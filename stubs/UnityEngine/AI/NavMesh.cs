@@ -15,6 +15,7 @@ namespace UnityEngine.AI
         internal Vector3[] points = new Vector3[0];
         internal OffMeshLink[] links = new OffMeshLink[0];   // per corner: the link entered at that corner
         internal NavMeshPathStatus state = NavMeshPathStatus.PathInvalid;
+        public NavMeshPathStatus status => state;
     }
 
     public struct OffMeshLinkData
