@@ -904,13 +904,13 @@ public class EnemyController : Agent
                 {
                     // Beyond 8 units from the player, speed becomes the larger of 1.25 times the
                     // player's move speed and the normal run speed, so a follower can catch up.
-                    // Within range it keeps the last speed matched, the run speed before any.
+                    // Within range it keeps the last speed matched, never below the run speed.
                     if (agent.remainingDistance > 8)
                     {
                         //matching player speed
                         followSpeed = Mathf.Max(DelusionManager.Instance.GetPlayer().GetComponent<PlayerMove>().moveSpeed * 1.25f, enemyRunSpeed);
                     }
-                    agent.speed = followSpeed > 0f ? followSpeed : enemyRunSpeed;
+                    agent.speed = Mathf.Max(followSpeed, enemyRunSpeed);
                 }
             }
             else

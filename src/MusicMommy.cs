@@ -134,8 +134,7 @@ public class MusicMommy : MonoBehaviour
         // a region exists.
         inCombat = b;
 
-        // No region data is entered in the level editor or in a region without an entry.
-        if(currentRegion < 0 || mommyData == null) return;
+        if(currentRegion < 0 || mommyData == null) return; // disable MusicMommy when in level editor or in a region without data
 
         if( inCombat )
         {
@@ -154,8 +153,7 @@ public class MusicMommy : MonoBehaviour
 
         nightTime = isNight;
 
-        // No region data is entered in the level editor or in a region without an entry.
-        if(currentRegion < 0 || mommyData == null) return;
+        if(currentRegion < 0 || mommyData == null) return; // disable MusicMommy when in level editor or in a region without data
 
         // Without a night base clip the day clip keeps playing and only the layers crossfade.
         if(mommyData.baseClipNight)
@@ -531,7 +529,7 @@ public class MusicMommy : MonoBehaviour
         {
             soloModeOn = true;
         }
-        else // don't check subs if combat defaults to solo
+        else // don't check subs while combat plays solo
         {
             for(int i=0; i<count; i++)
             {
