@@ -415,7 +415,7 @@ public class EnemyController : Agent
             StopCoroutine(ongoingAIUpdate);
         }
         Debug.Log(gameObject.name + " stopped AI Update");
-        SetGraph(graph);
+        if (graph != null) SetGraph(graph);
         ongoingAIUpdate = StartCoroutine(AIUpdate());
     }
 
@@ -1089,7 +1089,7 @@ public class EnemyController : Agent
     {
         Debug.Log("go");
 
-        graphInstance.Resume();
+        if (graphInstance != null) graphInstance.Resume();
     }
 
     public override void Go(Vector3 point, float stoppingDistance = 0)
@@ -1186,6 +1186,8 @@ public class EnemyController : Agent
     /// </summary>
     IEnumerator AIUpdate()
     {
+        // An NPC that cannot fight may have no graph; it then stands still.
+        if (graphInstance == null) yield break;
         graphInstance.Initialize();
         float remainingTime = 0;
 

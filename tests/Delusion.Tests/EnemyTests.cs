@@ -328,8 +328,9 @@ public class EnemyTests : HostTest
     }
 
     // An encounter zone hides its spawners, shows them when the player's region trigger walks in (one gated on an
-    // unset fact stays hidden), hides them when it leaves. A killed enemy stays dead on rest until its days pass,
-    // then is back home at full health; another returns on the player's death. Its timer is kept in the save.
+    // unset fact stays hidden; a villager with no graph comes out too), hides them when it leaves. A killed enemy
+    // stays dead on rest until its days pass, then is back home at full health; another returns on the player's
+    // death. Its timer is kept in the save.
     [Fact]
     public void EncounterZoneRespawnAndSave()
     {
@@ -340,6 +341,7 @@ public class EnemyTests : HostTest
         scene.Add(() => new EnemyRig("GoblinB", V(3f, 0f, 16f), setup: r => { r.C.hostileType = HT.Passive; r.S.respawnsOnPlayerDeath = true; },
             parent: zone));
         scene.Add(() => new EnemyRig("GoblinC", V(0f, 0f, 17f), setup: r => r.C.hostileType = HT.Passive, parent: gated));
+        scene.Add(() => new EnemyRig("Villager", V(0f, 0f, 18f), setup: r => r.C.hostileType = HT.CannotFight, parent: zone));
         Play();
         EnemyRig a = rigs[1], b = rigs[2], c = rigs[3];
         Assert.All(new[] { a, b, c }, r => Assert.False(r.Enemy.activeSelf));
@@ -350,6 +352,7 @@ public class EnemyTests : HostTest
         Assert.True(b.Enemy.activeSelf);
         Assert.False(c.Enemy.activeSelf);
         Assert.True(Logged("Encounter: Toggling Enemies: True"));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
         Vector3 home = a.Enemy.transform.position;
 
         a.C.Warp(home + V(2f, 0f, 0f));
@@ -731,8 +734,9 @@ public class EnemyTests : HostTest
 
     // A burning, slowing blow with poisoned weapons: the health bar shows the health left and the three icons,
     // burn and poison tick each second, slow halves its animation speed, then the bar fades. An armoured knight takes
-    // less (armour icon). Mistake: a villager that cannot fight takes nothing. The killing blow: loot and rare item
-    // where it fell, the kill facts, goblin reputation down and that of their enemies (cultists) up.
+    // less (armour icon). Mistake: a villager that cannot fight takes nothing; with no graph it stands as the player
+    // comes up. The killing blow: loot and rare item where it fell, the kill facts, goblin reputation down and that
+    // of their enemies (cultists) up.
     [Fact]
     public void DamageStatusEffectsDeathLootAndKillRecords()
     {
@@ -758,7 +762,7 @@ public class EnemyTests : HostTest
             });
         });
         scene.Add(() => new EnemyRig("Knight", V(6f, 0f, 3f), setup: r => { Sentry(r, 180f); r.Stats.enemyDefense = 80; }));
-        scene.Add(() => new EnemyRig("Villager", V(-6f, 0f, 3f), setup: r => { Sentry(r, 180f); r.C.hostileType = HT.CannotFight; }));
+        scene.Add(() => new EnemyRig("Villager", V(-6f, 0f, 3f), setup: r => { Post(r, 180f); r.C.hostileType = HT.CannotFight; }));
         Play();
         EnemyRig chief = rigs[0], knight = rigs[1], villager = rigs[2];
         EnemyHealthBar bar = Single<DelusionGUI>().enemyHealthBar;
@@ -786,6 +790,8 @@ public class EnemyTests : HostTest
         Assert.True(bar.armourIcon.activeSelf);
         Strike(villager, 20);
         Assert.Equal(villager.Stats.maxHealth, villager.Stats.currentHealth);
+        Place(V(-6f, 0f, 2f));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
         Assert.Same(knight.Stats, bar.currentEnemy);
 
         Vector3 fell = chief.Enemy.transform.position;
